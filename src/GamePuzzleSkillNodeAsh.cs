@@ -1,0 +1,11 @@
+using UnityEngine;
+using CitrusFramework;
+
+
+/// <summary>
+/// No behaviour beyond the base node.
+/// </summary>
+public class GamePuzzleSkillNodeAsh : GamePuzzleNode
+{
+ 
+}

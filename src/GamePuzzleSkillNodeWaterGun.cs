@@ -1,0 +1,10 @@
+using UnityEngine;
+using CitrusFramework;
+
+
+/// <summary>
+/// No behaviour beyond the base node.
+/// </summary>
+public class GamePuzzleSkillNodeWaterGun : GamePuzzleNode
+{
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+using BattleCombat;
+
+
+public class GamePuzzleStateSkillRecover : GamePuzzleStateSkill
+{
+    protected override void Update()
+    {
+        base.Update();
+    }
+}

@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UIArtNumbers : MonoBehaviourEx
+{
+    public Transform numbersGrid;
+    public List<Sprite> numbers;
+
+    /// <summary>
+    /// ShowNumbers indexes numbers by digit 0 to 9, so ten sprites are needed.
+    /// </summary>
+    void Start()
+    {
+        if (numbers.Count < 10)
+        {
+            CitrusFramework.GameDebug.LogError("Please check the pictures of number!");
+        }
+    }
+
+    public void ShowNumbers(int num)
+    {
+        TransformUtility.KillChildren(numbersGrid);
+
+        AddNumbers(num);
+    }
+    #region internal function
+    /// <summary>
+    /// Digits are added from the lowest up, so 42 adds 2 and then 4; zero or a negative value adds
+    /// nothing.
+    /// </summary>
+    protected void AddNumbers(int num)
+    {
+        while(num > 0)
+        {
+            int temp = num % 10;
+            AddNumber(temp);
+            num /= 10;
+        }
+    }
+
+    protected void AddNumber(int index)
+    {
+        GameObject num = new GameObject("Num "+ index);
+        Image img = num.AddComponent<Image>();
+        img.sprite = numbers[index];
+        img.transform.SetParent(numbersGrid, false);
+    }
+
+    #endregion
+}

@@ -1,0 +1,68 @@
+using UnityEngine;
+using System.Collections.Generic;
+using UnityEngine.UI;
+using CitrusFramework;
+
+/// <summary>
+/// Shows a single reward: the image whose index matches the reward type, plus a count label.
+/// </summary>
+public class UIReward : MonoBehaviour 
+{
+    public List<GameObject> images; 
+    public Text number;
+
+    void Start () 
+    {
+    }
+
+    void Update () 
+    {
+    }
+
+    public void Setup( MyReward reward, string extraText = "x" )
+    {
+        for( int i = 0; i < images.Count; i ++ )
+        {
+            // Relies on the order of images matching the GiftType enum values.
+            images[i].SetActive( i == (int) reward.type );
+        }
+
+		if( reward.type == GiftType.UnlimitedLive)
+		{
+			// Unlimited lives are shown as hours, for example 2 becomes "2h"; other rewards get
+			// the prefix, for example "x5".
+			number.text    = reward.value.ToString() + "h";
+		}
+		else
+		{
+	        number.text    = extraText + reward.value.ToString();
+		}
+    }
+
+    public void UpdateInformation( int id, int count )
+    {
+		MyReward reward = new MyReward();
+		reward.value = count;
+
+		if( id == (int)ConsumableItem.COIN )
+		{
+			reward.type = GiftType.Coins;
+		}
+		else if( id == (int)ConsumableItem.HAMMER )
+		{
+			reward.type = GiftType.Hammers;
+		}
+		else if( id == (int)NonConsumableItem.HEART )
+		{
+			reward.type = GiftType.Lives;
+		}
+		else if( id == 1001 )
+		{
+			reward.type = GiftType.UnlimitedLive;
+		}
+
+		// Ids that match no branch leave the type as default, and the label is then not updated.
+		if( reward.type != GiftType.error )
+			Setup( reward );
+    }
+}
