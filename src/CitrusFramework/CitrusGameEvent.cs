@@ -1,0 +1,6 @@
+namespace CitrusFramework
+{
+    public class CitrusGameEvent
+    {
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// The base of the game's behaviours that take part in the level scene.
+public class MonoBehaviourEx : MonoBehaviour
+{
+}

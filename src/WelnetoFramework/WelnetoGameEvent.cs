@@ -1,0 +1,8 @@
+using CitrusFramework;
+
+namespace WelnetoFramework
+{
+    public class WelnetoGameEvent : CitrusGameEvent
+    {
+    }
+}

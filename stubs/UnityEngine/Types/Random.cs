@@ -1,0 +1,23 @@
+// Stand-in for Unity's Random: Range over ints (max excluded) and floats (max included).
+namespace UnityEngine
+{
+    public static class Random
+    {
+        static readonly System.Random sSource = new System.Random();
+
+        public static int Range(int min, int max)
+        {
+            if (max <= min)
+            {
+                return min;
+            }
+            return sSource.Next(min, max);
+        }
+
+        public static float Range(float min, float max)
+        {
+            float t = (float)(sSource.Next(0, 1 << 24) / (double)((1 << 24) - 1));
+            return min + (max - min) * t;
+        }
+    }
+}
