@@ -1,0 +1,119 @@
+using System.Collections.Generic;
+using System.IO;
+using GameDataEditor;
+using MiniJSON;
+using UnityEngine;
+using Xunit;
+
+public class DataTests
+{
+    // Reads the shipped GDE data as the local-bundle start path does: the gametable bundle's
+    // asset map names the bundle of the data file, the bundle table lists that bundle, and the
+    // file is read from the bundle folder.
+    static void LoadShippedData()
+    {
+        GameFixture.Start();
+        AssetBundle tables = LocalBundle("gametable");
+        Dictionary<string, object> assetMap = Json.Deserialize(tables.LoadAsset<TextAsset>("GameAssetTable").text) as Dictionary<string, object>;
+        string bundleName = (string)assetMap["assets/abbundlesource/gde_data"];
+        Assert.Contains(bundleName + " _ ", tables.LoadAsset<TextAsset>("GameBundleTable").text);
+        TextAsset data = LocalBundle(bundleName).LoadAsset<TextAsset>("gde_data");
+        Assert.True(GDEDataManager.Init(data, false));
+    }
+
+    static AssetBundle LocalBundle(string name)
+    {
+        return new WWW(Path.Combine(Path.Combine(Application.streamingAssetsPath, "AssetBundles"), name)).assetBundle;
+    }
+
+    [Fact]
+    public void TheDailyBonusOfDayEightIsDayOnesAndEveryDayHasCountsForItsItems()
+    {
+        LoadShippedData();
+        Dictionary<int, GameDataManager.IDataWrapper> bonusDic = GameLoginBonusManager.Instance.BonusDic;
+        GameDataLoginBonus day1 = bonusDic[(1 - 1) % 7] as GameDataLoginBonus;
+        GameDataLoginBonus day8 = bonusDic[(8 - 1) % 7] as GameDataLoginBonus;
+        Assert.Same(day1, day8);
+        for (int day = 1; day <= 7; day++)
+        {
+            GameDataLoginBonus bonus = bonusDic[(day - 1) % 7] as GameDataLoginBonus;
+            Assert.NotEmpty(bonus.RewardIds);
+            Assert.Equal(bonus.RewardIds.Count, bonus.RewardCounts.Count);
+            foreach (int itemId in bonus.RewardIds)
+            {
+                Assert.NotNull(GameItemManager.Instance.GetItem(itemId));
+            }
+        }
+    }
+
+    [Fact]
+    public void EachWelcomeBackGiftHasCoinsHammersLivesAndHours()
+    {
+        LoadShippedData();
+        for (int rewardIndex = 6; rewardIndex <= 8; rewardIndex++)
+        {
+            Assert.Equal(4, GameArrayManager.Instance.GetWelcomeBackReward(rewardIndex).Count);
+        }
+        Assert.True(GameArrayManager.Instance.GetWelcomeBackReward(8)[0] > GameArrayManager.Instance.GetWelcomeBackReward(6)[0]);
+    }
+
+    [Fact]
+    public void ACoinPackIsFoundByItsProductIdAndItsDoubleOffer()
+    {
+        LoadShippedData();
+        GameDataDiamond pack = GameDiamondManager.Instance.GetDiamondDataByItemId("com.keplerlite.diamond2");
+        Assert.Equal(550, pack.diamondInformation.Diamond);
+        Assert.Equal(4.99f, pack.diamondInformation.Price);
+        Assert.Same(pack, GameDiamondManager.Instance.GetDiamondDataByItemId("com.keplerlite.diamond2_2x".Replace("_2x", string.Empty)));
+        Assert.Null(GameDiamondManager.Instance.GetDiamondDataByItemId("com.keplerlite.weeklycard"));
+    }
+
+    [Fact]
+    public void EveryValueAndArrayTheGameNamesIsShipped()
+    {
+        LoadShippedData();
+        int[] valueIds =
+        {
+            3, 11, 34, 57, 92, 93, 94, 95, 96, 97, 98, 99, 100, 101, 114,
+            GameValueSection.HEART_MONEY_UNIT, GameValueSection.MAX_HEART_FOR_USER,
+            GameValueSection.MAX_FREE_STAMINA_VIDEO, GameValueSection.MIN_CLEARED_LEVEL_FOR_STAMINA_VIDEO,
+            GameValueSection.MIN_ACCUMULATE_PLAY_DAYS_NEW_PLAYER, GameValueSection.MAX_FREE_STAMINE_VIDEO_FOR_FIRST_DAY,
+            GameValueSection.MAX_FREE_STAMINE_VIDEO_INTERVAL_FOR_FIRST_DAY, GameValueSection.MAX_FREE_STAMINA_VIDEO_FOR_PAYMENT,
+            GameValueSection.MIN_CLEARED_LEVEL_FOR_STAMINA_VIDEO_FOR_PAYMENT, GameValueSection.MIN_ACCUMULATE_PLAY_DAYS_PAYMENTER,
+            GameValueSection.MAX_FREE_STAMINE_VIDEO_FOR_PAYMENT, GameValueSection.MAX_FREE_STAMINE_VIDEO_INTERVAL_FOR_PAYMENT,
+            (int)Data.GameValue.PlusStepPrice, (int)Data.GameValue.PlusStepDiscountPrice
+        };
+        foreach (int id in valueIds)
+        {
+            Assert.NotNull(GameValueManager.Instance.GetValue(id));
+        }
+        foreach (GameValueManager.GameValueType type in System.Enum.GetValues(typeof(GameValueManager.GameValueType)))
+        {
+            Assert.NotNull(GameValueManager.Instance.GetValue(type));
+        }
+        // The +5 moves discount applies only while the price is still the first (base) price.
+        List<int> plusFive = (GameArrayManager.Instance.ArrayDic[(int)GameData.Array.PlusFiveCost] as GameDataArray).Value;
+        Assert.Equal(GameValueManager.Instance.GetValue((int)Data.GameValue.PlusStepPrice).Value, plusFive[0]);
+        foreach (int arrayId in new[] { 4, 5, (int)GameArrayManager.ArrayType.LevelValue, (int)GameData.Array.RemoveAd })
+        {
+            Assert.NotEmpty((GameArrayManager.Instance.ArrayDic[arrayId] as GameDataArray).Value);
+        }
+        int fbLevel = (GameArrayManager.Instance.ArrayDic[5] as GameDataArray).Value[0];
+        Assert.True(GameArrayManager.Instance.NeedFBInLevel(fbLevel));
+        Assert.False(GameArrayManager.Instance.NeedFBInLevel(fbLevel + 1));
+    }
+
+    [Fact]
+    public void SunflowerTotalsReachRewardStepsInOrder()
+    {
+        LoadShippedData();
+        GameEventManager events = GameEventManager.Instance;
+        int count = events.GetTotalRewardCount();
+        Assert.True(count >= 3);
+        int second = events.GetEventData(1).Flower;
+        Assert.Equal(1, events.GetRewardLevel(second - 1));
+        Assert.Equal(2, events.GetRewardLevel(second));
+        Assert.Equal(count, events.GetRewardLevel(events.GetEventData(count - 1).Flower));
+        Assert.Same(events.GetEventData(count - 1), events.GetEventData(count));
+    }
+}
