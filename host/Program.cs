@@ -13,7 +13,8 @@ static class Program
     {
         string save = Path.Combine(Directory.GetCurrentDirectory(), "save");
         string scene = "GameInitLoading";
-        for (int i = 0; i + 1 < args.Length; i += 2)
+        bool debug = args.Contains("--debug");
+        for (int i = 0; i + 1 < args.Length; i++)
         {
             if (args[i] == "--save") save = Path.GetFullPath(args[i + 1]);
             else if (args[i] == "--scene") scene = args[i + 1];
@@ -44,6 +45,7 @@ static class Program
                 case "show":
                     foreach (GameObject root in EngineLoop.Roots()) Show(root.transform, 0);
                     foreach (LocalNotification.Entry entry in LocalNotification.Scheduled) Console.WriteLine("notification " + entry);
+                    if (debug) foreach (string call in CitrusFramework.Singleton<BIUtility>.Instance.Records) Console.WriteLine("analytics " + call);
                     break;
                 case "click":
                     GameObject target = EngineLoop.Find(arg);
