@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 // Starts the stand-in engine on the project's Assets folder with a fresh save folder.
@@ -15,15 +16,9 @@ static class GameFixture
         return save;
     }
 
-    static string FindAssets()
+    // The project's Assets folder, beside the tests folder this file was built from.
+    static string FindAssets([CallerFilePath] string thisFile = "")
     {
-        for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-        {
-            if (Directory.Exists(Path.Combine(dir.FullName, "src")) && Directory.Exists(Path.Combine(dir.FullName, "stubs")))
-            {
-                return Path.Combine(dir.FullName, "Assets");
-            }
-        }
-        throw new DirectoryNotFoundException("project root not found above " + AppContext.BaseDirectory);
+        return Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(thisFile)), "Assets");
     }
 }
