@@ -282,3 +282,17 @@ namespace BattleCombat
     {
     }
 }
+
+public class ShowConfirmationEvent : CitrusGameEvent
+{
+    public string info;
+    public Callback yesCallback;
+    public UIConfirmation.Type type;
+
+    public ShowConfirmationEvent(string info, Callback yesCallback, UIConfirmation.Type type)
+    {
+        this.info = info;
+        this.yesCallback = yesCallback;
+        this.type = type;
+    }
+}

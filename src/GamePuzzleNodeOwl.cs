@@ -35,7 +35,7 @@ public class GamePuzzleNodeOwl : GamePuzzleNode
         base.OnLoadToScene();
         if (mZZZObj == null)
         {
-            mZZZObj = GameUtility.PlayPooledAuto(mZZZ, GameMain.Instance.NodeUpperLayer, controller.transform.position, Vector3.one, Quaternion.identity, loop: -1);
+            mZZZObj = GameUtility.PlayPooledAuto(mZZZ, GameMain.Instance.NodeUpperLayer, controller.transform.position, Vector3.one, Quaternion.identity, timer: -1);
             mZZZObj.SetActive(false);
             
             float duration = Random.Range(0f, 4f);

@@ -14,6 +14,17 @@ public class UIUtility
         }
     }
 
+    public static void SetText(Transform node, int value)
+    {
+        SetText(node, value, false);
+    }
+
+    // With bGroupDigits, thousands are grouped: 12345 reads "12,345".
+    public static void SetText(Transform node, int value, bool bGroupDigits)
+    {
+        SetText(node, GetNumberText(value, bGroupDigits));
+    }
+
     public static void SetImage(Transform node, Sprite sprite)
     {
         Image image = node.GetComponentInChildren<Image>(true);
@@ -40,5 +51,21 @@ public class UIUtility
     public static string GetFractionText(int count, int total)
     {
         return count + "/" + total;
+    }
+
+    // With bGroupDigits both numbers group their thousands; with bClamp the count shows at most
+    // the total (45 of 40 stars reads "40/40").
+    public static string GetFractionText(int count, int total, bool bGroupDigits, bool bClamp)
+    {
+        if (bClamp && count > total)
+        {
+            count = total;
+        }
+        return GetNumberText(count, bGroupDigits) + "/" + GetNumberText(total, bGroupDigits);
+    }
+
+    static string GetNumberText(int value, bool bGroupDigits)
+    {
+        return bGroupDigits ? value.ToString("N0", System.Globalization.CultureInfo.InvariantCulture) : value.ToString();
     }
 }

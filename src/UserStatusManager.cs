@@ -314,6 +314,11 @@ public class UserStatusManager
         return GetInt("UnlockWorld", 0);
     }
 
+    public void SetUnlockWorld(int world)
+    {
+        SetInt("UnlockWorld", world);
+    }
+
     public long GetLevelStartTick()
     {
         return GetLong("LevelStartTick");

@@ -84,7 +84,11 @@ namespace UnityEngine
                 Toggle toggle = go.GetComponent<Toggle>();
                 if (button != null)
                 {
-                    button.onClick.Invoke();
+                    // A disabled button takes no clicks, as in Unity.
+                    if (button.enabled)
+                    {
+                        button.onClick.Invoke();
+                    }
                 }
                 else if (toggle != null)
                 {

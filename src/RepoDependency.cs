@@ -1,0 +1,7 @@
+// The namespace one view imports; nothing in it is used.
+namespace RepoDependency
+{
+    internal static class Marker
+    {
+    }
+}
