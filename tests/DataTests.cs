@@ -7,23 +7,20 @@ using Xunit;
 
 public class DataTests
 {
-    // Reads the shipped GDE data as the local-bundle start path does: the gametable bundle's
-    // asset map names the bundle of the data file, the bundle table lists that bundle, and the
-    // file is read from the bundle folder.
+    // Loads the shipped data as the start does: the remote host fails, the local bundles load,
+    // then the GDE data is read from its bundle.
     static void LoadShippedData()
     {
         GameFixture.Start();
-        AssetBundle tables = LocalBundle("gametable");
-        Dictionary<string, object> assetMap = Json.Deserialize(tables.LoadAsset<TextAsset>("GameAssetTable").text) as Dictionary<string, object>;
-        string bundleName = (string)assetMap["assets/abbundlesource/gde_data"];
-        Assert.Contains(bundleName + " _ ", tables.LoadAsset<TextAsset>("GameBundleTable").text);
-        TextAsset data = LocalBundle(bundleName).LoadAsset<TextAsset>("gde_data");
-        Assert.True(GDEDataManager.Init(data, false));
-    }
-
-    static AssetBundle LocalBundle(string name)
-    {
-        return new WWW(Path.Combine(Path.Combine(Application.streamingAssetsPath, "AssetBundles"), name)).assetBundle;
+        GameAssetManager assets = CitrusFramework.Singleton<GameAssetManager>.Instance;
+        assets.StartDownloading();
+        for (int i = 0; i < 900 && !assets.IsDownloadEnd(); i++)
+        {
+            EngineLoop.Frame();
+        }
+        Assert.True(assets.IsDownloadEnd());
+        GDEDataManagerEx.InitData("assets/abbundlesource/gde_data");
+        Assert.True(GDEDataManagerEx.GotData());
     }
 
     [Fact]

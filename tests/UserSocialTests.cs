@@ -69,4 +69,29 @@ public class UserSocialTests
         reloaded.SetIAPState("r1", IAPData.IAPState.Verified);
         Assert.False(new UserSocial(user).ReceiptWaiting("r1"));
     }
+
+    [Fact]
+    public void FriendsRankOrdersByProgressThenStars()
+    {
+        GameFixture.Start();
+        UserSocial social = new UserSocial(UserStatusManager.Instance.GetCurrentUserId());
+        UserSocialManager.Instance.SocialSave = social;
+        AddFriend(social, "a", 10, 20);
+        AddFriend(social, "b", 12, 5);
+        AddFriend(social, "c", 10, 25);
+        social.FriendIDs.Add("unknown");
+
+        List<FriendInfo> rank = UserSocialManager.Instance.GetFriendsRank();
+        Assert.Equal(new[] { "b", "c", "a" }, rank.ConvertAll(f => f.UDID).ToArray());
+    }
+
+    static void AddFriend(UserSocial social, string id, int progress, int stars)
+    {
+        FriendInfo info = new FriendInfo();
+        info.UDID = id;
+        info.Progress = progress;
+        info.TotalStar = stars;
+        social.FriendInfoDic[id] = info;
+        social.FriendIDs.Add(id);
+    }
 }
