@@ -22,7 +22,7 @@ static class Program
         Assembly game = Assembly.Load("Game");
         if (game.GetType(scene) == null)
         {
-            Console.Error.WriteLine("The scene " + scene + " is not in the build yet (its root class " + scene + " is still in the Remove block of src/Game.csproj).");
+            Console.Error.WriteLine("There is no scene " + scene + ": no class of that name in the game.");
             return 1;
         }
         Directory.CreateDirectory(save);
@@ -52,6 +52,12 @@ static class Program
                     if (target == null) Console.WriteLine("no active object " + arg);
                     else { EngineLoop.Click(target); EngineLoop.Run(0.5f); }
                     break;
+                case "tap":
+                    string[] xy = arg.Split(' ');
+                    PuzzleNodeInstance piece = GameMain.Instance == null ? null : GameMain.Instance.GetScene().GetBlock(int.Parse(xy[0]), int.Parse(xy[1])).StayingNode;
+                    if (piece == null || piece.SceneNode == null) Console.WriteLine("no piece at " + arg);
+                    else { EngineLoop.Click(piece.SceneNode.gameObject); EngineLoop.Run(0.5f); }
+                    break;
                 case "type":
                     string[] parts = arg.Split(new[] { ' ' }, 2);
                     GameObject field = EngineLoop.Find(parts[0]);
@@ -59,12 +65,19 @@ static class Program
                     if (input == null) Console.WriteLine("no input field " + parts[0]);
                     else input.text = parts.Length > 1 ? parts[1] : "";
                     break;
+                case "pause":
+                    EngineLoop.Pause(true);
+                    break;
+                case "resume":
+                    EngineLoop.Pause(false);
+                    EngineLoop.Run(0.5f);
+                    break;
                 case "back":
                     EngineLoop.PressKey(KeyCode.Escape);
                     EngineLoop.Run(0.5f);
                     break;
                 default:
-                    Console.WriteLine("commands: click <name or path>, type <name> <text>, wait <seconds>, back, show, quit");
+                    Console.WriteLine("commands: click <name or path>, tap <board x> <board y>, type <name> <text>, wait <seconds>, back, pause, resume, show, quit");
                     break;
             }
             if (EngineLoop.QuitRequested) return 0;

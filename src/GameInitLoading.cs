@@ -682,7 +682,7 @@ public class GameInitLoading : UnitySceneWithCommonPopups
 		JumpToNextScene = clearedLevel == 0 ? JumpToNextScene1 : JumpToNextScene2;
 		JumpToNextScene1.gameObject.SetActive (clearedLevel == 0);
 		JumpToNextScene2.gameObject.SetActive (clearedLevel > 0);
-		JumpToNextScene2.GetComponentInChildren<Text>().text = "Level " + (clearedLevel + 1).ToString();
+		JumpToNextScene2.GetComponentInChildren<Text>(true).text = "Level " + (clearedLevel + 1).ToString();
 
 		SpecialLevelButton.gameObject.SetActive (GameLevelManager.Instance.IsInEvent);
 		SpecialLevelBanner.gameObject.SetActive (GameLevelManager.Instance.IsInEvent && UserStatusManager.Instance.GetSunflowerProgress () < 10);

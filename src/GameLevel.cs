@@ -147,6 +147,7 @@ public class GameLevel : MonoBehaviourEx
     public void Refresh(int levelId)
     {
         Id = levelId;
+        rewardData = GameDataMapReward.ForLevel(levelId);
 
         int clearLevel = UserStatusManager.Instance.GetClearedLevel();
 

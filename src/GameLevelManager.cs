@@ -113,12 +113,12 @@ public class GameLevelManager
     }
 
     /// <summary>
-    /// The planet (from 0) that holds a level.
+    /// The planet (from 0) that a player who has cleared this many levels is on: the planet that
+    /// holds the next level (45 cleared levels give planet 1).
     /// </summary>
-    public int ChangeLevelToPlanet(int levelId)
+    public int ChangeLevelToPlanet(int clearedLevel)
     {
-        int world = levelId <= 0 ? 0 : (levelId - 1) / LevelsPerWorld;
-        return world / WorldsPerPlanet;
+        return clearedLevel / (LevelsPerWorld * WorldsPerPlanet);
     }
 
     /// <summary>

@@ -13,6 +13,8 @@ public class GameMenuMain : UnitySceneWithCommonPopups
 {
     // Seconds the cloud covers the screen while the map switches between planets and worlds.
     private const float CloudTime = 1f;
+    // Screen height between two level buttons of a planet (45 levels fit on the screen).
+    private const float LevelStep = 40f;
 
     public Transform root;
     public UIMapHud mapHud;
@@ -174,15 +176,44 @@ public class GameMenuMain : UnitySceneWithCommonPopups
     }
     #endregion
 
-    /// <summary>
-    /// Opens on the world of the next level when a won level asked for its level view, else on
-    /// the planet list; then runs the map's entry flow.
-    /// </summary>
     void Start()
     {
+        StartCoroutine(crEnterMap());
+    }
+
+    /// <summary>
+    /// Loads the game data first when the map is the first scene of the process (as the start
+    /// scene does: bundles, GDE data, player state, the services), registers the map's pools, then opens on the
+    /// world of the next level when a won level asked for its level view, else on the planet list,
+    /// and runs the map's entry flow.
+    /// </summary>
+    IEnumerator crEnterMap()
+    {
+        bLockScreen = true;
+        if (!GameAssetManager.Instance.IsDownloadEnd())
+        {
+            if (GameAssetManager.Instance.GetBundleLoadingState() == GameAssetManager.BundleLoadingState.None)
+            {
+                GameAssetManager.Instance.StartDownloading();
+            }
+            while (!GameAssetManager.Instance.IsDownloadEnd())
+            {
+                yield return null;
+            }
+            GDEDataManagerEx.InitData("assets/abbundlesource/gde_data");
+            UserItemManager.Instance.ForceRefresh();
+            UserStatusManager.Instance.RefreshStatus();
+            NetworkHost.Instance.Init();
+        }
+        foreach (GameObject pool in Pools)
+        {
+            PoolManager.Init(pool);
+        }
+        bLockScreen = false;
+
         if (GameLevelManager.Instance.ShowPopup || GameLevelManager.Instance.GoToNextLevel)
         {
-            ShowWorldWithIndex(GameLevelManager.Instance.ChangeLevelToPlanet(UserStatusManager.Instance.GetClearedLevel() + 1));
+            ShowWorldWithIndex(GameLevelManager.Instance.ChangeLevelToPlanet(UserStatusManager.Instance.GetClearedLevel()));
         }
         else
         {
@@ -247,14 +278,18 @@ public class GameMenuMain : UnitySceneWithCommonPopups
 
         TransformUtility.KillChildren(LevelRoot);
         int count = GameLevelManager.Instance.GetLevelCount();
+        int slot = 0;
         for (int id = 1; id <= count; ++id)
         {
-            if (GameLevelManager.Instance.ChangeLevelToPlanet(id) != index)
+            if (GameLevelManager.Instance.ChangeLevelToPlanet(id - 1) != index)
             {
                 continue;
             }
             GameObject obj = Instantiate(LevelPrefab) as GameObject;
+            obj.name = "Level" + id;
             obj.transform.SetParent(LevelRoot, false);
+            // The planet's levels climb the screen from its bottom, one step apart.
+            obj.transform.localPosition = new Vector3(0f, LevelStep * ++slot, 0f);
             obj.GetComponent<GameLevel>().Refresh(id);
         }
     }
@@ -287,7 +322,7 @@ public class GameMenuMain : UnitySceneWithCommonPopups
         {
             return false;
         }
-        int world = FirstWorldOfLevelPlanet(nextLevel);
+        int world = FirstWorldAfter(clearLevel);
         if (world < UserStatusManager.Instance.GetUnlockWorld() + 3)
         {
             return false;
@@ -301,9 +336,9 @@ public class GameMenuMain : UnitySceneWithCommonPopups
     /// </summary>
     public void UnlockNextWorld()
     {
-        int nextLevel = UserStatusManager.Instance.GetClearedLevel() + 1;
-        int planet = GameLevelManager.Instance.ChangeLevelToPlanet(nextLevel);
-        UserStatusManager.Instance.SetUnlockWorld(FirstWorldOfLevelPlanet(nextLevel));
+        int cleared = UserStatusManager.Instance.GetClearedLevel();
+        int planet = GameLevelManager.Instance.ChangeLevelToPlanet(cleared);
+        UserStatusManager.Instance.SetUnlockWorld(FirstWorldAfter(cleared));
         CitrusEventManager.instance.Raise(new RemoveGreyScaleEvent(planet));
 
         PlayTransitionCloud();
@@ -313,10 +348,11 @@ public class GameMenuMain : UnitySceneWithCommonPopups
         });
     }
 
-    // The worlds before the planet that holds the level: the index (from 0) of its first world.
-    int FirstWorldOfLevelPlanet(int levelId)
+    // The worlds before the planet of the level after clearLevel: the index (from 0) of its
+    // first world.
+    int FirstWorldAfter(int clearLevel)
     {
-        int planet = GameLevelManager.Instance.ChangeLevelToPlanet(levelId);
+        int planet = GameLevelManager.Instance.ChangeLevelToPlanet(clearLevel);
         return GameLevelManager.Instance.MaxWorldOnPlanet(planet - 1);
     }
 
@@ -398,7 +434,7 @@ public class GameMenuMain : UnitySceneWithCommonPopups
 
         if (bEnterMap && NeedUnlockEnteringMap(cleared))
         {
-            ShowUnlockWorldView(FirstWorldOfLevelPlanet(cleared + 1) - 2);
+            ShowUnlockWorldView(FirstWorldAfter(cleared) - 2);
             yield break;
         }
 

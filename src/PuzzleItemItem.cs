@@ -55,8 +55,8 @@ public class PuzzleItemItem : MonoBehaviour, GameMain.ScreenPicker
     }
 
     /// <summary>
-    /// Pops the picked piece with the HUD item's method and spends the free hammer or one hammer.
-    /// Pieces that block items, and pieces that cannot pop now, are refused.
+    /// Pops the picked piece alone (a group of one, with the HUD item's method) and spends the free
+    /// hammer or one hammer. Pieces that block items, and pieces that cannot pop now, are refused.
     /// </summary>
     public bool OnPickNode(PuzzleNodeInstance node)
     {
@@ -64,13 +64,15 @@ public class PuzzleItemItem : MonoBehaviour, GameMain.ScreenPicker
         {
             return false;
         }
-        PuzzlePoppingMethod method = new PuzzlePoppingMethod(1, node.Value, node.Type, PuzzlePoppingMethod.ElimitateType.PuzzleItem);
+        PuzzlePoppingMethod method = new PuzzlePoppingMethod(1, node.Value, PuzzleNodeInstance.NodeType.None, PuzzlePoppingMethod.ElimitateType.PuzzleItem);
         if (!node.CanPop(method))
         {
             return false;
         }
         GameMain main = GameMain.Instance;
-        node.Pop(method);
+        PuzzlePopGroup group = new PuzzlePopGroup(node.StayingBlock, 1, PuzzlePoppingMethod.ElimitateType.PuzzleItem, node.Value);
+        group.PopList.Add(node);
+        group.Pop(true);
         if (main.bFreeHammer)
         {
             main.bFreeHammer = false;

@@ -51,7 +51,9 @@ public class PuzzlePopGroupClick : PuzzlePopGroup
                 {
                     continue;
                 }
-                if (cur.ContinuousTo(next) || next.ContinuousTo(cur))
+                // A piece joins beside a member but by the tapped piece's colour, so a wildcard in
+                // the group does not pass a colour of its own on to its neighbours.
+                if (next.ContinuousTo(mTrigger) || mTrigger.ContinuousTo(next))
                 {
                     PopList.Add(next);
                 }

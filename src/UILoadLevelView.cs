@@ -6,4 +6,10 @@ using UnityEngine;
 public class UILoadLevelView : MonoBehaviour
 {
     public static UICharacter activeCharacter;
+
+    // Play button: the map starts the chosen level.
+    public void Play()
+    {
+        GameMenuMain.Instance.OnStartLevel();
+    }
 }

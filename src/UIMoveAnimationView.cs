@@ -29,6 +29,8 @@ public class UIMoveAnimationView : MonoBehaviour
 
     Callback mOnClosed;
     bool mClosing;
+    // Whether this view counts as an open popup layer (see UpdatePopupLayerCount).
+    bool mCounted;
 
     /// <summary>
     /// A hidden instance of the prefab at path, under parent; its Show opens it.
@@ -117,6 +119,7 @@ public class UIMoveAnimationView : MonoBehaviour
     {
         mClosing = false;
         gameObject.SetActive(true);
+        CountLayer(true);
         ToggleButtonActive(false);
         ResetGrid();
         if (Mask != null)
@@ -164,6 +167,7 @@ public class UIMoveAnimationView : MonoBehaviour
         }
         mClosing = false;
         gameObject.SetActive(false);
+        CountLayer(false);
         CallAll(closeEndCalls);
         Callback onClosed = mOnClosed;
         mOnClosed = null;
@@ -171,6 +175,17 @@ public class UIMoveAnimationView : MonoBehaviour
         {
             onClosed();
         }
+    }
+
+    // An open popup adds one layer and its close takes it away, so the scene knows when no popup is open.
+    void CountLayer(bool bOpen)
+    {
+        if (mCounted == bOpen)
+        {
+            return;
+        }
+        mCounted = bOpen;
+        CitrusEventManager.instance.Raise(new UpdatePopupLayerCount(bOpen ? 1 : -1));
     }
 
     // Calls each named public method (no arguments) of this view.

@@ -137,13 +137,13 @@ public class UIPackCell : MonoBehaviour
     void UpdatePrice()
     {
 		// The store's localized price is used when it has loaded. Otherwise the table price is
-		// shown, which also covers an empty productId before Setup runs.
+		// shown; before Setup runs (no pack yet) the label is left as it is.
 		iapProduct = NetworkHost.Instance.iapController.GetProductById(productId);
         if (iapProduct != null && iapProduct.metadata != null && iapProduct.metadata.localizedPriceString != null)
         {
             priceLabel.text = GameUtility.ShortenPriceString(iapProduct.metadata.localizedPriceString);
         }
-        else
+        else if (packIndex >= 0)
         {
             priceLabel.text = "$" + NetworkHost.Instance.iapController.PackPrice[packIndex].ToString();
         }

@@ -135,9 +135,8 @@ public class UnityIAPController : IStoreListener
     }
 
     /// <summary>
-    /// The store took the payment: its receipt becomes the one being checked. Saving it as waiting
-    /// (UserSocialManager.SocialSave) and starting the check (UserSocialManager.crVerify), which
-    /// grants the product, join here once UserSocialManager compiles.
+    /// The store took the payment: its receipt becomes the one being checked. It is saved as waiting
+    /// (UserSocialManager.SocialSave) and checked by UserSocialManager.crVerify, which grants it.
     /// </summary>
     public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e)
     {
@@ -160,8 +159,17 @@ public class UnityIAPController : IStoreListener
         tokens.Add("fullReceipt", product.receipt);
         tokens.Add("originalJson", originalJson);
         tokens.Add("signature", signature);
-        Singleton<NetworkHost>.Instance.currentReceiptID = product.transactionID;
 
+        IAPData data = new IAPData();
+        data.ItemID = productId;
+        data.Receipt = product.transactionID;
+        data.State = IAPData.IAPState.FinishPurchase;
+        data.tokens = tokens;
+        UserSocialManager.Instance.SocialSave.VerityIAPDic[data.Receipt] = data;
+        UserSocialManager.Instance.SaveData();
+
+        Singleton<NetworkHost>.Instance.currentReceiptID = data.Receipt;
+        Singleton<NetworkHost>.Instance.StartCoroutine(UserSocialManager.Instance.crVerify(data.Receipt, tokens, productId));
         return PurchaseProcessingResult.Complete;
     }
 
@@ -187,8 +195,7 @@ public class UnityIAPController : IStoreListener
 
     /// <summary>
     /// A purchase failed or was refused: nothing is granted, the failure is counted, and input and
-    /// ads come back. Showing the fail-purchase view ("UI/Menu/FailPurchaseView") joins here once
-    /// the view base class exists.
+    /// ads come back. The fail-purchase view then offers help.
     /// </summary>
     public void ProcessFailure(string itemId, string reason, string transactionId)
     {
@@ -198,6 +205,8 @@ public class UnityIAPController : IStoreListener
         UserStatusManager.Instance.SetLastFailPurchaseCount(mFailedPurchases);
         Singleton<AdsUtility>.Instance.SwitchIAPStatus(false);
         CitrusEventManager.instance.Raise(new BlockUserInput(false, true));
+        UIFailPurchaseView view = UIMoveAnimationView.LoadView<UIFailPurchaseView>("UI/Menu/FailPurchaseView", UnityScene.GetCurrentScene().FaderLayer);
+        view.Show();
     }
 
     /// <summary>

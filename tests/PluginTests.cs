@@ -24,7 +24,7 @@ public class PluginTests
         Assert.Equal(10, item.value);
         item.value = 25;
 
-        EngineLoop.Init(GameFixture.Assets, save);
+        GameFixture.Restart(save);
         GDEItemData again = new GDEItemData();
         again.LoadFromDict("sword", record);
         Assert.Equal(7, again.id);

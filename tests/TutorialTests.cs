@@ -9,7 +9,7 @@ public class TutorialTests
     // Starts the engine on the save folder with the shipped game data loaded from its local bundle.
     static void StartOn(string save)
     {
-        EngineLoop.Init(GameFixture.Assets, save);
+        GameFixture.Restart(save);
         AssetBundle bundle = new WWW(Path.Combine(Path.Combine(Application.streamingAssetsPath, "AssetBundles"), "gamedata")).assetBundle;
         Assert.True(GDEDataManager.Init(bundle.LoadAsset<TextAsset>("gde_data"), false));
     }

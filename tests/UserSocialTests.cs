@@ -15,7 +15,7 @@ public class UserSocialTests
         Assert.True(UserItemManager.Instance.TryRemoveItem(1, 12));
         Assert.False(UserItemManager.Instance.TryRemoveItem(401, 3));
 
-        EngineLoop.Init(GameFixture.Assets, save);
+        GameFixture.Restart(save);
         UserItemManager items = new UserItemManager();
         Assert.Equal(18, items.GetCount(1));
         Assert.Equal(2, items.GetCount(401));
@@ -33,7 +33,7 @@ public class UserSocialTests
         levels.SetLevelScores(2, 400);
         levels.SetLevelStarNum(16, 1);
 
-        EngineLoop.Init(GameFixture.Assets, save);
+        GameFixture.Restart(save);
         UserLevelData reloaded = new UserDataManager().LevelDataSave;
         Assert.Equal(2, reloaded.GetLevelStarNum(2));
         Assert.Equal(900, reloaded.GetLevelScores(2));
@@ -58,7 +58,7 @@ public class UserSocialTests
         social.CurrentFriendList.Add(new Dictionary<string, object> { { "id", "f1" }, { "name", "Ann" }, { "picture", picture } });
         social.SetIAPState("r1", IAPData.IAPState.BeginVerify);
 
-        EngineLoop.Init(GameFixture.Assets, save);
+        GameFixture.Restart(save);
         UserSocial reloaded = new UserSocial(user);
         Assert.True(reloaded.ReceiptWaiting("r1"));
         Assert.Equal("sig", reloaded.VerityIAPDic["r1"].tokens["signature"]);

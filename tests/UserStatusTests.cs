@@ -55,7 +55,7 @@ public class UserStatusTests
         pending.RemoveAt(0);
         status.SaveData();
 
-        EngineLoop.Init(GameFixture.Assets, save);
+        GameFixture.Restart(save);
         UserStatusManager reloaded = new UserStatusManager();
         Assert.Equal(7, reloaded.GetClearedLevel());
         Assert.True(reloaded.HaveObtainedTheme("Catcat"));

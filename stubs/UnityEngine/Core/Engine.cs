@@ -20,9 +20,15 @@ namespace UnityEngine
         internal static KeyCode sKeyNow = KeyCode.None;
         internal static Exception sLastError;
         internal static Action sFrameEnd;
+        private static readonly List<Action> sLater = new List<Action>();
 
         internal static void Reset()
         {
+            // The old run ends as quitting ends it: every live object is disabled and destroyed first.
+            foreach (GameObject root in Roots())
+            {
+                DestroyNow(root);
+            }
             foreach (GameObject go in sObjects)
             {
                 go.mDestroyed = true;
@@ -35,12 +41,19 @@ namespace UnityEngine
             sBehaviours.Clear();
             sRoutines.Clear();
             sPendingDestroy.Clear();
+            sLater.Clear();
             sPendingScene = null;
             sTime = 0;
             sFrame = 0;
             sKeyNext = KeyCode.None;
             sKeyNow = KeyCode.None;
             sLastError = null;
+        }
+
+        // Runs a call at the end of the current frame, after the coroutines.
+        internal static void Later(Action call)
+        {
+            sLater.Add(call);
         }
 
         internal static void Register(GameObject go)
@@ -531,12 +544,9 @@ namespace UnityEngine
             ViewLoader.BuildScene(name);
         }
 
-        internal static void Frame(float frameTime)
+        // Calls Start on the live behaviours that have not started yet; input of a frame arrives after these calls.
+        internal static void StartPending()
         {
-            sFrame++;
-            sTime += frameTime;
-            sKeyNow = sKeyNext;
-            sKeyNext = KeyCode.None;
             for (int i = 0; i < sBehaviours.Count; i++)
             {
                 MonoBehaviour mb = sBehaviours[i];
@@ -546,6 +556,15 @@ namespace UnityEngine
                     Send(mb, "Start");
                 }
             }
+        }
+
+        internal static void Frame(float frameTime)
+        {
+            sFrame++;
+            sTime += frameTime;
+            sKeyNow = sKeyNext;
+            sKeyNext = KeyCode.None;
+            StartPending();
             foreach (MonoBehaviour mb in sBehaviours.ToArray())
             {
                 if (mb.mStarted && mb.mOnEnableCalled && IsLive(mb))
@@ -561,6 +580,18 @@ namespace UnityEngine
                 }
             }
             sRoutines.RemoveAll(c => c.mDone);
+            foreach (Action call in sLater.ToArray())
+            {
+                sLater.Remove(call);
+                try
+                {
+                    call();
+                }
+                catch (Exception e)
+                {
+                    Report(e);
+                }
+            }
             if (sFrameEnd != null)
             {
                 try

@@ -80,6 +80,8 @@ namespace UnityEngine
         {
             try
             {
+                // Objects shown since the last frame have started before input reaches them, as in Unity.
+                Engine.StartPending();
                 Button button = go.GetComponent<Button>();
                 Toggle toggle = go.GetComponent<Toggle>();
                 if (button != null)
@@ -119,6 +121,38 @@ namespace UnityEngine
             catch (Exception e)
             {
                 Engine.Report(e);
+            }
+        }
+
+        // The system sends the app to the background (true) or brings it back (false): every active behaviour
+        // that has OnApplicationPause(bool) gets it.
+        public static void Pause(bool paused)
+        {
+            foreach (GameObject go in Engine.sObjects.ToArray())
+            {
+                if (go.mIsAsset || go.mDestroyed || !go.activeInHierarchy)
+                {
+                    continue;
+                }
+                foreach (Component c in go.mComponents.ToArray())
+                {
+                    MonoBehaviour mb = c as MonoBehaviour;
+                    System.Reflection.MethodInfo m = mb == null || !mb.enabled ? null : mb.GetType().GetMethod("OnApplicationPause",
+                        System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic,
+                        null, new Type[] { typeof(bool) }, null);
+                    if (m == null)
+                    {
+                        continue;
+                    }
+                    try
+                    {
+                        m.Invoke(mb, new object[] { paused });
+                    }
+                    catch (System.Reflection.TargetInvocationException e)
+                    {
+                        Engine.Report(e.InnerException);
+                    }
+                }
             }
         }
 

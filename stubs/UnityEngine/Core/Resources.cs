@@ -169,7 +169,7 @@ namespace UnityEngine
         // A blank art or sound asset named after the last part of its path.
         internal static Object Blank(Type type, string path)
         {
-            if (type.IsAbstract)
+            if (type.IsAbstract || type.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
             {
                 return null;
             }

@@ -28,6 +28,7 @@ namespace UnityEngine
         public void SetTrigger(string name)
         {
             mTriggers[name] = true;
+            Fire(name);
         }
 
         public void ResetTrigger(string name)
@@ -37,7 +38,12 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value)
         {
+            bool old = GetBool(name);
             mBools[name] = value;
+            if (value && !old)
+            {
+                Fire(name);
+            }
         }
 
         public void SetInteger(string name, int value)
@@ -49,6 +55,20 @@ namespace UnityEngine
         public void Play(string stateName, int layer, float normalizedTime)
         {
             mState = stateName;
+            Fire(stateName);
+        }
+
+        // Calls the animation events that a view description bound to this name, at the end of the frame.
+        void Fire(string name)
+        {
+            foreach (Component binding in mGameObject.mComponents.ToArray())
+            {
+                ListenerBinding b = binding as ListenerBinding;
+                if (b != null && b.mEvent == name)
+                {
+                    Engine.Later(() => b.Call(null));
+                }
+            }
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

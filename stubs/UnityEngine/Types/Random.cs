@@ -3,7 +3,13 @@ namespace UnityEngine
 {
     public static class Random
     {
-        static readonly System.Random sSource = new System.Random();
+        static System.Random sSource = new System.Random();
+
+        // Starts the sequence anew from a seed, so a run can be repeated.
+        public static void InitState(int seed)
+        {
+            sSource = new System.Random(seed);
+        }
 
         public static int Range(int min, int max)
         {

@@ -66,7 +66,7 @@ namespace UnityEngine.UI
     {
         float mFillAmount = 1f;
 
-        public Sprite sprite { get; set; }
+        public Sprite sprite { get; set; } = Sprite.Create(null, new Rect(Vector2.zero, new Vector2(100f, 100f)), Vector2.zero);
 
         // Kept within 0..1.
         public float fillAmount

@@ -1,0 +1,409 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using GameDataEditor;
+using MiniJSON;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class LevelSceneTests
+{
+    // Loads the shipped game data as the start scene does, then opens the level scene on level 1
+    // and lets its target intro finish.
+    static GameMain StartLevelOne(params int[] startBoosters)
+    {
+        return StartLevel(false, startBoosters);
+    }
+
+    // The same for a sunflower event level (the next one of the track) or a normal level.
+    static GameMain StartLevel(bool sunflower, params int[] startBoosters)
+    {
+        GameFixture.Start();
+        AssetBundle tables = LocalBundle("gametable");
+        Dictionary<string, object> assetMap = Json.Deserialize(tables.LoadAsset<TextAsset>("GameAssetTable").text) as Dictionary<string, object>;
+        TextAsset data = LocalBundle((string)assetMap["assets/abbundlesource/gde_data"]).LoadAsset<TextAsset>("gde_data");
+        Assert.True(GDEDataManager.Init(data, false));
+        NetworkHost.Instance.iapController.Init();
+        UserStatusManager.Instance.SetLastVisitedLevel(1);
+        GameLevelManager.Instance.GoLevelItems.AddRange(startBoosters);
+        GameLevelManager.Instance.IsSpecialLevel = sunflower;
+        UserStatusManager.Instance.TryAddSunflowerTicket(sunflower ? 2 - UserStatusManager.Instance.GetSunflowerTicket() : 0);
+        EngineLoop.LoadScene("GameMain");
+        EngineLoop.Run(3f);
+        return GameMain.Instance;
+    }
+
+    static AssetBundle LocalBundle(string name)
+    {
+        return new WWW(Path.Combine(Path.Combine(Application.streamingAssetsPath, "AssetBundles"), name)).assetBundle;
+    }
+
+    static PuzzleNodeInstance NodeAt(int x, int y)
+    {
+        return GameMain.Instance.GetScene().GetBlock(x, y).StayingNode;
+    }
+
+    // Taps the piece on board cell (x, y); row 0 is the top row.
+    static void Tap(int x, int y)
+    {
+        EngineLoop.Click(NodeAt(x, y).SceneNode.gameObject);
+    }
+
+    // Level 1's board rows are RRBGY / BGYRB / GYBRG / YBGYR / RGRBY with 20 moves and 10 reds to
+    // collect. The reds at (3,1) and (3,2) form a group under the green at (3,0).
+    [Fact]
+    public void TappingAGroupPopsItSpendsAMoveCountsTheTargetAndTheColumnFalls()
+    {
+        GameMain main = StartLevelOne();
+        Assert.True(main.CanPlayerClick());
+        PuzzleNodeInstance green = NodeAt(3, 0);
+
+        Tap(3, 1);
+        Assert.Equal(19, main.Level.GetLimitCounter(GameMain.LimitType.Move));
+        EngineLoop.Run(6f);
+
+        Assert.Equal(8, main.Level.GetTargetCounter(0));
+        Assert.True(main.Level.GameScore > 0);
+        Assert.Same(green, NodeAt(3, 2));
+        Assert.NotNull(NodeAt(3, 0));
+        Assert.True(main.CanPlayerClick());
+    }
+
+    [Fact]
+    public void ALonePieceDoesNotPopAndCostsNoMove()
+    {
+        GameMain main = StartLevelOne();
+        PuzzleNodeInstance yellow = NodeAt(4, 0);
+
+        Tap(4, 0);
+        EngineLoop.Run(1f);
+
+        Assert.Equal(20, main.Level.GetLimitCounter(GameMain.LimitType.Move));
+        Assert.Same(yellow, NodeAt(4, 0));
+        Assert.True(main.CanPlayerClick());
+    }
+
+    [Fact]
+    public void TheHammerPopsThePickedPieceAndSpendsOneHammerButNoMove()
+    {
+        GameMain main = StartLevelOne();
+        UserItemManager.Instance.AddItem(401, 2);
+        PuzzleNodeInstance yellow = NodeAt(4, 0);
+
+        EngineLoop.Click(EngineLoop.Find("Hammer"));
+        Assert.True(main.IsPicking());
+        Tap(4, 0);
+        EngineLoop.Run(2f);
+
+        Assert.Equal(1, UserItemManager.Instance.GetCount(401));
+        Assert.Equal(20, main.Level.GetLimitCounter(GameMain.LimitType.Move));
+        Assert.NotSame(yellow, NodeAt(4, 0));
+        Assert.True(main.CanPlayerClick());
+    }
+
+    // Runs frames until the condition holds (at most the given game seconds).
+    static bool RunUntil(Func<bool> done, float seconds)
+    {
+        for (int i = 0; i < seconds * 30 && !done(); i++)
+        {
+            EngineLoop.Frame();
+        }
+        return done();
+    }
+
+    // The largest poppable group on the board, preferring the colour asked for; null when none.
+    static PuzzleNodeInstance BestGroup(PuzzleNodeInstance.NodeValue prefer, bool avoid)
+    {
+        PuzzleNodeInstance best = null;
+        int bestScore = 0;
+        foreach (PuzzleBlock b in GameMain.Instance.GetScene().PuzzleBlocks)
+        {
+            PuzzleNodeInstance node = b.StayingNode;
+            if (node == null || node.SceneNode == null || !node.IsNormalNode())
+            {
+                continue;
+            }
+            PuzzlePopGroupClick group = new PuzzlePopGroupClick(node, 1);
+            if (!group.CanPop())
+            {
+                continue;
+            }
+            bool match = node.Value == prefer;
+            int score = group.PopList.Count + (match == !avoid ? 100 : 0);
+            if (score > bestScore)
+            {
+                bestScore = score;
+                best = node;
+            }
+        }
+        return best;
+    }
+
+    // Taps the best group and waits until the player may tap again or the level is ending.
+    static void TapGroup(PuzzleNodeInstance.NodeValue prefer, bool avoid)
+    {
+        GameMain main = GameMain.Instance;
+        EngineLoop.Click(BestGroup(prefer, avoid).SceneNode.gameObject);
+        RunUntil(() => main.CanPlayerClick() || main.State != GameMain.GameState.Running, 10f);
+    }
+
+    // An active object of the level scene by its path below the scene's root.
+    static GameObject Get(string path)
+    {
+        return EngineLoop.Find("GameMain/" + path);
+    }
+
+    static string TextOf(string path)
+    {
+        return Get(path).GetComponent<Text>().text;
+    }
+
+    // From a fresh start: the day-one bonus is collected and the start screen's "Level 1" opens the level.
+    [Fact]
+    public void LevelOneOnTheStartScreenOpensTheLevel()
+    {
+        GameFixture.Start();
+        EngineLoop.LoadScene("GameInitLoading");
+        Assert.True(RunUntil(() => EngineLoop.Find("Collect") != null, 15f));
+        EngineLoop.Click(EngineLoop.Find("Collect"));
+        Assert.True(RunUntil(() => EngineLoop.Find("JumpToNextScene1") != null, 10f));
+        Assert.Equal("Level 1", EngineLoop.Find("JumpToNextScene1").GetComponentInChildren<Text>().text);
+        int lives = UserItemManager.Instance.GetCount(4);
+
+        EngineLoop.Click(EngineLoop.Find("JumpToNextScene1"));
+        Assert.True(RunUntil(() => GameMain.Instance != null && GameMain.Instance.CanPlayerClick(), 10f));
+
+        Assert.Equal("Lv.1", TextOf("puzzleHub/LevelNumber"));
+        Assert.Equal("20", TextOf("puzzleHub/Moves/realNumber"));
+        Assert.Equal(lives - 1, UserItemManager.Instance.GetCount(4));
+    }
+
+    // Reds first until the ten reds are in: the left moves become items, the stars, score and the
+    // star rewards are kept and the end screen names the level.
+    [Fact]
+    public void ReachingTheTargetWinsWithLastBonusStarsAndRewards()
+    {
+        GameMain main = StartLevelOne();
+        int coins = UserItemManager.Instance.GetCount(1);
+        while (main.State == GameMain.GameState.Running)
+        {
+            TapGroup(PuzzleNodeInstance.NodeValue.Red, false);
+        }
+        Assert.True(RunUntil(() => main.State == GameMain.GameState.None && Get("PuzzleGameEndUI/Next") != null, 30f), "no end screen; " + EngineLoop.LastError);
+        Assert.True(main.Level.TrueForWin);
+
+        Assert.Equal(0, main.Level.GetLimitCounter(GameMain.LimitType.Move));
+        Assert.Equal("LEVEL 1", TextOf("PuzzleGameEndUI/levelNum"));
+        Assert.Equal(1, UserStatusManager.Instance.GetClearedLevel());
+        int stars = UserDataManager.Instance.LevelDataSave.GetLevelStarNum(1);
+        Assert.True(stars >= 1);
+        Assert.Equal(main.Level.GameScore, UserDataManager.Instance.LevelDataSave.GetLevelScores(1));
+        Assert.Equal(coins + new[] { 0, 10, 30, 60 }[stars], UserItemManager.Instance.GetCount(1));
+    }
+    // Wins level 1 by popping reds first and waits for the end screen.
+    static GameMain WinLevelOne()
+    {
+        GameMain main = StartLevelOne();
+        while (main.State == GameMain.GameState.Running)
+        {
+            TapGroup(PuzzleNodeInstance.NodeValue.Red, false);
+        }
+        Assert.True(RunUntil(() => main.State == GameMain.GameState.None && Get("PuzzleGameEndUI/Next") != null, 30f), "no end screen; " + EngineLoop.LastError);
+        return main;
+    }
+
+    // Next as soon as the end screen is there: the next level opens in place of the end screen.
+    [Fact]
+    public void NextOnTheEndScreenOpensLevelTwo()
+    {
+        WinLevelOne();
+        EngineLoop.Click(Get("PuzzleGameEndUI/Next"));
+
+        Assert.True(RunUntil(() => GameMain.Instance != null && GameMain.Instance.CanPlayerClick(), 15f), "no level 2; " + EngineLoop.LastError);
+        Assert.Equal(2, UserStatusManager.Instance.GetLastVisitedLevel());
+        Assert.Equal("Lv.2", TextOf("puzzleHub/LevelNumber"));
+        Assert.Null(Get("PuzzleGameEndUI"));
+    }
+
+    // Level 1 with one move left, spent on a group that is not red: the +5 offer opens.
+    static GameMain RunOutOfMoves(int coins)
+    {
+        GameMain main = StartLevelOne();
+        UserItemManager.Instance.AddItem(1, coins - UserItemManager.Instance.GetCount(1));
+        main.AddMoveStep(19);
+        TapGroup(PuzzleNodeInstance.NodeValue.Red, true);
+        Assert.True(RunUntil(() => Get("PlusStepView/AddStep") != null && Get("PlusStepView/AddStep").GetComponent<Button>().enabled, 15f), "no +5 offer; " + EngineLoop.LastError);
+        return main;
+    }
+
+    [Fact]
+    public void OutOfMovesBuysFiveMoreForCoins()
+    {
+        GameMain main = RunOutOfMoves(500);
+        int coins = UserItemManager.Instance.GetCount(1);
+        int price = ((GameDataArray)GameArrayManager.Instance.ArrayDic[(int)GameData.Array.PlusFiveCost]).Value[0];
+        Assert.Equal(price.ToString(), TextOf("PlusStepView/normalPrice"));
+
+        EngineLoop.Click(Get("PlusStepView/AddStep"));
+        EngineLoop.Run(1f);
+
+        Assert.Equal(coins - price, UserItemManager.Instance.GetCount(1));
+        Assert.Equal("5", TextOf("puzzleHub/Moves/realNumber"));
+        Assert.Null(Get("PlusStepView"));
+        Assert.True(main.CanPlayerClick());
+    }
+
+    // Too few coins: the coin shop opens and nothing is spent; refusing the offer shows the fail
+    // screen, whose retry spends a life and replays level 1.
+    [Fact]
+    public void TooFewCoinsOpensTheShopAndRefusingShowsTheFailScreenWhoseRetrySpendsALife()
+    {
+        GameMain main = RunOutOfMoves(0);
+        UserItemManager.Instance.AddItem(4, 3);
+
+        EngineLoop.Click(Get("PlusStepView/AddStep"));
+        EngineLoop.Run(1f);
+        Assert.NotNull(Get("HiliteLayer/DiamondView/Panel/CloseShop"));
+        EngineLoop.Click(Get("HiliteLayer/DiamondView/Panel/CloseShop"));
+        EngineLoop.Run(1f);
+        Assert.Equal("0", TextOf("puzzleHub/Moves/realNumber"));
+        Assert.Equal(0, UserItemManager.Instance.GetCount(1));
+
+        EngineLoop.Click(Get("PlusStepView/Close"));
+        Assert.True(RunUntil(() => Get("PuzzleGameFail/Retry") != null && Get("PuzzleGameFail/Retry").GetComponent<Button>().enabled, 15f), "no fail screen; " + EngineLoop.LastError);
+        Assert.Equal("Level 1", TextOf("PuzzleGameFail/LoseComment"));
+        EngineLoop.Click(Get("PuzzleGameFail/Retry"));
+
+        Assert.True(RunUntil(() => GameMain.Instance != main && GameMain.Instance != null && GameMain.Instance.CanPlayerClick(), 15f), "no retry; " + EngineLoop.LastError);
+        Assert.Equal("20", TextOf("puzzleHub/Moves/realNumber"));
+        Assert.Equal(2, UserItemManager.Instance.GetCount(4));
+    }
+
+    [Fact]
+    public void HomeOnTheFailScreenReturnsToTheStartScreen()
+    {
+        RunOutOfMoves(0);
+        EngineLoop.Click(Get("PlusStepView/Close"));
+        Assert.True(RunUntil(() => Get("PuzzleGameFail/Close") != null && Get("PuzzleGameFail/Close").GetComponent<Button>().enabled, 15f), "no fail screen; " + EngineLoop.LastError);
+
+        EngineLoop.Click(Get("PuzzleGameFail/Close"));
+
+        // The start scene opens; on this first visit the day's bonus comes first.
+        Assert.True(RunUntil(() => EngineLoop.Find("Collect") != null || EngineLoop.Find("JumpToNextScene1") != null, 20f), "no start screen; " + EngineLoop.LastError);
+        Assert.NotNull(EngineLoop.Find("GameInitLoading"));
+        Assert.Null(EngineLoop.Find("GameMain"));
+    }
+
+    // The level's settings: music and sound switch off and stay off; quit returns to the start scene.
+    [Fact]
+    public void PauseSwitchesMusicAndSoundAndQuitLeavesTheLevel()
+    {
+        StartLevelOne();
+        EngineLoop.Click(Get("puzzleHub/pauseButton"));
+        Assert.True(RunUntil(() => Get("HiliteLayer/SettingView1(Clone)/Panel/QuitGroup/Quit") != null && Get("HiliteLayer/SettingView1(Clone)/Panel/QuitGroup/Quit").GetComponent<Button>().enabled, 5f), "no settings; " + EngineLoop.LastError);
+
+        EngineLoop.Click(Get("HiliteLayer/SettingView1(Clone)/Panel/MusicGroup/MusicOn"));
+        EngineLoop.Click(Get("HiliteLayer/SettingView1(Clone)/Panel/SoundGroup/SoundOn"));
+        Assert.NotNull(Get("HiliteLayer/SettingView1(Clone)/Panel/MusicGroup/MusicOff"));
+        Assert.False(UserStatusManager.Instance.GetMusicToggle());
+        Assert.False(UserStatusManager.Instance.GetSoundToggle());
+        EngineLoop.Click(Get("HiliteLayer/SettingView1(Clone)/Panel/QuitGroup/Quit"));
+
+        Assert.True(RunUntil(() => EngineLoop.Find("Collect") != null || EngineLoop.Find("JumpToNextScene1") != null, 20f), "no start screen; " + EngineLoop.LastError);
+        Assert.Null(EngineLoop.Find("GameMain"));
+    }
+
+    [Fact]
+    public void PauseRetrySpendsALifeAndStartsTheLevelAgain()
+    {
+        GameMain main = StartLevelOne();
+        UserItemManager.Instance.AddItem(4, 3);
+        Tap(3, 1);
+        Assert.True(RunUntil(() => main.CanPlayerClick(), 10f));
+        EngineLoop.Click(Get("puzzleHub/pauseButton"));
+        Assert.True(RunUntil(() => Get("HiliteLayer/SettingView1(Clone)/Panel/RetryGroup/Retry") != null && Get("HiliteLayer/SettingView1(Clone)/Panel/RetryGroup/Retry").GetComponent<Button>().enabled, 5f), "no settings; " + EngineLoop.LastError);
+
+        EngineLoop.Click(Get("HiliteLayer/SettingView1(Clone)/Panel/RetryGroup/Retry"));
+
+        Assert.True(RunUntil(() => GameMain.Instance != main && GameMain.Instance != null && GameMain.Instance.CanPlayerClick(), 15f), "no retry; " + EngineLoop.LastError);
+        Assert.Equal("20", TextOf("puzzleHub/Moves/realNumber"));
+        Assert.Equal(2, UserItemManager.Instance.GetCount(4));
+    }
+
+    // With no hammer left, the hammer offers three for coins at the item's price.
+    [Fact]
+    public void WithNoHammerLeftTheHammerBuysThreeForCoins()
+    {
+        StartLevelOne();
+        UserItemManager.Instance.AddItem(1, 500);
+        int price = GameItemManager.Instance.GetItem(401).Value;
+        Assert.Equal(0, UserItemManager.Instance.GetCount(401));
+
+        EngineLoop.Click(Get("puzzleHub/HammerAnimator/Hammer"));
+        Assert.True(RunUntil(() => Get("battleItemView/Buy") != null, 5f), "no offer; " + EngineLoop.LastError);
+        Assert.Equal(price.ToString(), TextOf("battleItemView/price"));
+        EngineLoop.Click(Get("battleItemView/Buy"));
+        EngineLoop.Run(1f);
+
+        Assert.Equal(3, UserItemManager.Instance.GetCount(401));
+        Assert.Equal(500 - price, UserItemManager.Instance.GetCount(1));
+        Assert.Null(Get("battleItemView"));
+        Assert.Equal("3", TextOf("puzzleHub/HammerAnimator/Hammer/CountText"));
+    }
+
+    // A start booster picked before the level (402, the area bomb) is on the board when play starts.
+    [Fact]
+    public void AStartBoosterPutsItsItemOnTheBoard()
+    {
+        GameMain main = StartLevelOne(402);
+
+        Assert.True(RunUntil(() => main.CanPlayerClick(), 5f));
+        List<PuzzleBlockInstance> items = main.GetScene().GetItemBlocks(PuzzleNodeInstance.ItemType.None, false);
+        Assert.Single(items);
+        Assert.Equal(PuzzleNodeInstance.ItemType.Area3, items[0].StayingNode.Item);
+        Assert.Equal(20, main.Level.GetLimitCounter(GameMain.LimitType.Move));
+    }
+
+    // Event level 1 (11001: 9 reds in 20 moves) costs a ticket; winning it adds its score as flowers,
+    // sets the track's progress and grants the rewards whose flower count was crossed.
+    [Fact]
+    public void ASunflowerLevelSpendsATicketAndItsWinAddsFlowersAndProgress()
+    {
+        GameMain main = StartLevel(true);
+        Assert.Equal(1, UserStatusManager.Instance.GetSunflowerTicket());
+        Assert.Equal(11001, (int)main.Level.Id);
+        int coins = UserItemManager.Instance.GetCount(1);
+        while (main.State == GameMain.GameState.Running)
+        {
+            TapGroup(PuzzleNodeInstance.NodeValue.Red, false);
+        }
+        Assert.True(RunUntil(() => Get("HiliteLayer/SunflowerWinView(Clone)/Panel/Next") != null, 30f), "no win view; " + EngineLoop.LastError);
+
+        int flowers = main.Level.GameScore;
+        Assert.Equal(flowers, UserStatusManager.Instance.GetTotalSunflower());
+        Assert.Equal(1, UserStatusManager.Instance.GetSunflowerProgress());
+        // A won event level gives its ticket back.
+        Assert.Equal(2, UserStatusManager.Instance.GetSunflowerTicket());
+        Assert.Equal("LEVEL 1", TextOf("HiliteLayer/SunflowerWinView(Clone)/Panel/levelText"));
+        Assert.True(flowers >= 10);
+        Assert.True(UserItemManager.Instance.GetCount(1) >= coins + 20);
+    }
+
+    // Out of moves on an event level and the +5 refused: the event's fail view tells the flowers
+    // still missing for the first reward (10).
+    [Fact]
+    public void ASunflowerLevelLostShowsTheEventFailView()
+    {
+        GameMain main = StartLevel(true);
+        main.AddMoveStep(19);
+        TapGroup(PuzzleNodeInstance.NodeValue.Red, true);
+        Assert.True(RunUntil(() => Get("PlusStepView/Close") != null, 15f), "no +5 offer; " + EngineLoop.LastError);
+        EngineLoop.Click(Get("PlusStepView/Close"));
+
+        Assert.True(RunUntil(() => Get("HiliteLayer/SunflowerFailView(Clone)/Panel/Close") != null, 15f), "no fail view; " + EngineLoop.LastError);
+        Assert.Equal("10", TextOf("HiliteLayer/SunflowerFailView(Clone)/Panel/flowerText"));
+        Assert.Null(Get("PuzzleGameFail"));
+        Assert.Equal(0, UserStatusManager.Instance.GetSunflowerProgress());
+    }
+}

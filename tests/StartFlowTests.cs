@@ -1,0 +1,279 @@
+using System;
+using System.Linq;
+using Facebook.Unity;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The start scene: loading, the start-up popups in their order, the start screen, reminders and the back key.
+public class StartFlowTests
+{
+    // A new run of the program on this save folder: the first scene is built and run until its popup queue starts.
+    static void Launch(string save)
+    {
+        GameFixture.Restart(save);
+        EngineLoop.LoadScene("GameInitLoading");
+    }
+
+    // Runs frames until the named object is active (at most 15 game seconds) and returns it.
+    static GameObject WaitFor(string name)
+    {
+        for (int i = 0; i < 450 && Get(name) == null; i++)
+        {
+            EngineLoop.Frame();
+        }
+        GameObject go = Get(name);
+        Assert.True(go != null, name + " did not open; last error: " + EngineLoop.LastError + " open: " + string.Join(",", EngineLoop.Roots().SelectMany(r => r.GetComponentsInChildren<UIMoveAnimationView>()).Select(v => v.name)));
+        return go;
+    }
+
+    // An active object by name, or by a path that starts with the name of an active object.
+    static GameObject Get(string path)
+    {
+        int slash = path.IndexOf('/');
+        GameObject top = EngineLoop.Find(slash < 0 ? path : path.Substring(0, slash));
+        if (top == null || slash < 0)
+        {
+            return top;
+        }
+        string full = path.Substring(slash);
+        for (Transform t = top.transform; t != null; t = t.parent)
+        {
+            full = "/" + t.name + full;
+        }
+        return EngineLoop.Find(full.Substring(1));
+    }
+
+    static string TextOf(string path)
+    {
+        return Get(path).GetComponent<Text>().text;
+    }
+
+    // Once the view's panel is in, presses one of its buttons and lets the panel move out.
+    static void Press(string path)
+    {
+        EngineLoop.Run(0.5f);
+        EngineLoop.Click(Get(path));
+        EngineLoop.Run(0.5f);
+    }
+
+    // The player left this many days ago (last login and last play stamped then).
+    static void AwayFor(double days)
+    {
+        long then = DateTime.Now.AddDays(-days).Ticks;
+        UserStatusManager.Instance.SetLastLoginTick(then);
+        UserStatusManager.Instance.SetLastPlayTick(then);
+    }
+
+    // A first start, with its daily bonus collected, up to the start screen.
+    static string FirstStart()
+    {
+        string save = GameFixture.Start();
+        Launch(save);
+        WaitFor("LoginBonusView(Clone)");
+        Press("LoginBonusView(Clone)/Panel/Collect");
+        WaitFor("GameInitLoading/Content");
+        return save;
+    }
+
+    [Fact]
+    public void FirstStartLoadsTheBundlesGivesDayOneBonusAndShowsLevelOne()
+    {
+        string save = GameFixture.Start();
+        Launch(save);
+        WaitFor("LoginBonusView(Clone)");
+        Assert.Equal("Done!", TextOf("GameInitLoading/LoadingBar/LoadingTxt"));
+        Assert.Equal("Day 1", TextOf("LoginBonusView(Clone)/Panel/dayText"));
+        Assert.Equal(20, UserItemManager.Instance.GetCount(1));
+        Assert.Null(Get("GameInitLoading/Content"));
+
+        Press("LoginBonusView(Clone)/Panel/Collect");
+        WaitFor("GameInitLoading/Content");
+        Assert.Equal("Level 1", TextOf("GameInitLoading/Content/JumpToNextScene1/Label"));
+        Assert.Null(EngineLoop.LastError);
+    }
+
+    [Fact]
+    public void ASecondStartOnTheNextDayGivesTheNextDaysBonusAndTheSameDayNone()
+    {
+        string save = FirstStart();
+        Launch(save);
+        WaitFor("GameInitLoading/Content");
+        Assert.Null(EngineLoop.Find("LoginBonusView(Clone)"));
+
+        AwayFor(1);
+        Launch(save);
+        WaitFor("LoginBonusView(Clone)");
+        Assert.Equal("Day 2", TextOf("LoginBonusView(Clone)/Panel/dayText"));
+        Assert.Equal(1, UserItemManager.Instance.GetCount(401));
+    }
+
+    [Fact]
+    public void AWeekAwayGivesTheSevenDayGiftAndItsUnlimitedLives()
+    {
+        string save = FirstStart();
+        AwayFor(9);
+        Launch(save);
+        WaitFor("WelcomebackView(Clone)");
+        Assert.Equal("x200", TextOf("WelcomebackView(Clone)/Panel/Coins/Count"));
+        Assert.Equal("x2h", TextOf("WelcomebackView(Clone)/Panel/Unlimited/Count"));
+        Assert.Equal(220, UserItemManager.Instance.GetCount(1));
+        Assert.Equal(3, UserItemManager.Instance.GetCount(401));
+
+        Press("WelcomebackView(Clone)/Panel/Collect");
+        WaitFor("UnlimitedView(Clone)");
+        Assert.Equal("2H", TextOf("UnlimitedView(Clone)/Panel/timeLabel"));
+        Assert.True(UserStatusManager.Instance.HaveUnlimitedStamina());
+    }
+
+    [Fact]
+    public void TheGiftGrowsWithTheDaysAwayCountedFromTheLastPlayDaysMidnight()
+    {
+        string save = FirstStart();
+        // Away 3 days: no gift yet; 4 days (past the fourth midnight): the 3-day gift; 6: the 5-day one; 8: the 7-day one.
+        int[] days = { 3, 4, 6, 8 };
+        int[] coins = { 0, 50, 100, 200 };
+        for (int i = 0; i < days.Length; i++)
+        {
+            AwayFor(days[i]);
+            Launch(save);
+            WaitFor(coins[i] > 0 ? "WelcomebackView(Clone)" : "LoginBonusView(Clone)");
+            if (coins[i] > 0)
+            {
+                Assert.Equal("x" + coins[i], TextOf("WelcomebackView(Clone)/Panel/Coins/Count"));
+            }
+            else
+            {
+                Assert.Null(EngineLoop.Find("WelcomebackView(Clone)"));
+            }
+            Assert.Equal(i >= 1 ? 1 : 0, UserStatusManager.Instance.GetClaimPackage3());
+            Assert.Equal(i >= 2 ? 1 : 0, UserStatusManager.Instance.GetClaimPackage5());
+            Assert.Equal(i >= 3 ? 1 : 0, UserStatusManager.Instance.GetClaimPackage7());
+        }
+    }
+
+    [Fact]
+    public void AWeeklyCardDayGivesTwentyFiveCoinsOncePerDay()
+    {
+        string save = FirstStart();
+        UserStatusManager.Instance.SetWeeklyCardTick(DateTime.Now.AddDays(-2).Ticks);
+        Launch(save);
+        WaitFor("CardRewardView(Clone)");
+        Assert.Equal("DAYS:3/7", TextOf("CardRewardView(Clone)/Panel/rewardDay"));
+        Assert.Equal(45, UserItemManager.Instance.GetCount(1));
+        Press("CardRewardView(Clone)/Panel/Collect");
+        WaitFor("GameInitLoading/Content");
+
+        Launch(save);
+        WaitFor("GameInitLoading/Content");
+        Assert.Equal(45, UserItemManager.Instance.GetCount(1));
+    }
+
+    [Fact]
+    public void AValidExclusiveOfferShowsItsSalePopup()
+    {
+        string save = FirstStart();
+        TriggerExclusive();
+        Launch(save);
+        WaitFor("WeeklyCardSaleView(Clone)");
+        Assert.Equal("EXCLUSIVE OFFER", TextOf("WeeklyCardSaleView(Clone)/Panel/title"));
+        Assert.Equal("24H Left", TextOf("WeeklyCardSaleView(Clone)/Panel/timeGroup/timeLabel"));
+        Press("WeeklyCardSaleView(Clone)/Panel/Close");
+        WaitFor("GameInitLoading/Content");
+    }
+
+    [Fact]
+    public void OnlyOneSaleOpensInAPassAndTheVersionSaleWaits()
+    {
+        string save = FirstStart();
+        UserStatusManager.Instance.TryToSetClearedLevel(20);
+        TriggerExclusive();
+        UserStatusManager.Instance.SetWeeklyCardTick(DateTime.Now.AddDays(-10).Ticks);
+        Launch(save);
+        WaitFor("WeeklyCardSaleView(Clone)");
+        Assert.Equal("EXCLUSIVE OFFER", TextOf("WeeklyCardSaleView(Clone)/Panel/title"));
+        Press("WeeklyCardSaleView(Clone)/Panel/Close");
+        WaitFor("FBConnectView(Clone)");
+        Assert.Null(EngineLoop.Find("WeeklyCardSaleView(Clone)"));
+        Assert.NotEqual(Application.version, UserStatusManager.Instance.GetSaleVersion());
+    }
+
+    [Fact]
+    public void TheFacebookPromptSignsInAndCloses()
+    {
+        string save = FirstStart();
+        UserStatusManager.Instance.TryToSetClearedLevel(6);
+        Launch(save);
+        WaitFor("FBConnectView(Clone)");
+        Press("FBConnectView(Clone)/Panel/SignIn");
+        EngineLoop.Run(1f);
+        Assert.True(FB.IsLoggedIn);
+        Assert.Null(EngineLoop.Find("FBConnectView(Clone)"));
+        WaitFor("GameInitLoading/Content");
+        Assert.Equal("Level 7", TextOf("GameInitLoading/Content/JumpToNextScene2/Label"));
+    }
+
+    [Fact]
+    public void TheStartUpPopupsOpenOneAfterAnotherInTheirOrder()
+    {
+        string save = FirstStart();
+        UserStatusManager.Instance.TryToSetClearedLevel(6);
+        UserStatusManager.Instance.SetWeeklyCardTick(DateTime.Now.AddDays(-1).Ticks);
+        TriggerExclusive();
+        AwayFor(5);
+        Launch(save);
+        string[] order = { "WelcomebackView", "LoginBonusView", "CardRewardView", "WeeklyCardSaleView", "FBConnectView" };
+        string[] buttons = { "Panel/Collect", "Panel/Collect", "Panel/Collect", "Panel/Close", "Panel/Close" };
+        for (int i = 0; i < order.Length; i++)
+        {
+            WaitFor(order[i] + "(Clone)");
+            foreach (string later in order.Skip(i + 1))
+            {
+                Assert.Null(Get(later + "(Clone)"));
+            }
+            Assert.Null(Get("GameInitLoading/Content"));
+            Press(order[i] + "(Clone)/" + buttons[i]);
+        }
+        WaitFor("GameInitLoading/Content");
+        Assert.Null(EngineLoop.LastError);
+    }
+
+    [Fact]
+    public void PausingTheAppSchedulesTheRemindersAndResumingClearsThem()
+    {
+        FirstStart();
+        EngineLoop.Pause(true);
+        Assert.Contains(LocalNotification.Scheduled, e => e.Id == 2 && e.Title == "DAILY BONUS!" && e.IntervalMs == 86400000L);
+        Assert.Contains(LocalNotification.Scheduled, e => e.Id == 3 && e.Title == "SPECIAL GIFT!");
+        EngineLoop.Pause(false);
+        Assert.DoesNotContain(LocalNotification.Scheduled, e => e.Id == 2 || e.Id == 3);
+    }
+
+    [Fact]
+    public void TheBackKeyQuitsOnlyWhenNoPopupIsOpen()
+    {
+        string save = GameFixture.Start();
+        Launch(save);
+        WaitFor("LoginBonusView(Clone)");
+        EngineLoop.PressKey(KeyCode.Escape);
+        EngineLoop.Run(0.5f);
+        Assert.False(EngineLoop.QuitRequested);
+
+        Press("LoginBonusView(Clone)/Panel/Collect");
+        WaitFor("GameInitLoading/Content");
+        EngineLoop.Run(2.5f);
+        EngineLoop.PressKey(KeyCode.Escape);
+        EngineLoop.Run(0.5f);
+        Assert.True(EngineLoop.QuitRequested);
+    }
+
+    // Enough failed levels in a row open the 24-hour exclusive offer now.
+    static void TriggerExclusive()
+    {
+        for (int i = 0; i < 10 && !UserStatusManager.Instance.FailPackageValid(); i++)
+        {
+            UserStatusManager.Instance.IncreaseFailTime();
+        }
+        Assert.True(UserStatusManager.Instance.FailPackageValid());
+    }
+}

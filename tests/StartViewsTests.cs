@@ -1,0 +1,313 @@
+using System;
+using CitrusFramework;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+// The start screen's views: settings, feedback, the coin shop and its unpaid purchase, restoring lives, themes and the
+// sunflower event's entry.
+public class StartViewsTests
+{
+    // A new run of the program on this save folder, up to the start screen (a first start collects its day-1 bonus).
+    static void Launch(string save)
+    {
+        GameFixture.Restart(save);
+        UserStatusManager.bFirstTimeInLoading = true;
+        UserStatusManager.bShowWeekEndSale = false;
+        UserStatusManager.bShowExclusive = false;
+        GameLevelManager.Instance.HaveSeenFBConnect = false;
+        EngineLoop.LoadScene("GameInitLoading");
+        for (int i = 0; i < 450 && Get("GameInitLoading/Content") == null; i++)
+        {
+            EngineLoop.Frame();
+            GameObject collect = GameInitLoading.Instance == null ? null : Get("Collect");
+            if (collect != null)
+            {
+                Press(collect);
+            }
+        }
+        Assert.True(Get("GameInitLoading/Content") != null, "no start screen: " + EngineLoop.LastError);
+        EngineLoop.Run(1f);
+    }
+
+    static string StartScreen()
+    {
+        string save = GameFixture.Start();
+        Launch(save);
+        return save;
+    }
+
+    // An active object of the current scene by name, or by a path that starts with such a name. (Only the current
+    // scene is searched: listeners left on the event registry by an earlier test's scene may open views there too.)
+    static GameObject Get(string path)
+    {
+        string[] parts = path.Split('/');
+        Transform t = Search(GameInitLoading.Instance.transform, parts[0]);
+        for (int i = 1; i < parts.Length && t != null; i++)
+        {
+            Transform next = null;
+            for (int c = 0; c < t.childCount && next == null; c++)
+            {
+                Transform child = t.GetChild(c);
+                if (child.name == parts[i] && child.gameObject.activeSelf)
+                {
+                    next = child;
+                }
+            }
+            t = next;
+        }
+        return t == null ? null : t.gameObject;
+    }
+
+    static Transform Search(Transform t, string name)
+    {
+        if (!t.gameObject.activeSelf)
+        {
+            return null;
+        }
+        if (t.name == name)
+        {
+            return t;
+        }
+        for (int c = 0; c < t.childCount; c++)
+        {
+            Transform found = Search(t.GetChild(c), name);
+            if (found != null)
+            {
+                return found;
+            }
+        }
+        return null;
+    }
+
+    static void Press(GameObject go)
+    {
+        EngineLoop.Click(go);
+        EngineLoop.Run(0.5f);
+    }
+
+    static void Press(string name)
+    {
+        GameObject go = Get(name);
+        Assert.True(go != null, name + " is not active");
+        Press(go);
+    }
+
+    static bool Shown(string name)
+    {
+        return Get(name) != null;
+    }
+
+    // The text of the shared message popup, or null when none is open; the popup is closed after reading (every copy
+    // of it: listeners left on the event registry by an earlier test's scene may open one more).
+    static string TakeMessage()
+    {
+        string text = null;
+        GameObject popup;
+        for (int i = 0; i < 3 && (popup = Get("CommonPopUpView")) != null; i++)
+        {
+            text = text ?? TextIn(popup, "messageText");
+            Press(Get("CommonPopUpView/Close"));
+        }
+        return text;
+    }
+
+    // The text of the named object below a view.
+    static string TextIn(GameObject view, string name)
+    {
+        foreach (Text text in view.transform.GetComponentsInChildren<Text>(true))
+        {
+            if (text.gameObject.name == name)
+            {
+                return text.text;
+            }
+        }
+        return null;
+    }
+
+    static int Coins()
+    {
+        return UserItemManager.Instance.GetCount(1);
+    }
+
+    static void SetLives(int lives)
+    {
+        UserItemManager.Instance.TryRemoveItem(4, UserItemManager.Instance.GetCount(4));
+        UserItemManager.Instance.AddItem(4, lives);
+    }
+
+    static void SetCoins(int coins)
+    {
+        UserItemManager.Instance.TryRemoveItem(1, Coins());
+        UserItemManager.Instance.AddItem(1, coins);
+    }
+
+    [Fact]
+    public void SettingsMusicSoundAndNotificationTogglesAreKeptAfterARestart()
+    {
+        string save = StartScreen();
+        Press("Setting");
+        Assert.True(Shown("MusicOn") && Shown("SoundOn") && Shown("SettingMark"));
+        Press("MusicOn");
+        Press("SoundOn");
+        Press("Notification");
+        Assert.True(Shown("MusicOff") && Shown("SoundOff"));
+
+        Launch(save);
+        Press("Setting");
+        Assert.True(Shown("MusicOff") && !Shown("MusicOn"));
+        Assert.True(Shown("SoundOff") && !Shown("SoundOn"));
+        Assert.False(Shown("SettingMark"));
+        Assert.False(UserStatusManager.Instance.GetNotificationToggle());
+        Assert.Null(EngineLoop.LastError);
+    }
+
+    [Fact]
+    public void FeedbackRefusesAShortMessageAndBadEmailsAndSendsAGoodOne()
+    {
+        StartScreen();
+        Press("Setting");
+        Press("ContactUs");
+        InputField message = Get("FeedbackView(Clone)/Panel/Message").GetComponent<InputField>();
+        InputField email = Get("FeedbackView(Clone)/Panel/Email").GetComponent<InputField>();
+
+        message.text = "Too short to read";
+        email.text = "me@example.org";
+        Press("Send");
+        Assert.Equal("Feedback_words_lack", TakeMessage());
+
+        message.text = "The third level is far too hard for me.";
+        email.text = "";
+        Press("Send");
+        Assert.Equal("Feedback_Email_Empty", TakeMessage());
+        email.text = "me.example.org";
+        Press("Send");
+        Assert.Equal("Feedback_Email_Wrong", TakeMessage());
+        Assert.Empty(Singleton<NetworkHost>.Instance.Feedbacks);
+
+        email.text = "me@example.org";
+        Press("Send");
+        Assert.Null(TakeMessage());
+        Assert.False(Shown("FeedbackView(Clone)"));
+        Assert.Equal(new[] { "The third level is far too hard for me. Email: me@example.org" }, Singleton<NetworkHost>.Instance.Feedbacks);
+    }
+
+    [Fact]
+    public void TheCoinShopListsItsPacksAndAPurchaseEndsUnpaid()
+    {
+        StartScreen();
+        int coins = Coins();
+        Press("TopDiamond");
+        Transform grid = Get("DiamondView/Panel/Scroll/content/Grid").transform;
+        Assert.Equal(GameDiamondManager.DiamondProductCount, grid.childCount);
+        Assert.Equal("100", TextIn(grid.GetChild(0).gameObject, "Coins"));
+        Assert.Equal(3, Get("DiamondView/Panel/Scroll/content/PackGrid").GetComponentsInChildren<UIPackCell>().Length);
+
+        Press(grid.GetChild(0).gameObject);
+        EngineLoop.Run(1f);
+        Assert.True(Shown("FailPurchaseView(Clone)"));
+        Assert.Equal(coins, Coins());
+        Assert.False(Shown("BlockInputShield(Clone)"));
+        Press("CloseFailPurchase");
+        Assert.False(Shown("FailPurchaseView(Clone)"));
+        Assert.Null(EngineLoop.LastError);
+    }
+
+    [Fact]
+    public void RestoringLivesFillsThemForCoinsOrOpensTheShopWhenCoinsAreShort()
+    {
+        StartScreen();
+        int price = GameValueManager.Instance.GetValue(GameValueSection.HEART_MONEY_UNIT).Value;
+        int cap = GameValueManager.Instance.GetValue(GameValueSection.MAX_HEART_FOR_USER).Value;
+        SetLives(1);
+        SetCoins(price + 5);
+        Press("Lives");
+        Assert.Equal(price.ToString(), Get("RestoreLifeView/Panel/normalGroup/Buy/price").GetComponent<Text>().text);
+        Press("Buy");
+        Assert.Equal(cap, UserItemManager.Instance.GetCount(4));
+        Assert.Equal(5, Coins());
+        Assert.False(Shown("RestoreLifeView"));
+
+        SetLives(0);
+        Press("Lives");
+        Press("Buy");
+        Assert.Equal(0, UserItemManager.Instance.GetCount(4));
+        Assert.Equal(5, Coins());
+        Assert.True(Shown("DiamondView") && Shown("RestoreLifeView"));
+    }
+
+    [Fact]
+    public void TheThemesViewListsTheShippedThemesAndPickingAUsableOneSwitchesIt()
+    {
+        StartScreen();
+        Press("Theme");
+        EngineLoop.Run(2f);
+        Assert.True(Shown("Theme1") && Shown("Theme2") && !Shown("Theme3"));
+        Assert.True(Shown("Theme1/Selected"));
+        Assert.Equal("FREE TRIAL", Get("Theme2/TrialLabel").GetComponent<Text>().text);
+
+        Press("Theme2");
+        Assert.Equal("Catcat", UserStatusManager.Instance.GetCurrentThemeType());
+        Assert.True(Shown("Theme2/Selected") && !Shown("Theme1/Selected"));
+        Assert.Equal("1 Hour Left", Get("Theme2/TrialLabel").GetComponent<Text>().text);
+
+        Press("Theme1");
+        Assert.Equal("Classic", UserStatusManager.Instance.GetCurrentThemeType());
+        Assert.Null(EngineLoop.LastError);
+    }
+
+    [Fact]
+    public void TheSunflowerEventRefusesALevelBelowItsThreshold()
+    {
+        StartScreen();
+        GameObject button = Get("SpecialLevelButton");
+        if (button != null)
+        {
+            Press(button);
+        }
+        else
+        {
+            // Outside Friday to Monday the event button is hidden; its bound handler is called as the button would.
+            GameInitLoading.Instance.OnStartSpecialLevel();
+            EngineLoop.Run(0.5f);
+        }
+        Assert.Equal("Complete level 15 to unlock Event!", TakeMessage());
+        Assert.False(Shown("SunflowerEnterView(Clone)"));
+    }
+
+    // Rule: the threshold is value 114; at it the event view opens with the player's tickets and flowers.
+    [Fact]
+    public void AtTheThresholdTheSunflowerEventViewOpens()
+    {
+        StartScreen();
+        UserStatusManager.Instance.TryToSetClearedLevel(GameValueManager.Instance.GetValue(114).Value);
+        GameInitLoading.Instance.OnStartSpecialLevel();
+        EngineLoop.Run(0.5f);
+        Assert.Null(TakeMessage());
+        Assert.True(Shown("SunflowerEnterView(Clone)"));
+        Assert.Equal(Math.Max(UserStatusManager.Instance.GetSunflowerTicket(), 0).ToString(), Get("SunflowerEnterView(Clone)/Panel/Tickets").GetComponent<Text>().text);
+        Assert.Null(EngineLoop.LastError);
+    }
+
+    // Rule: a purchase the store answers paid (a test's own call) is granted once: the pack's coins, once.
+    [Fact]
+    public void APaidCoinPackAddsItsCoinsOnce()
+    {
+        string save = StartScreen();
+        int coins = Coins();
+        Press("TopDiamond");
+        Transform cell = Get("DiamondView/Panel/Scroll/content/Grid").transform.GetChild(0);
+        StandInStore.SucceedNextPurchase();
+        Press(cell.gameObject);
+        EngineLoop.Run(7f);
+        Assert.Equal(coins + 100, Coins());
+        Assert.False(Shown("FailPurchaseView(Clone)"));
+        EngineLoop.Run(3f);
+        Assert.Equal(coins + 100, Coins());
+
+        // The checked receipt is not granted again by the next start's pending-purchase pass.
+        Launch(save);
+        Assert.Equal(coins + 100, Coins());
+    }
+}

@@ -1,0 +1,121 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The world map scene, started by name: level buttons, map rewards, unlocking the next world, the skin collection.
+public class WorldMapTests
+{
+    // Starts the map on a fresh save with this progress and these coins, and lets it load its data.
+    static void StartMap(int cleared, int coins)
+    {
+        GameFixture.Start();
+        UserStatusManager.Instance.TryToSetClearedLevel(cleared);
+        UserItemManager.Instance.AddItem(1, coins);
+        UserItemManager.Instance.AddItem(4, 5);
+        EngineLoop.LoadScene("GameMenuMain");
+        for (int i = 0; i < 600 && !GameAssetManager.Instance.IsDownloadEnd(); i++)
+        {
+            EngineLoop.Frame();
+        }
+        EngineLoop.Run(1f);
+    }
+
+    static GameObject Get(string path)
+    {
+        GameObject go = EngineLoop.Find(path);
+        Assert.True(go != null, path + " is not open; last error: " + EngineLoop.LastError);
+        return go;
+    }
+
+    static string TextOf(string path)
+    {
+        return Get(path).GetComponent<Text>().text;
+    }
+
+    static void Click(string path)
+    {
+        EngineLoop.Click(Get(path));
+        EngineLoop.Run(1f);
+    }
+
+    // Opens the first planet's world.
+    static void EnterFirstWorld()
+    {
+        Click("planetImage");
+        Get("GameMenuMain/WorldView/LevelRoot/Level1");
+    }
+
+    [Fact]
+    public void ALevelButtonOpensTheLevelViewAndPlayLoadsThatLevel()
+    {
+        StartMap(1, 0);
+        EnterFirstWorld();
+        Click("GameMenuMain/WorldView/LevelRoot/Level2");
+        Assert.Equal("2", TextOf("GameMenuMain/root/LoadLevelView(Clone)/Panel/Level"));
+        Click("GameMenuMain/root/LoadLevelView(Clone)/Panel/Play");
+        EngineLoop.Run(2f);
+        Assert.NotNull(GameMain.Instance);
+        Assert.Equal("Lv.2", TextOf("GameMain/puzzleHub/LevelNumber"));
+    }
+
+    [Fact]
+    public void AnAvatarRewardOpensTheRewardViewAndOtherRewardsAMessage()
+    {
+        StartMap(0, 0);
+        EnterFirstWorld();
+        Click("GameMenuMain/WorldView/LevelRoot/Level5/Group/Reward");
+        Assert.Equal("5", TextOf("GameMenuMain/root/MapRewardView(Clone)/Panel/Level"));
+        Click("GameMenuMain/root/MapRewardView(Clone)/Panel/Close");
+        Click("GameMenuMain/WorldView/LevelRoot/Level10/Group/Reward");
+        Assert.Equal("Map_Reward_Des", TextOf("GameMenuMain/root/CommonPopUpView/textGroup/messageText"));
+    }
+
+    [Fact]
+    public void EnoughCoinsUnlockTheNextWorldAndOpenIt()
+    {
+        StartMap(45, 100);
+        Assert.Equal("60", TextOf("GameMenuMain/root/UnlockWorldView(Clone)/Panel/Unlock/UnlockPrice"));
+        Click("GameMenuMain/root/UnlockWorldView(Clone)/Panel/Unlock");
+        Assert.Equal(40, UserItemManager.Instance.GetCount(1));
+        Assert.Equal(3, UserStatusManager.Instance.GetUnlockWorld());
+        Assert.Equal("46", TextOf("GameMenuMain/WorldView/LevelRoot/Level46/Group/numberText"));
+        Assert.Null(EngineLoop.Find("GameMenuMain/root/UnlockWorldView(Clone)"));
+    }
+
+    [Fact]
+    public void TooFewCoinsOpenTheCoinShopAndUnlockNothing()
+    {
+        StartMap(45, 30);
+        Click("GameMenuMain/root/UnlockWorldView(Clone)/Panel/Unlock");
+        Get("GameMenuMain/root/DiamondView");
+        Assert.Equal(30, UserItemManager.Instance.GetCount(1));
+        Assert.Equal(0, UserStatusManager.Instance.GetUnlockWorld());
+        Assert.Null(EngineLoop.Find("GameMenuMain/WorldView"));
+    }
+
+    [Fact]
+    public void AGainedSkinShowsItsNameInTheSkinCollectionUntilClosed()
+    {
+        StartMap(0, 0);
+        GameMenuMain.Instance.StartCoroutine(GameMenuMain.Instance.crProcessSkinGain(1));
+        EngineLoop.Run(1f);
+        Assert.Equal("Cat", TextOf("GameMenuMain/root/SkinCollectionView(Clone)/Panel/petName"));
+        Assert.True(GameMenuMain.Instance.HaveSkinCollection());
+        Click("GameMenuMain/root/SkinCollectionView(Clone)/Panel/Close");
+        Assert.False(GameMenuMain.Instance.HaveSkinCollection());
+    }
+
+    // 15 levels a world, 3 worlds a planet: after 45 cleared levels the player is on planet 1, which
+    // stays locked (and asks to be unlocked on entering the map) until the world after planet 0 is unlocked.
+    [Fact]
+    public void ThePlanetAfterFortyFiveLevelsIsTheOneToUnlock()
+    {
+        StartMap(45, 0);
+        Assert.Equal(0, GameLevelManager.Instance.ChangeLevelToPlanet(44));
+        Assert.Equal(1, GameLevelManager.Instance.ChangeLevelToPlanet(45));
+        Assert.True(GameMenuMain.Instance.NeedUnlockEnteringMap(45));
+        Assert.False(GameMenuMain.Instance.NeedUnlockEnteringMap(44));
+        UserStatusManager.Instance.SetUnlockWorld(3);
+        Assert.False(GameMenuMain.Instance.NeedUnlockEnteringMap(45));
+    }
+}
