@@ -54,7 +54,8 @@ static class Program
                     break;
                 case "tap":
                     string[] xy = arg.Split(' ');
-                    PuzzleNodeInstance piece = GameMain.Instance == null ? null : GameMain.Instance.GetScene().GetBlock(int.Parse(xy[0]), int.Parse(xy[1])).StayingNode;
+                    PuzzleBlock block = GameMain.Instance == null ? null : GameMain.Instance.GetScene().GetBlock(int.Parse(xy[0]), int.Parse(xy[1]));
+                    PuzzleNodeInstance piece = block == null ? null : block.StayingNode;
                     if (piece == null || piece.SceneNode == null) Console.WriteLine("no piece at " + arg);
                     else { EngineLoop.Click(piece.SceneNode.gameObject); EngineLoop.Run(0.5f); }
                     break;

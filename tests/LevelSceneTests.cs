@@ -19,7 +19,16 @@ public class LevelSceneTests
     // The same for a sunflower event level (the next one of the track) or a normal level.
     static GameMain StartLevel(bool sunflower, params int[] startBoosters)
     {
-        GameFixture.Start();
+        return StartLevel(sunflower, startBoosters, false);
+    }
+
+    // keepSave: on the save of the fixture already started, else on a fresh one.
+    static GameMain StartLevel(bool sunflower, int[] startBoosters, bool keepSave)
+    {
+        if (!keepSave)
+        {
+            GameFixture.Start();
+        }
         AssetBundle tables = LocalBundle("gametable");
         Dictionary<string, object> assetMap = Json.Deserialize(tables.LoadAsset<TextAsset>("GameAssetTable").text) as Dictionary<string, object>;
         TextAsset data = LocalBundle((string)assetMap["assets/abbundlesource/gde_data"]).LoadAsset<TextAsset>("gde_data");
@@ -405,5 +414,66 @@ public class LevelSceneTests
         Assert.Equal("10", TextOf("HiliteLayer/SunflowerFailView(Clone)/Panel/flowerText"));
         Assert.Null(Get("PuzzleGameFail"));
         Assert.Equal(0, UserStatusManager.Instance.GetSunflowerProgress());
+    }
+
+    // The rules the jobs rest on.
+
+    // Each move left at the win turns one normal piece into an item before the items pop.
+    [Fact]
+    public void EveryMoveLeftAtTheWinBecomesOneLastBonusItem()
+    {
+        GameMain main = StartLevelOne();
+        while (main.State == GameMain.GameState.Running)
+        {
+            TapGroup(PuzzleNodeInstance.NodeValue.Red, false);
+        }
+        Assert.True(RunUntil(() => main.State == GameMain.GameState.LastBonusStart, 10f));
+        int movesLeft = main.Level.GetLimitCounter(GameMain.LimitType.Move);
+        Assert.True(movesLeft > 0);
+        Assert.Empty(main.GetScene().GetItemBlocks(PuzzleNodeInstance.ItemType.None, false));
+
+        Assert.True(RunUntil(() => main.State == GameMain.GameState.InLastBouns, 10f));
+
+        Assert.Equal(movesLeft, main.GetScene().GetItemBlocks(PuzzleNodeInstance.ItemType.None, false).Count);
+        Assert.Equal(0, main.Level.GetLimitCounter(GameMain.LimitType.Move));
+    }
+
+    // With two stars already saved for level 1, a win gives only the third star's reward (30 coins
+    // and a hammer), or the repeat reward (5 coins) when it brings no new star.
+    [Fact]
+    public void AWinRewardsOnlyTheStarsAboveTheSavedOnes()
+    {
+        GameFixture.Start();
+        UserDataManager.Instance.LevelDataSave.SetLevelStarNum(1, 2);
+        GameMain main = StartLevel(false, new int[0], true);
+        int coins = UserItemManager.Instance.GetCount(1);
+        int hammers = UserItemManager.Instance.GetCount(401);
+        while (main.State == GameMain.GameState.Running)
+        {
+            TapGroup(PuzzleNodeInstance.NodeValue.Red, false);
+        }
+        Assert.True(RunUntil(() => Get("PuzzleGameEndUI/Next") != null, 30f), "no end screen; " + EngineLoop.LastError);
+
+        bool third = main.Level.GetStarsNum() == 3;
+        Assert.Equal(coins + (third ? 30 : 5), UserItemManager.Instance.GetCount(1));
+        Assert.Equal(hammers + (third ? 1 : 0), UserItemManager.Instance.GetCount(401));
+    }
+
+    // The +5 price climbs with each purchase in the level (90, 150, 250) and stays at the last one.
+    [Fact]
+    public void ThePlusFivePriceFollowsTheTableByUseCount()
+    {
+        GameMain main = RunOutOfMoves(2000);
+        foreach (int price in new[] { 90, 150, 250, 250 })
+        {
+            Assert.Equal(price.ToString(), TextOf("PlusStepView/normalPrice"));
+            int coins = UserItemManager.Instance.GetCount(1);
+            EngineLoop.Click(Get("PlusStepView/AddStep"));
+            Assert.Equal(coins - price, UserItemManager.Instance.GetCount(1));
+            Assert.True(RunUntil(() => main.CanPlayerClick(), 5f));
+            main.AddMoveStep(4);
+            TapGroup(PuzzleNodeInstance.NodeValue.Red, true);
+            Assert.True(RunUntil(() => Get("PlusStepView/AddStep") != null && Get("PlusStepView/AddStep").GetComponent<Button>().enabled, 15f), "no +5 offer; " + EngineLoop.LastError);
+        }
     }
 }
