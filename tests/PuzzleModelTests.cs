@@ -267,11 +267,11 @@ public class PuzzleModelTests
 
     // Level 8: the H1 at (7,5) blasts row 5, which crosses two cells each of the balloon at (0,5)
     // and the snowman at (3,5); each multi-cell piece takes one hit: the balloon loses one of its
-    // three, the snowman (whose view takes no hit points) leaves and counts once.
+    // three, the snowman one of its four, and both stay until their hit points are gone.
     [Fact]
     public void MultiCellPiecesTakeOneHitPerBlast()
     {
-        GameMain main = Play(8);
+        Play(8);
         PuzzleNodeInstance balloon = NodeAt(0, 5);
         PuzzleNodeInstance snowman = NodeAt(3, 5);
         Assert.Same(balloon, NodeAt(1, 6).GetTouchPuzzleNode(1, 6));
@@ -279,8 +279,8 @@ public class PuzzleModelTests
         TapAndSettle(7, 5);
         Assert.Same(balloon, NodeAt(0, 5));
         Assert.Equal(2, balloon.HitPoint);
-        Assert.False(OnBoard(snowman));
-        Assert.Equal(0, main.Level.GetTargetCounter(GameMain.TargetType.SnowMan));
+        Assert.Same(snowman, NodeAt(3, 5));
+        Assert.Equal(3, snowman.HitPoint);
     }
 
     // Level 10: the reds at (5,4)-(6,4) pop. The piece on the teleport entrance (6,1) comes out
