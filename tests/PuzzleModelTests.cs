@@ -300,4 +300,183 @@ public class PuzzleModelTests
         Assert.Same(belted, NodeAt(0, 3));
         Assert.True(NodeAt(1, 7).IsComboNode());
     }
+
+    // Level 9: a generator at (3,4) over the reds at (2,5)-(3,5). Popping them leaves the
+    // generator in place (it neither falls nor is hit by the group beside it), and it puts a new
+    // piece into the cell below it.
+    [Fact]
+    public void GeneratorsStayAndFillTheCellBelowThem()
+    {
+        Play(9);
+        PuzzleNodeInstance generator = NodeAt(3, 4);
+        Assert.Equal(PuzzleNodeInstance.NodeType.NodeGenerator, generator.Type);
+        PuzzleNodeInstance below = NodeAt(3, 5);
+
+        TapAndSettle(2, 5);
+        Assert.False(OnBoard(below));
+        Assert.Same(generator, NodeAt(3, 4));
+        Assert.Equal(3, generator.HitPoint);
+        Assert.NotNull(NodeAt(3, 5));
+        Assert.Same(NodeAt(3, 5), ((PuzzleNodeGenerator)generator).LastGenerated);
+    }
+
+    // Level 7: the yellows at (1,3)-(1,6) hit the drop cake at (0,6), which loses one of its two
+    // hit points and stays.
+    [Fact]
+    public void DropCakesTakeNeighbourHitsUntilTheirHitPointsAreGone()
+    {
+        GameMain main = Play(7);
+        PuzzleNodeInstance cake = NodeAt(0, 6);
+        Assert.Equal(2, cake.HitPoint);
+        Assert.False(cake.CanBePopped());
+
+        TapAndSettle(1, 6);
+        Assert.Same(cake, NodeAt(0, 6));
+        Assert.Equal(1, cake.HitPoint);
+        Assert.True(cake.CanBePopped());
+        Assert.Equal(2, main.Level.GetTargetCounter(GameMain.TargetType.DropCake));
+    }
+
+    // Level 7: the yellows at (1,3)-(1,6) pop the gift beside them, whatever its colour.
+    [Fact]
+    public void GiftsPopFromAnyGroupBesideThem()
+    {
+        Play(7);
+        PuzzleNodeInstance gift = NodeAt(2, 6);
+        Assert.Equal(PuzzleNodeInstance.NodeType.Gift, gift.Type);
+
+        TapAndSettle(1, 6);
+        Assert.False(OnBoard(gift));
+    }
+
+    // Level 7: the green amber at (3,6) does not join the greens at (3,5)-(4,5) and is not hit by
+    // them; a tap on it pops nothing and costs no move.
+    [Fact]
+    public void AmberNeverJoinsOrIsHitByItsColour()
+    {
+        GameMain main = Play(7);
+        PuzzleNodeInstance amber = NodeAt(3, 6);
+        Assert.Equal(PuzzleNodeInstance.NodeValue.Green, amber.Value);
+
+        TapAndSettle(3, 5);
+        Assert.Same(amber, NodeAt(3, 6));
+        Tap(3, 6);
+        Settle();
+        Assert.Same(amber, NodeAt(3, 6));
+        Assert.Equal(24, main.Level.GetLimitCounter(GameMain.LimitType.Move));
+    }
+
+    // Level 7: gum at (4,6) is hit by a group of any colour beside it: the blues at (5,5)-(5,6).
+    [Fact]
+    public void GumIsHitByAnyGroupBesideIt()
+    {
+        Play(7);
+        PuzzleNodeInstance gum = NodeAt(4, 6);
+        Assert.Equal(PuzzleNodeInstance.NodeType.Gum, gum.Type);
+
+        TapAndSettle(5, 6);
+        Assert.False(OnBoard(gum));
+    }
+
+    // Level 9 (rows 5-6: GGRRB.. / ..B.BG., with the bucket at (1,6), the blue calabash at (3,6)
+    // and the green magic ball at (5,6)): the greens at (0,5)-(1,5) cost the bucket one of its
+    // three hit points whatever their colour; the blues at (4,5)-(4,6) cost the calabash one and
+    // leave the green magic ball whole; each stays in its cell.
+    [Fact]
+    public void BucketsTakeAnyHitAndColouredDropsOnlyTheirColour()
+    {
+        Play(9);
+        PuzzleNodeInstance bucket = NodeAt(1, 6);
+        PuzzleNodeInstance calabash = NodeAt(3, 6);
+        PuzzleNodeInstance ball = NodeAt(5, 6);
+
+        TapAndSettle(0, 5);
+        Assert.Same(bucket, NodeAt(1, 6));
+        Assert.Equal(2, bucket.HitPoint);
+
+        TapAndSettle(4, 6);
+        Assert.Same(calabash, NodeAt(3, 6));
+        Assert.Equal(2, calabash.HitPoint);
+        Assert.Same(ball, NodeAt(5, 6));
+        Assert.Equal(3, ball.HitPoint);
+    }
+
+    // Level 10: the greens at (5,6)-(6,6) wake the owl at (6,7) (two hit points to one); a turn
+    // that does not hit it again puts it back to sleep with both.
+    [Fact]
+    public void OwlsRecoverWhenATurnPassesWithoutAHit()
+    {
+        Play(10);
+        PuzzleNodeInstance owl = NodeAt(6, 7);
+
+        TapAndSettle(6, 6);
+        Assert.Same(owl, NodeAt(6, 7));
+        Assert.Equal(1, owl.HitPoint);
+
+        TapAndSettle(2, 7);
+        Assert.Same(owl, NodeAt(6, 7));
+        Assert.Equal(2, owl.HitPoint);
+    }
+
+    // Level 10: the greens at (1,6)-(2,7) hit the mole in its hole at (3,7), which loses one of
+    // its two hit points and stays.
+    [Fact]
+    public void MolesStayInTheirHoleAndTakeNeighbourHits()
+    {
+        GameMain main = Play(10);
+        PuzzleNodeInstance mole = NodeAt(3, 7);
+        Assert.Equal(2, mole.HitPoint);
+
+        TapAndSettle(2, 7);
+        Assert.Same(mole, NodeAt(3, 7));
+        Assert.Equal(1, mole.HitPoint);
+        Assert.Equal(1, main.Level.GetTargetCounter(GameMain.TargetType.Mole));
+    }
+
+    // Level 10: dirt lies under (1,6), (3,6) and (5,6); popping the greens on (5,6) cleans one,
+    // popping the greens on (1,6) another.
+    [Fact]
+    public void DirtIsCleanedByPoppingThePieceOnIt()
+    {
+        GameMain main = Play(10);
+        Assert.Equal(3, main.Level.GetTargetCounter(GameMain.TargetType.Dirty));
+
+        TapAndSettle(6, 6);
+        Assert.Equal(2, main.Level.GetTargetCounter(GameMain.TargetType.Dirty));
+
+        TapAndSettle(2, 7);
+        Assert.Equal(1, main.Level.GetTargetCounter(GameMain.TargetType.Dirty));
+    }
+
+    // Level 8: the reds at (4,7)-(5,7) and (5,6) touch the plant's front cell (3,7); the plant
+    // loses one of its four cells and stays.
+    [Fact]
+    public void PlantsLoseOneCellPerHit()
+    {
+        Play(8);
+        PuzzleNodeInstance plant = NodeAt(0, 7);
+        Assert.Equal(4, plant.HitPoint);
+
+        TapAndSettle(5, 7);
+        Assert.Same(plant, NodeAt(0, 7));
+        Assert.Equal(3, plant.HitPoint);
+    }
+
+    // Level 8: the rocket at (6,6) lists green, blue and purple; the reds at (4,7)-(5,7) and (5,6)
+    // beside two of its cells do not hit it.
+    [Fact]
+    public void RocketsAreHitOnlyByTheirListedColours()
+    {
+        Play(8);
+        PuzzleNodeRocket rocket = (PuzzleNodeRocket)NodeAt(6, 6);
+        PuzzleNodeInstance.NodeValue[] listed = { PuzzleNodeInstance.NodeValue.Green, PuzzleNodeInstance.NodeValue.Blue, PuzzleNodeInstance.NodeValue.Purple };
+        Assert.Equal(listed, rocket.ValidValues);
+        PuzzleNodeInstance red = NodeAt(5, 6);
+
+        TapAndSettle(5, 7);
+        Assert.False(OnBoard(red));
+        Assert.Same(rocket, NodeAt(6, 6));
+        Assert.Equal(3, rocket.HitPoint);
+        Assert.Equal(listed, rocket.ValidValues);
+    }
 }
