@@ -463,7 +463,9 @@ public class PuzzleModelTests
     }
 
     // Level 8: the rocket at (6,6) lists green, blue and purple; the reds at (4,7)-(5,7) and (5,6)
-    // beside two of its cells do not hit it.
+    // beside two of its cells do not hit it. The line item at (7,5) then clears row 5, which drops
+    // a blue onto (5,5) above the blue at (5,6); that blue pair beside the rocket crosses blue off
+    // its list and the rocket stays on the board for its other two colours.
     [Fact]
     public void RocketsAreHitOnlyByTheirListedColours()
     {
@@ -478,5 +480,16 @@ public class PuzzleModelTests
         Assert.Same(rocket, NodeAt(6, 6));
         Assert.Equal(3, rocket.HitPoint);
         Assert.Equal(listed, rocket.ValidValues);
+
+        TapAndSettle(7, 5);
+        Assert.Equal(PuzzleNodeInstance.NodeValue.Blue, NodeAt(5, 5).Value);
+        Assert.Equal(PuzzleNodeInstance.NodeValue.Blue, NodeAt(5, 6).Value);
+        Assert.Same(rocket, NodeAt(6, 6));
+        Assert.Equal(3, rocket.HitPoint);
+
+        TapAndSettle(5, 6);
+        Assert.Same(rocket, NodeAt(6, 6));
+        Assert.Equal(2, rocket.HitPoint);
+        Assert.Equal(new[] { PuzzleNodeInstance.NodeValue.Green, PuzzleNodeInstance.NodeValue.Purple }, rocket.ValidValues);
     }
 }
