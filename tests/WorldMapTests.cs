@@ -118,4 +118,18 @@ public class WorldMapTests
         UserStatusManager.Instance.SetUnlockWorld(3);
         Assert.False(GameMenuMain.Instance.NeedUnlockEnteringMap(45));
     }
+
+    [Fact]
+    public void APickedBoosterIsPlacedOnTheBoardAndUsedUp()
+    {
+        StartMap(0, 0);
+        UserItemManager.Instance.AddItem(402, 1);
+        EnterFirstWorld();
+        Click("GameMenuMain/WorldView/LevelRoot/Level1");
+        Click("GameMenuMain/root/LoadLevelView(Clone)/Panel/Boost402");
+        Click("GameMenuMain/root/LoadLevelView(Clone)/Panel/Play");
+        EngineLoop.Run(3f);
+        Assert.Equal(0, UserItemManager.Instance.GetCount(402));
+        Get("PuzzleNodeItemArea3");
+    }
 }
