@@ -13,10 +13,6 @@ public class StartViewsTests
     static void Launch(string save)
     {
         GameFixture.Restart(save);
-        UserStatusManager.bFirstTimeInLoading = true;
-        UserStatusManager.bShowWeekEndSale = false;
-        UserStatusManager.bShowExclusive = false;
-        GameLevelManager.Instance.HaveSeenFBConnect = false;
         EngineLoop.LoadScene("GameInitLoading");
         for (int i = 0; i < 450 && Get("GameInitLoading/Content") == null; i++)
         {
