@@ -366,15 +366,20 @@ public class PuzzleModelTests
         Assert.Equal(24, main.Level.GetLimitCounter(GameMain.LimitType.Move));
     }
 
-    // Level 7: gum at (4,6) is hit by a group of any colour beside it: the blues at (5,5)-(5,6).
+    // Level 7: gum at (4,6) is hit by a group of any colour beside it: the blues at (5,5)-(5,6)
+    // leave it stuck with one hit point, the greens at (3,5)-(4,5) clear it.
     [Fact]
-    public void GumIsHitByAnyGroupBesideIt()
+    public void GumTakesTwoHitsFromAnyGroupBesideIt()
     {
         Play(7);
         PuzzleNodeInstance gum = NodeAt(4, 6);
         Assert.Equal(PuzzleNodeInstance.NodeType.Gum, gum.Type);
 
         TapAndSettle(5, 6);
+        Assert.Same(gum, NodeAt(4, 6));
+        Assert.Equal(1, gum.HitPoint);
+
+        TapAndSettle(4, 5);
         Assert.False(OnBoard(gum));
     }
 
