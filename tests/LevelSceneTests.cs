@@ -400,7 +400,7 @@ public class LevelSceneTests
     }
 
     // Out of moves on an event level and the +5 refused: the event's fail view tells the flowers
-    // still missing for the first reward (1000).
+    // still missing for the first reward (5000).
     [Fact]
     public void ASunflowerLevelLostShowsTheEventFailView()
     {
@@ -411,7 +411,7 @@ public class LevelSceneTests
         EngineLoop.Click(Get("PlusStepView/Close"));
 
         Assert.True(RunUntil(() => Get("HiliteLayer/SunflowerFailView(Clone)/Panel/Close") != null, 15f), "no fail view; " + EngineLoop.LastError);
-        Assert.Equal("1000", TextOf("HiliteLayer/SunflowerFailView(Clone)/Panel/flowerText"));
+        Assert.Equal("5000", TextOf("HiliteLayer/SunflowerFailView(Clone)/Panel/flowerText"));
         Assert.Null(Get("PuzzleGameFail"));
         Assert.Equal(0, UserStatusManager.Instance.GetSunflowerProgress());
     }
