@@ -340,6 +340,27 @@ public class LevelSceneTests
         Assert.Equal(2, UserItemManager.Instance.GetCount(4));
     }
 
+    // No life left for a retry: the refill view's ask-friends signs in, and a player none of whose
+    // friends plays gets the friend view's invite, which reopens it in invite mode.
+    [Fact]
+    public void AskingFriendsForLivesOffersTheInviteWhenNoFriendPlays()
+    {
+        StartLevelOne();
+        UserItemManager.Instance.TryRemoveItem(4, UserItemManager.Instance.GetCount(4));
+        EngineLoop.Click(Get("puzzleHub/pauseButton"));
+        Assert.True(RunUntil(() => Get("HiliteLayer/SettingView1(Clone)/Panel/RetryGroup/Retry") != null && Get("HiliteLayer/SettingView1(Clone)/Panel/RetryGroup/Retry").GetComponent<Button>().enabled, 5f), "no settings; " + EngineLoop.LastError);
+        EngineLoop.Click(Get("HiliteLayer/SettingView1(Clone)/Panel/RetryGroup/Retry"));
+        Assert.True(RunUntil(() => Get("HiliteLayer/RestoreLifeView/Panel/AskFriends") != null && Get("HiliteLayer/RestoreLifeView/Panel/AskFriends").GetComponent<Button>().enabled, 5f), "no refill view; " + EngineLoop.LastError);
+
+        EngineLoop.Click(Get("HiliteLayer/RestoreLifeView/Panel/AskFriends"));
+        Assert.True(RunUntil(() => Get("HiliteLayer/FriendHelpView/Panel/inviteGroup/Invite") != null && Get("HiliteLayer/FriendHelpView/Panel/inviteGroup/Invite").GetComponent<Button>().enabled, 5f), "no friend view; " + EngineLoop.LastError);
+        Assert.True(Facebook.Unity.FB.IsLoggedIn);
+        Assert.NotNull(Get("HiliteLayer/FriendHelpView/Panel/warningText"));
+        EngineLoop.Click(Get("HiliteLayer/FriendHelpView/Panel/inviteGroup/Invite"));
+        Assert.True(RunUntil(() => Get("HiliteLayer/FriendHelpView/Panel/title") != null, 5f), "no invite; " + EngineLoop.LastError);
+        Assert.Equal("Invite_Friend_Des", TextOf("HiliteLayer/FriendHelpView/Panel/title"));
+    }
+
     // With no hammer left, the hammer offers three for coins at the item's price.
     [Fact]
     public void WithNoHammerLeftTheHammerBuysThreeForCoins()
