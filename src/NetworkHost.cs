@@ -187,6 +187,11 @@ public class NetworkHost : Singleton<NetworkHost>
         {
             CitrusEventManager.instance.Raise(new ShowAskForStaminaEvent());
         }
+        else if (mLogInPlace == FacebookLogInPlace.AskForUnlock && GameMenuMain.Instance != null)
+        {
+            // The unlock view kept the world index for the ask that follows the login.
+            GameMenuMain.Instance.ShowFriendHelpView(UIFriendHelpView.FriendHelpMode.AskForUnlockWorld, mLogInWorldIndex);
+        }
         GameDebug.Log("Facebook login done at " + mLogInPlace + " " + mLogInWorldIndex);
         mLogInPlace = FacebookLogInPlace.None;
         mLogInWorldIndex = -1;

@@ -93,6 +93,17 @@ public class WorldMapTests
         Assert.Null(EngineLoop.Find("GameMenuMain/WorldView"));
     }
 
+    // Signed out, asking friends for the unlock signs in first and then opens the friend view.
+    [Fact]
+    public void AskingFriendsForTheUnlockSignsInAndOpensTheFriendView()
+    {
+        Facebook.Unity.FB.LogOut();
+        StartMap(45, 0);
+        Click("GameMenuMain/root/UnlockWorldView(Clone)/Panel/AskFriends");
+        Get("GameMenuMain/root/FriendHelpView/Panel/inviteGroup/Invite");
+        Assert.True(Facebook.Unity.FB.IsLoggedIn);
+    }
+
     [Fact]
     public void AGainedSkinShowsItsNameInTheSkinCollectionUntilClosed()
     {
