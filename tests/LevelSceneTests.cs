@@ -235,6 +235,41 @@ public class LevelSceneTests
         Assert.Null(Get("PuzzleGameEndUI"));
     }
 
+    // Next after a win that brings the cleared levels to a rating level (8) offers the rating in
+    // place of the next level; Rate earns its coins, and the next level opens after.
+    [Fact]
+    public void NextAtARatingLevelOffersTheRatingWhoseRateEarnsCoins()
+    {
+        WinLevelOne();
+        // The start scene, which this test skips, registers the menu pool with the reward popup.
+        PoolManager.Init(Resources.Load("Pool/PoolMenu") as GameObject);
+        UserStatusManager.Instance.TryToSetClearedLevel(8);
+        int coins = UserItemManager.Instance.GetCount(1);
+        EngineLoop.Click(Get("PuzzleGameEndUI/Next"));
+        Assert.True(RunUntil(() => Get("HiliteLayer/RatingView(Clone)/Panel/Rate") != null && Get("HiliteLayer/RatingView(Clone)/Panel/Rate").GetComponent<Button>().enabled, 10f), "no rating; " + EngineLoop.LastError);
+
+        EngineLoop.Click(Get("HiliteLayer/RatingView(Clone)/Panel/Rate"));
+        Assert.True(RunUntil(() => Get("HiliteLayer/CommonPopUpView/Close") != null, 10f), "no reward; " + EngineLoop.LastError);
+        Assert.Equal(coins + 25, UserItemManager.Instance.GetCount(1));
+        EngineLoop.Click(Get("HiliteLayer/CommonPopUpView/Close"));
+        Assert.True(RunUntil(() => GameMain.Instance != null && GameMain.Instance.CanPlayerClick(), 20f), "no next level; " + EngineLoop.LastError);
+        Assert.Equal("Lv.9", TextOf("puzzleHub/LevelNumber"));
+    }
+
+    // Next after the last level: the finish-all view says so, and closing it returns to the start.
+    [Fact]
+    public void NextAfterTheLastLevelShowsTheFinishAllView()
+    {
+        WinLevelOne();
+        UserStatusManager.Instance.TryToSetClearedLevel(GameLevelManager.Instance.GetLevelCount());
+        EngineLoop.Click(Get("PuzzleGameEndUI/Next"));
+        Assert.True(RunUntil(() => Get("HiliteLayer/FinishAllLevelView(Clone)/Panel/Close") != null && Get("HiliteLayer/FinishAllLevelView(Clone)/Panel/Close").GetComponent<Button>().enabled, 10f), "no finish view; " + EngineLoop.LastError);
+        Assert.StartsWith("Memorable moment!", TextOf("HiliteLayer/FinishAllLevelView(Clone)/Panel/infoText"));
+
+        EngineLoop.Click(Get("HiliteLayer/FinishAllLevelView(Clone)/Panel/Close"));
+        Assert.True(RunUntil(() => EngineLoop.Find("GameInitLoading") != null, 20f), "no start screen; " + EngineLoop.LastError);
+    }
+
     // Level 1 with one move left, spent on a group that is not red: the +5 offer opens.
     static GameMain RunOutOfMoves(int coins)
     {
