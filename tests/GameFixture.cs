@@ -14,6 +14,8 @@ static class GameFixture
     {
         string save = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(save);
+        // A fresh device: nobody signed in to Facebook.
+        Facebook.Unity.FB.LogOut();
         Restart(save);
         return save;
     }

@@ -97,7 +97,6 @@ public class WorldMapTests
     [Fact]
     public void AskingFriendsForTheUnlockSignsInAndOpensTheFriendView()
     {
-        Facebook.Unity.FB.LogOut();
         StartMap(45, 0);
         Click("GameMenuMain/root/UnlockWorldView(Clone)/Panel/AskFriends");
         Get("GameMenuMain/root/FriendHelpView/Panel/inviteGroup/Invite");
