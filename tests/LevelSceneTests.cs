@@ -256,6 +256,31 @@ public class LevelSceneTests
         Assert.Equal("Lv.9", TextOf("puzzleHub/LevelNumber"));
     }
 
+    // The other offers in place of the next level: at a remove-ads level (12) the offer opens the
+    // coin shop; at a page-like level (14) liking earns coins once the game comes back.
+    [Fact]
+    public void NextAtAnAdsOrLikeLevelOffersTheShopOrThePage()
+    {
+        WinLevelOne();
+        UserStatusManager.Instance.TryToSetClearedLevel(12);
+        EngineLoop.Click(Get("PuzzleGameEndUI/Next"));
+        Assert.True(RunUntil(() => Get("HiliteLayer/NoAdsView(Clone)/Panel/Shop") != null && Get("HiliteLayer/NoAdsView(Clone)/Panel/Shop").GetComponent<Button>().enabled, 10f), "no ads offer; " + EngineLoop.LastError);
+        EngineLoop.Click(Get("HiliteLayer/NoAdsView(Clone)/Panel/Shop"));
+        Assert.True(RunUntil(() => Get("HiliteLayer/DiamondView") != null, 5f), "no shop; " + EngineLoop.LastError);
+
+        WinLevelOne();
+        PoolManager.Init(Resources.Load("Pool/PoolMenu") as GameObject);
+        UserStatusManager.Instance.TryToSetClearedLevel(14);
+        int coins = UserItemManager.Instance.GetCount(1);
+        EngineLoop.Click(Get("PuzzleGameEndUI/Next"));
+        Assert.True(RunUntil(() => Get("HiliteLayer/FBLikeView(Clone)/Panel/Like") != null && Get("HiliteLayer/FBLikeView(Clone)/Panel/Like").GetComponent<Button>().enabled, 10f), "no like offer; " + EngineLoop.LastError);
+        EngineLoop.Click(Get("HiliteLayer/FBLikeView(Clone)/Panel/Like"));
+        EngineLoop.Pause(true);
+        EngineLoop.Pause(false);
+        Assert.True(RunUntil(() => Get("HiliteLayer/CommonPopUpView/Close") != null, 10f), "no reward; " + EngineLoop.LastError);
+        Assert.Equal(coins + 25, UserItemManager.Instance.GetCount(1));
+    }
+
     // Next after the last level: the finish-all view says so, and closing it returns to the start.
     [Fact]
     public void NextAfterTheLastLevelShowsTheFinishAllView()
