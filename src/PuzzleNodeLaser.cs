@@ -4,12 +4,11 @@ using System.Collections.Generic;
 /// Fixed laser: HitPoint holds its firing direction (1 up, 2 down, 3 left, 4 right). It is only
 /// fired by the scene (a self pop) and stays on the board after firing.
 /// </summary>
-public class PuzzleNodeLaser : PuzzleNodeInstance
+public class PuzzleNodeLaser : PuzzleNodeFixed
 {
     public PuzzleNodeLaser(NodeKey key, PuzzleBlock block, List<PuzzleBlock> subBlocks)
         : base(key, block, subBlocks)
     {
-        Value = NodeValue.None;
     }
 
     public override bool Popable(PuzzlePoppingMethod popMethod)
@@ -24,38 +23,8 @@ public class PuzzleNodeLaser : PuzzleNodeInstance
     {
     }
 
-    public override bool CanPopNeighbour(PuzzlePoppingMethod popMethod)
-    {
-        return false;
-    }
-
-    public override bool CanDrop()
-    {
-        return false;
-    }
-
-    public override bool CanGenerateItem()
-    {
-        return false;
-    }
-
-    public override bool IsNormalNode()
-    {
-        return false;
-    }
-
-    public override bool IsSpeciallyNode()
-    {
-        return true;
-    }
-
     public override bool CanLockBelt()
     {
         return true;
-    }
-
-    public override bool ContinuousTo(PuzzleNodeInstance node)
-    {
-        return false;
     }
 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// Sleeping owl: the first hit wakes it, the last sends it away. An awake owl that is not hit
 /// again before the turn ends falls back asleep with its hit points restored.
 /// </summary>
-public class PuzzleNodeOwl : PuzzleNodeInstance
+public class PuzzleNodeOwl : PuzzleNodeFixed
 {
     private const int OwlHitPoint = 2;
 
@@ -18,7 +18,6 @@ public class PuzzleNodeOwl : PuzzleNodeInstance
     {
         HitPoint = key.Prop.HitPoint > 0 ? key.Prop.HitPoint : OwlHitPoint;
         mMaxHitPoint = HitPoint;
-        Value = NodeValue.None;
     }
 
     public override void Pop(PuzzlePoppingMethod popMethod)
@@ -41,35 +40,5 @@ public class PuzzleNodeOwl : PuzzleNodeInstance
     public override bool PoppableByNeighbour(PuzzlePoppingMethod popMethod)
     {
         return Popable(popMethod);
-    }
-
-    public override bool CanPopNeighbour(PuzzlePoppingMethod popMethod)
-    {
-        return false;
-    }
-
-    public override bool CanDrop()
-    {
-        return false;
-    }
-
-    public override bool CanGenerateItem()
-    {
-        return false;
-    }
-
-    public override bool IsNormalNode()
-    {
-        return false;
-    }
-
-    public override bool IsSpeciallyNode()
-    {
-        return true;
-    }
-
-    public override bool ContinuousTo(PuzzleNodeInstance node)
-    {
-        return false;
     }
 }
