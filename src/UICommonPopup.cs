@@ -33,25 +33,7 @@ public class UICommonPopup : UIMoveAnimationView
     {
         textGroup.SetActive(false);
         rewardGroup.SetActive(true);
-        for (int i = 0; i < itemIds.Count; ++i)
-        {
-            GameObject cell;
-            if (i < rewardGrid.childCount)
-            {
-                cell = rewardGrid.GetChild(i).gameObject;
-            }
-            else
-            {
-                cell = Instantiate(rewardPrefab);
-                cell.transform.SetParent(rewardGrid, false);
-            }
-            cell.SetActive(true);
-            cell.GetComponent<UIReward>().UpdateInformation(itemIds[i], itemCounts[i]);
-        }
-        for (int i = itemIds.Count; i < rewardGrid.childCount; ++i)
-        {
-            rewardGrid.GetChild(i).gameObject.SetActive(false);
-        }
+        UIReward.ShowInGrid(rewardGrid, rewardPrefab, itemIds, itemCounts);
         bool bTip = tipIndex > 0 && tipIndex < tips.Count;
         tipText.gameObject.SetActive(bTip);
         tipText.text = bTip ? ScriptLocalization.Get(tips[tipIndex]) : string.Empty;

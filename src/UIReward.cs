@@ -39,6 +39,33 @@ public class UIReward : MonoBehaviour
 		}
     }
 
+    /// <summary>
+    /// One active cell per reward in the grid: cells already there are reused, missing ones are
+    /// made from the prefab, and the cells left over are hidden.
+    /// </summary>
+    public static void ShowInGrid( Transform grid, GameObject prefab, IList<int> ids, IList<int> counts )
+    {
+        for( int i = 0; i < ids.Count; ++i )
+        {
+            GameObject cell;
+            if( i < grid.childCount )
+            {
+                cell = grid.GetChild( i ).gameObject;
+            }
+            else
+            {
+                cell = Instantiate( prefab );
+                cell.transform.SetParent( grid, false );
+            }
+            cell.SetActive( true );
+            cell.GetComponent<UIReward>().UpdateInformation( ids[i], counts[i] );
+        }
+        for( int i = ids.Count; i < grid.childCount; ++i )
+        {
+            grid.GetChild( i ).gameObject.SetActive( false );
+        }
+    }
+
     public void UpdateInformation( int id, int count )
     {
 		MyReward reward = new MyReward();
