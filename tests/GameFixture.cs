@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using GameDataEditor;
+using MiniJSON;
 using UnityEngine;
+using Xunit;
 
 // Starts the stand-in engine on the project's Assets folder, as a new process would start the game.
 static class GameFixture
@@ -43,6 +47,20 @@ static class GameFixture
         UserStatusManager.bShowExclusive = false;
         UserStatusManager.currentDiamondStatus = UserStatusManager.DiamondStatus.unknown;
         UserStatusManager.currentWeeklyStatus = UserStatusManager.WeeklyCardStatus.none;
+    }
+
+    // The game data from the local bundles: the game table names the bundle that holds it.
+    public static void LoadGameData()
+    {
+        AssetBundle tables = LocalBundle("gametable");
+        Dictionary<string, object> assetMap = Json.Deserialize(tables.LoadAsset<TextAsset>("GameAssetTable").text) as Dictionary<string, object>;
+        TextAsset data = LocalBundle((string)assetMap["assets/abbundlesource/gde_data"]).LoadAsset<TextAsset>("gde_data");
+        Assert.True(GDEDataManager.Init(data, false));
+    }
+
+    static AssetBundle LocalBundle(string name)
+    {
+        return new WWW(Path.Combine(Path.Combine(Application.streamingAssetsPath, "AssetBundles"), name)).assetBundle;
     }
 
     // The project's Assets folder, beside the tests folder this file was built from.

@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using GameDataEditor;
-using MiniJSON;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -29,10 +26,7 @@ public class LevelSceneTests
         {
             GameFixture.Start();
         }
-        AssetBundle tables = LocalBundle("gametable");
-        Dictionary<string, object> assetMap = Json.Deserialize(tables.LoadAsset<TextAsset>("GameAssetTable").text) as Dictionary<string, object>;
-        TextAsset data = LocalBundle((string)assetMap["assets/abbundlesource/gde_data"]).LoadAsset<TextAsset>("gde_data");
-        Assert.True(GDEDataManager.Init(data, false));
+        GameFixture.LoadGameData();
         NetworkHost.Instance.iapController.Init();
         UserStatusManager.Instance.SetLastVisitedLevel(1);
         GameLevelManager.Instance.GoLevelItems.AddRange(startBoosters);
@@ -41,11 +35,6 @@ public class LevelSceneTests
         EngineLoop.LoadScene("GameMain");
         EngineLoop.Run(3f);
         return GameMain.Instance;
-    }
-
-    static AssetBundle LocalBundle(string name)
-    {
-        return new WWW(Path.Combine(Path.Combine(Application.streamingAssetsPath, "AssetBundles"), name)).assetBundle;
     }
 
     static PuzzleNodeInstance NodeAt(int x, int y)

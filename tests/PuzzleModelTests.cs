@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using GameDataEditor;
-using MiniJSON;
 using UnityEngine;
 using Xunit;
 
@@ -13,20 +10,12 @@ public class PuzzleModelTests
     static GameMain Play(int level)
     {
         GameFixture.Start();
-        AssetBundle tables = LocalBundle("gametable");
-        Dictionary<string, object> assetMap = Json.Deserialize(tables.LoadAsset<TextAsset>("GameAssetTable").text) as Dictionary<string, object>;
-        TextAsset data = LocalBundle((string)assetMap["assets/abbundlesource/gde_data"]).LoadAsset<TextAsset>("gde_data");
-        Assert.True(GDEDataManager.Init(data, false));
+        GameFixture.LoadGameData();
         UserStatusManager.Instance.SetLastVisitedLevel(level);
         EngineLoop.LoadScene("GameMain");
         Settle();
         Assert.Equal(level, GameMain.Instance.Level.Id);
         return GameMain.Instance;
-    }
-
-    static AssetBundle LocalBundle(string name)
-    {
-        return new WWW(Path.Combine(Path.Combine(Application.streamingAssetsPath, "AssetBundles"), name)).assetBundle;
     }
 
     static PuzzleNodeInstance NodeAt(int x, int y)
