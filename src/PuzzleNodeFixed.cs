@@ -2,7 +2,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// A colourless piece that stays in its cell: it does not fall, join a group, hit its neighbours
-/// or turn into an item. The mole, the laser and the owl build on it.
+/// or turn into an item. The mole, the laser, the owl and the extra cells of multi-cell pieces build
+/// on it.
 /// </summary>
 public class PuzzleNodeFixed : PuzzleNodeInstance
 {

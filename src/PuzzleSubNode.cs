@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Fills one extra cell of a multi-cell piece; every hit on it goes to the piece that holds it.
 /// </summary>
-public class PuzzleSubNode : PuzzleNodeInstance
+public class PuzzleSubNode : PuzzleNodeFixed
 {
     private PuzzleNodeInstance mHolder;
     private int mIndex;
@@ -14,7 +14,6 @@ public class PuzzleSubNode : PuzzleNodeInstance
     {
         mHolder = holder;
         mIndex = idx;
-        Value = NodeValue.None;
     }
 
     public override bool CanPop(PuzzlePoppingMethod popMethod)
@@ -42,11 +41,6 @@ public class PuzzleSubNode : PuzzleNodeInstance
         return mHolder.CanPoppedByNeighbour(popMethod);
     }
 
-    public override bool CanPopNeighbour(PuzzlePoppingMethod popMethod)
-    {
-        return false;
-    }
-
     public override void DoDamage(int d)
     {
         mHolder.DoDamage(d);
@@ -57,16 +51,6 @@ public class PuzzleSubNode : PuzzleNodeInstance
         return mHolder.CanBePopped();
     }
 
-    public override bool CanDrop()
-    {
-        return false;
-    }
-
-    public override bool CanGenerateItem()
-    {
-        return false;
-    }
-
     public override bool CanLockBelt()
     {
         return mHolder.CanLockBelt();
@@ -75,21 +59,6 @@ public class PuzzleSubNode : PuzzleNodeInstance
     public override bool CanBlockProp()
     {
         return mHolder.CanBlockProp();
-    }
-
-    public override bool IsNormalNode()
-    {
-        return false;
-    }
-
-    public override bool IsSpeciallyNode()
-    {
-        return true;
-    }
-
-    public override bool ContinuousTo(PuzzleNodeInstance node)
-    {
-        return false;
     }
 
     public override bool IsOccupiedNode(int index = 0)
