@@ -152,6 +152,12 @@ public class LevelSceneTests
         return EngineLoop.Find("GameMain/" + path);
     }
 
+    // The button there is open and takes presses (popups turn theirs off while they move in).
+    static bool Pressable(string path)
+    {
+        return Get(path) != null && Get(path).GetComponent<Button>().enabled;
+    }
+
     static string TextOf(string path)
     {
         return Get(path).GetComponent<Text>().text;
@@ -235,7 +241,7 @@ public class LevelSceneTests
         UserStatusManager.Instance.TryToSetClearedLevel(8);
         int coins = UserItemManager.Instance.GetCount(1);
         EngineLoop.Click(Get("PuzzleGameEndUI/Next"));
-        Assert.True(RunUntil(() => Get("HiliteLayer/RatingView(Clone)/Panel/Rate") != null && Get("HiliteLayer/RatingView(Clone)/Panel/Rate").GetComponent<Button>().enabled, 10f), "no rating; " + EngineLoop.LastError);
+        Assert.True(RunUntil(() => Pressable("HiliteLayer/RatingView(Clone)/Panel/Rate"), 10f), "no rating; " + EngineLoop.LastError);
 
         EngineLoop.Click(Get("HiliteLayer/RatingView(Clone)/Panel/Rate"));
         Assert.True(RunUntil(() => Get("HiliteLayer/CommonPopUpView/Close") != null, 10f), "no reward; " + EngineLoop.LastError);
@@ -253,7 +259,7 @@ public class LevelSceneTests
         WinLevelOne();
         UserStatusManager.Instance.TryToSetClearedLevel(12);
         EngineLoop.Click(Get("PuzzleGameEndUI/Next"));
-        Assert.True(RunUntil(() => Get("HiliteLayer/NoAdsView(Clone)/Panel/Shop") != null && Get("HiliteLayer/NoAdsView(Clone)/Panel/Shop").GetComponent<Button>().enabled, 10f), "no ads offer; " + EngineLoop.LastError);
+        Assert.True(RunUntil(() => Pressable("HiliteLayer/NoAdsView(Clone)/Panel/Shop"), 10f), "no ads offer; " + EngineLoop.LastError);
         EngineLoop.Click(Get("HiliteLayer/NoAdsView(Clone)/Panel/Shop"));
         Assert.True(RunUntil(() => Get("HiliteLayer/DiamondView") != null, 5f), "no shop; " + EngineLoop.LastError);
 
@@ -262,7 +268,7 @@ public class LevelSceneTests
         UserStatusManager.Instance.TryToSetClearedLevel(14);
         int coins = UserItemManager.Instance.GetCount(1);
         EngineLoop.Click(Get("PuzzleGameEndUI/Next"));
-        Assert.True(RunUntil(() => Get("HiliteLayer/FBLikeView(Clone)/Panel/Like") != null && Get("HiliteLayer/FBLikeView(Clone)/Panel/Like").GetComponent<Button>().enabled, 10f), "no like offer; " + EngineLoop.LastError);
+        Assert.True(RunUntil(() => Pressable("HiliteLayer/FBLikeView(Clone)/Panel/Like"), 10f), "no like offer; " + EngineLoop.LastError);
         EngineLoop.Click(Get("HiliteLayer/FBLikeView(Clone)/Panel/Like"));
         EngineLoop.Pause(true);
         EngineLoop.Pause(false);
@@ -277,7 +283,7 @@ public class LevelSceneTests
         WinLevelOne();
         UserStatusManager.Instance.TryToSetClearedLevel(GameLevelManager.Instance.GetLevelCount());
         EngineLoop.Click(Get("PuzzleGameEndUI/Next"));
-        Assert.True(RunUntil(() => Get("HiliteLayer/FinishAllLevelView(Clone)/Panel/Close") != null && Get("HiliteLayer/FinishAllLevelView(Clone)/Panel/Close").GetComponent<Button>().enabled, 10f), "no finish view; " + EngineLoop.LastError);
+        Assert.True(RunUntil(() => Pressable("HiliteLayer/FinishAllLevelView(Clone)/Panel/Close"), 10f), "no finish view; " + EngineLoop.LastError);
         Assert.StartsWith("Memorable moment!", TextOf("HiliteLayer/FinishAllLevelView(Clone)/Panel/infoText"));
 
         EngineLoop.Click(Get("HiliteLayer/FinishAllLevelView(Clone)/Panel/Close"));
@@ -291,7 +297,7 @@ public class LevelSceneTests
         UserItemManager.Instance.AddItem(1, coins - UserItemManager.Instance.GetCount(1));
         main.AddMoveStep(19);
         TapGroup(PuzzleNodeInstance.NodeValue.Red, true);
-        Assert.True(RunUntil(() => Get("PlusStepView/AddStep") != null && Get("PlusStepView/AddStep").GetComponent<Button>().enabled, 15f), "no +5 offer; " + EngineLoop.LastError);
+        Assert.True(RunUntil(() => Pressable("PlusStepView/AddStep"), 15f), "no +5 offer; " + EngineLoop.LastError);
         return main;
     }
 
@@ -329,7 +335,7 @@ public class LevelSceneTests
         Assert.Equal(0, UserItemManager.Instance.GetCount(1));
 
         EngineLoop.Click(Get("PlusStepView/Close"));
-        Assert.True(RunUntil(() => Get("PuzzleGameFail/Retry") != null && Get("PuzzleGameFail/Retry").GetComponent<Button>().enabled, 15f), "no fail screen; " + EngineLoop.LastError);
+        Assert.True(RunUntil(() => Pressable("PuzzleGameFail/Retry"), 15f), "no fail screen; " + EngineLoop.LastError);
         Assert.Equal("Level 1", TextOf("PuzzleGameFail/LoseComment"));
         EngineLoop.Click(Get("PuzzleGameFail/Retry"));
 
@@ -343,7 +349,7 @@ public class LevelSceneTests
     {
         RunOutOfMoves(0);
         EngineLoop.Click(Get("PlusStepView/Close"));
-        Assert.True(RunUntil(() => Get("PuzzleGameFail/Close") != null && Get("PuzzleGameFail/Close").GetComponent<Button>().enabled, 15f), "no fail screen; " + EngineLoop.LastError);
+        Assert.True(RunUntil(() => Pressable("PuzzleGameFail/Close"), 15f), "no fail screen; " + EngineLoop.LastError);
 
         EngineLoop.Click(Get("PuzzleGameFail/Close"));
 
@@ -359,7 +365,7 @@ public class LevelSceneTests
     {
         StartLevelOne();
         EngineLoop.Click(Get("puzzleHub/pauseButton"));
-        Assert.True(RunUntil(() => Get("HiliteLayer/SettingView1(Clone)/Panel/QuitGroup/Quit") != null && Get("HiliteLayer/SettingView1(Clone)/Panel/QuitGroup/Quit").GetComponent<Button>().enabled, 5f), "no settings; " + EngineLoop.LastError);
+        Assert.True(RunUntil(() => Pressable("HiliteLayer/SettingView1(Clone)/Panel/QuitGroup/Quit"), 5f), "no settings; " + EngineLoop.LastError);
 
         EngineLoop.Click(Get("HiliteLayer/SettingView1(Clone)/Panel/MusicGroup/MusicOn"));
         EngineLoop.Click(Get("HiliteLayer/SettingView1(Clone)/Panel/SoundGroup/SoundOn"));
@@ -380,7 +386,7 @@ public class LevelSceneTests
         Tap(3, 1);
         Assert.True(RunUntil(() => main.CanPlayerClick(), 10f));
         EngineLoop.Click(Get("puzzleHub/pauseButton"));
-        Assert.True(RunUntil(() => Get("HiliteLayer/SettingView1(Clone)/Panel/RetryGroup/Retry") != null && Get("HiliteLayer/SettingView1(Clone)/Panel/RetryGroup/Retry").GetComponent<Button>().enabled, 5f), "no settings; " + EngineLoop.LastError);
+        Assert.True(RunUntil(() => Pressable("HiliteLayer/SettingView1(Clone)/Panel/RetryGroup/Retry"), 5f), "no settings; " + EngineLoop.LastError);
 
         EngineLoop.Click(Get("HiliteLayer/SettingView1(Clone)/Panel/RetryGroup/Retry"));
 
@@ -397,12 +403,12 @@ public class LevelSceneTests
         StartLevelOne();
         UserItemManager.Instance.TryRemoveItem(4, UserItemManager.Instance.GetCount(4));
         EngineLoop.Click(Get("puzzleHub/pauseButton"));
-        Assert.True(RunUntil(() => Get("HiliteLayer/SettingView1(Clone)/Panel/RetryGroup/Retry") != null && Get("HiliteLayer/SettingView1(Clone)/Panel/RetryGroup/Retry").GetComponent<Button>().enabled, 5f), "no settings; " + EngineLoop.LastError);
+        Assert.True(RunUntil(() => Pressable("HiliteLayer/SettingView1(Clone)/Panel/RetryGroup/Retry"), 5f), "no settings; " + EngineLoop.LastError);
         EngineLoop.Click(Get("HiliteLayer/SettingView1(Clone)/Panel/RetryGroup/Retry"));
-        Assert.True(RunUntil(() => Get("HiliteLayer/RestoreLifeView/Panel/AskFriends") != null && Get("HiliteLayer/RestoreLifeView/Panel/AskFriends").GetComponent<Button>().enabled, 5f), "no refill view; " + EngineLoop.LastError);
+        Assert.True(RunUntil(() => Pressable("HiliteLayer/RestoreLifeView/Panel/AskFriends"), 5f), "no refill view; " + EngineLoop.LastError);
 
         EngineLoop.Click(Get("HiliteLayer/RestoreLifeView/Panel/AskFriends"));
-        Assert.True(RunUntil(() => Get("HiliteLayer/FriendHelpView/Panel/inviteGroup/Invite") != null && Get("HiliteLayer/FriendHelpView/Panel/inviteGroup/Invite").GetComponent<Button>().enabled, 5f), "no friend view; " + EngineLoop.LastError);
+        Assert.True(RunUntil(() => Pressable("HiliteLayer/FriendHelpView/Panel/inviteGroup/Invite"), 5f), "no friend view; " + EngineLoop.LastError);
         Assert.True(Facebook.Unity.FB.IsLoggedIn);
         Assert.NotNull(Get("HiliteLayer/FriendHelpView/Panel/warningText"));
         EngineLoop.Click(Get("HiliteLayer/FriendHelpView/Panel/inviteGroup/Invite"));
@@ -543,7 +549,7 @@ public class LevelSceneTests
             Assert.True(RunUntil(() => main.CanPlayerClick(), 5f));
             main.AddMoveStep(4);
             TapGroup(PuzzleNodeInstance.NodeValue.Red, true);
-            Assert.True(RunUntil(() => Get("PlusStepView/AddStep") != null && Get("PlusStepView/AddStep").GetComponent<Button>().enabled, 15f), "no +5 offer; " + EngineLoop.LastError);
+            Assert.True(RunUntil(() => Pressable("PlusStepView/AddStep"), 15f), "no +5 offer; " + EngineLoop.LastError);
         }
     }
 }
