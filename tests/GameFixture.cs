@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using GameDataEditor;
 using MiniJSON;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // Starts the stand-in engine on the project's Assets folder, as a new process would start the game.
@@ -47,6 +48,56 @@ static class GameFixture
         UserStatusManager.bShowExclusive = false;
         UserStatusManager.currentDiamondStatus = UserStatusManager.DiamondStatus.unknown;
         UserStatusManager.currentWeeklyStatus = UserStatusManager.WeeklyCardStatus.none;
+    }
+
+    // An active object by name, or by a path that starts with the name of an active object; null when none.
+    public static GameObject Get(string path)
+    {
+        int slash = path.IndexOf('/');
+        GameObject top = EngineLoop.Find(slash < 0 ? path : path.Substring(0, slash));
+        if (top == null || slash < 0)
+        {
+            return top;
+        }
+        string full = path.Substring(slash);
+        for (Transform t = top.transform; t != null; t = t.parent)
+        {
+            full = "/" + t.name + full;
+        }
+        return EngineLoop.Find(full.Substring(1));
+    }
+
+    public static string TextOf(string path)
+    {
+        return Get(path).GetComponent<Text>().text;
+    }
+
+    // Once a view's panel is in (popups turn their buttons off while they move), presses the button there and lets
+    // the panel move out.
+    public static void Press(string path)
+    {
+        EngineLoop.Run(0.5f);
+        GameObject go = Get(path);
+        Assert.True(go != null, path + " is not active; last error: " + EngineLoop.LastError);
+        Press(go);
+    }
+
+    public static void Press(GameObject go)
+    {
+        EngineLoop.Click(go);
+        EngineLoop.Run(0.5f);
+    }
+
+    // Runs frames until the named object is active (at most 15 game seconds) and returns it.
+    public static GameObject WaitFor(string name)
+    {
+        for (int i = 0; i < 450 && Get(name) == null; i++)
+        {
+            EngineLoop.Frame();
+        }
+        GameObject go = Get(name);
+        Assert.True(go != null, name + " did not open; last error: " + EngineLoop.LastError);
+        return go;
     }
 
     // The game data from the local bundles: the game table names the bundle that holds it.

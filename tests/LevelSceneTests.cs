@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static GameFixture;
 
 public class LevelSceneTests
 {
@@ -146,21 +147,10 @@ public class LevelSceneTests
         RunUntil(() => main.CanPlayerClick() || main.State != GameMain.GameState.Running, 10f);
     }
 
-    // An active object of the level scene by its path below the scene's root.
-    static GameObject Get(string path)
-    {
-        return EngineLoop.Find("GameMain/" + path);
-    }
-
     // The button there is open and takes presses (popups turn theirs off while they move in).
     static bool Pressable(string path)
     {
         return Get(path) != null && Get(path).GetComponent<Button>().enabled;
-    }
-
-    static string TextOf(string path)
-    {
-        return Get(path).GetComponent<Text>().text;
     }
 
     // From a fresh start: the day-one bonus is collected and the start screen's "Level 1" opens the level.

@@ -4,6 +4,7 @@ using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static GameFixture;
 
 // The start scene: loading, the start-up popups in their order, the start screen, reminders and the back key.
 public class StartFlowTests
@@ -13,48 +14,6 @@ public class StartFlowTests
     {
         GameFixture.Restart(save);
         EngineLoop.LoadScene("GameInitLoading");
-    }
-
-    // Runs frames until the named object is active (at most 15 game seconds) and returns it.
-    static GameObject WaitFor(string name)
-    {
-        for (int i = 0; i < 450 && Get(name) == null; i++)
-        {
-            EngineLoop.Frame();
-        }
-        GameObject go = Get(name);
-        Assert.True(go != null, name + " did not open; last error: " + EngineLoop.LastError + " open: " + string.Join(",", EngineLoop.Roots().SelectMany(r => r.GetComponentsInChildren<UIMoveAnimationView>()).Select(v => v.name)));
-        return go;
-    }
-
-    // An active object by name, or by a path that starts with the name of an active object.
-    static GameObject Get(string path)
-    {
-        int slash = path.IndexOf('/');
-        GameObject top = EngineLoop.Find(slash < 0 ? path : path.Substring(0, slash));
-        if (top == null || slash < 0)
-        {
-            return top;
-        }
-        string full = path.Substring(slash);
-        for (Transform t = top.transform; t != null; t = t.parent)
-        {
-            full = "/" + t.name + full;
-        }
-        return EngineLoop.Find(full.Substring(1));
-    }
-
-    static string TextOf(string path)
-    {
-        return Get(path).GetComponent<Text>().text;
-    }
-
-    // Once the view's panel is in, presses one of its buttons and lets the panel move out.
-    static void Press(string path)
-    {
-        EngineLoop.Run(0.5f);
-        EngineLoop.Click(Get(path));
-        EngineLoop.Run(0.5f);
     }
 
     // The player left this many days ago (last login and last play stamped then).

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
+using static GameFixture;
 
 // The start screen's views: settings, feedback, the coin shop and its unpaid purchase, restoring lives, themes and the
 // sunflower event's entry.
@@ -32,62 +33,6 @@ public class StartViewsTests
         string save = GameFixture.Start();
         Launch(save);
         return save;
-    }
-
-    // An active object of the current scene by name, or by a path that starts with such a name. (Only the current
-    // scene is searched: listeners left on the event registry by an earlier test's scene may open views there too.)
-    static GameObject Get(string path)
-    {
-        string[] parts = path.Split('/');
-        Transform t = Search(GameInitLoading.Instance.transform, parts[0]);
-        for (int i = 1; i < parts.Length && t != null; i++)
-        {
-            Transform next = null;
-            for (int c = 0; c < t.childCount && next == null; c++)
-            {
-                Transform child = t.GetChild(c);
-                if (child.name == parts[i] && child.gameObject.activeSelf)
-                {
-                    next = child;
-                }
-            }
-            t = next;
-        }
-        return t == null ? null : t.gameObject;
-    }
-
-    static Transform Search(Transform t, string name)
-    {
-        if (!t.gameObject.activeSelf)
-        {
-            return null;
-        }
-        if (t.name == name)
-        {
-            return t;
-        }
-        for (int c = 0; c < t.childCount; c++)
-        {
-            Transform found = Search(t.GetChild(c), name);
-            if (found != null)
-            {
-                return found;
-            }
-        }
-        return null;
-    }
-
-    static void Press(GameObject go)
-    {
-        EngineLoop.Click(go);
-        EngineLoop.Run(0.5f);
-    }
-
-    static void Press(string name)
-    {
-        GameObject go = Get(name);
-        Assert.True(go != null, name + " is not active");
-        Press(go);
     }
 
     static bool Shown(string name)

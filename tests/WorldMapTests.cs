@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static GameFixture;
 
 // The world map scene, started by name: level buttons, map rewards, unlocking the next world, the skin collection.
 public class WorldMapTests
@@ -20,29 +21,11 @@ public class WorldMapTests
         EngineLoop.Run(1f);
     }
 
-    static GameObject Get(string path)
-    {
-        GameObject go = EngineLoop.Find(path);
-        Assert.True(go != null, path + " is not open; last error: " + EngineLoop.LastError);
-        return go;
-    }
-
-    static string TextOf(string path)
-    {
-        return Get(path).GetComponent<Text>().text;
-    }
-
-    static void Click(string path)
-    {
-        EngineLoop.Click(Get(path));
-        EngineLoop.Run(1f);
-    }
-
     // Opens the first planet's world.
     static void EnterFirstWorld()
     {
-        Click("planetImage");
-        Get("GameMenuMain/WorldView/LevelRoot/Level1");
+        Press("planetImage");
+        Assert.NotNull(Get("GameMenuMain/WorldView/LevelRoot/Level1"));
     }
 
     [Fact]
@@ -50,9 +33,9 @@ public class WorldMapTests
     {
         StartMap(1, 0);
         EnterFirstWorld();
-        Click("GameMenuMain/WorldView/LevelRoot/Level2");
+        Press("GameMenuMain/WorldView/LevelRoot/Level2");
         Assert.Equal("2", TextOf("GameMenuMain/root/LoadLevelView(Clone)/Panel/Level"));
-        Click("GameMenuMain/root/LoadLevelView(Clone)/Panel/Play");
+        Press("GameMenuMain/root/LoadLevelView(Clone)/Panel/Play");
         EngineLoop.Run(2f);
         Assert.NotNull(GameMain.Instance);
         Assert.Equal("Lv.2", TextOf("GameMain/puzzleHub/LevelNumber"));
@@ -63,10 +46,10 @@ public class WorldMapTests
     {
         StartMap(0, 0);
         EnterFirstWorld();
-        Click("GameMenuMain/WorldView/LevelRoot/Level5/Group/Reward");
+        Press("GameMenuMain/WorldView/LevelRoot/Level5/Group/Reward");
         Assert.Equal("5", TextOf("GameMenuMain/root/MapRewardView(Clone)/Panel/Level"));
-        Click("GameMenuMain/root/MapRewardView(Clone)/Panel/Close");
-        Click("GameMenuMain/WorldView/LevelRoot/Level10/Group/Reward");
+        Press("GameMenuMain/root/MapRewardView(Clone)/Panel/Close");
+        Press("GameMenuMain/WorldView/LevelRoot/Level10/Group/Reward");
         Assert.Equal("Map_Reward_Des", TextOf("GameMenuMain/root/CommonPopUpView/textGroup/messageText"));
     }
 
@@ -75,7 +58,7 @@ public class WorldMapTests
     {
         StartMap(45, 100);
         Assert.Equal("60", TextOf("GameMenuMain/root/UnlockWorldView(Clone)/Panel/Unlock/UnlockPrice"));
-        Click("GameMenuMain/root/UnlockWorldView(Clone)/Panel/Unlock");
+        Press("GameMenuMain/root/UnlockWorldView(Clone)/Panel/Unlock");
         Assert.Equal(40, UserItemManager.Instance.GetCount(1));
         Assert.Equal(3, UserStatusManager.Instance.GetUnlockWorld());
         Assert.Equal("46", TextOf("GameMenuMain/WorldView/LevelRoot/Level46/Group/numberText"));
@@ -86,8 +69,8 @@ public class WorldMapTests
     public void TooFewCoinsOpenTheCoinShopAndUnlockNothing()
     {
         StartMap(45, 30);
-        Click("GameMenuMain/root/UnlockWorldView(Clone)/Panel/Unlock");
-        Get("GameMenuMain/root/DiamondView");
+        Press("GameMenuMain/root/UnlockWorldView(Clone)/Panel/Unlock");
+        Assert.NotNull(Get("GameMenuMain/root/DiamondView"));
         Assert.Equal(30, UserItemManager.Instance.GetCount(1));
         Assert.Equal(0, UserStatusManager.Instance.GetUnlockWorld());
         Assert.Null(EngineLoop.Find("GameMenuMain/WorldView"));
@@ -98,8 +81,8 @@ public class WorldMapTests
     public void AskingFriendsForTheUnlockSignsInAndOpensTheFriendView()
     {
         StartMap(45, 0);
-        Click("GameMenuMain/root/UnlockWorldView(Clone)/Panel/AskFriends");
-        Get("GameMenuMain/root/FriendHelpView/Panel/inviteGroup/Invite");
+        Press("GameMenuMain/root/UnlockWorldView(Clone)/Panel/AskFriends");
+        Assert.NotNull(Get("GameMenuMain/root/FriendHelpView/Panel/inviteGroup/Invite"));
         Assert.True(Facebook.Unity.FB.IsLoggedIn);
     }
 
@@ -111,7 +94,7 @@ public class WorldMapTests
         EngineLoop.Run(1f);
         Assert.Equal("Cat", TextOf("GameMenuMain/root/SkinCollectionView(Clone)/Panel/petName"));
         Assert.True(GameMenuMain.Instance.HaveSkinCollection());
-        Click("GameMenuMain/root/SkinCollectionView(Clone)/Panel/Close");
+        Press("GameMenuMain/root/SkinCollectionView(Clone)/Panel/Close");
         Assert.False(GameMenuMain.Instance.HaveSkinCollection());
     }
 
@@ -135,11 +118,11 @@ public class WorldMapTests
         StartMap(0, 0);
         UserItemManager.Instance.AddItem(402, 1);
         EnterFirstWorld();
-        Click("GameMenuMain/WorldView/LevelRoot/Level1");
-        Click("GameMenuMain/root/LoadLevelView(Clone)/Panel/Boost402");
-        Click("GameMenuMain/root/LoadLevelView(Clone)/Panel/Play");
+        Press("GameMenuMain/WorldView/LevelRoot/Level1");
+        Press("GameMenuMain/root/LoadLevelView(Clone)/Panel/Boost402");
+        Press("GameMenuMain/root/LoadLevelView(Clone)/Panel/Play");
         EngineLoop.Run(3f);
         Assert.Equal(0, UserItemManager.Instance.GetCount(402));
-        Get("PuzzleNodeItemArea3");
+        Assert.NotNull(Get("PuzzleNodeItemArea3"));
     }
 }
