@@ -24,13 +24,10 @@ public class DataTests
     }
 
     [Fact]
-    public void TheDailyBonusOfDayEightIsDayOnesAndEveryDayHasCountsForItsItems()
+    public void EveryDayOfTheDailyBonusHasCountsForItsItems()
     {
         LoadShippedData();
         Dictionary<int, GameDataManager.IDataWrapper> bonusDic = GameLoginBonusManager.Instance.BonusDic;
-        GameDataLoginBonus day1 = bonusDic[(1 - 1) % 7] as GameDataLoginBonus;
-        GameDataLoginBonus day8 = bonusDic[(8 - 1) % 7] as GameDataLoginBonus;
-        Assert.Same(day1, day8);
         for (int day = 1; day <= 7; day++)
         {
             GameDataLoginBonus bonus = bonusDic[(day - 1) % 7] as GameDataLoginBonus;
@@ -55,13 +52,12 @@ public class DataTests
     }
 
     [Fact]
-    public void ACoinPackIsFoundByItsProductIdAndItsDoubleOffer()
+    public void ACoinPackIsFoundByItsProductId()
     {
         LoadShippedData();
         GameDataDiamond pack = GameDiamondManager.Instance.GetDiamondDataByItemId("com.keplerlite.diamond2");
         Assert.Equal(550, pack.diamondInformation.Diamond);
         Assert.Equal(4.99f, pack.diamondInformation.Price);
-        Assert.Same(pack, GameDiamondManager.Instance.GetDiamondDataByItemId("com.keplerlite.diamond2_2x".Replace("_2x", string.Empty)));
         Assert.Null(GameDiamondManager.Instance.GetDiamondDataByItemId("com.keplerlite.weeklycard"));
     }
 

@@ -153,9 +153,10 @@ public class LevelSceneTests
         return Get(path) != null && Get(path).GetComponent<Button>().enabled;
     }
 
-    // From a fresh start: the day-one bonus is collected and the start screen's "Level 1" opens the level.
+    // From a fresh start: the day-one bonus is collected and the start screen's "Level 1" opens the level. The life it
+    // charges at the cap starts the refill timer: it comes back once the refill time has passed.
     [Fact]
-    public void LevelOneOnTheStartScreenOpensTheLevel()
+    public void LevelOneOnTheStartScreenOpensTheLevelAndItsLifeComesBackAfterTheRefillTime()
     {
         GameFixture.Start();
         EngineLoop.LoadScene("GameInitLoading");
@@ -171,6 +172,16 @@ public class LevelSceneTests
         Assert.Equal("Lv.1", TextOf("puzzleHub/LevelNumber"));
         Assert.Equal("20", TextOf("puzzleHub/Moves/realNumber"));
         Assert.Equal(lives - 1, UserItemManager.Instance.GetCount(4));
+
+        long refill = TimeSpan.FromMinutes(GameValueManager.Instance.GetValue(3).Value).Ticks;
+        string key = UserStatusManager.Instance.GetCurrentUserId() + "_Status.StaminaTicksUTC";
+        long started = UserStatusManager.Instance.GetStaminaTicks();
+        PlayerPrefs.SetString(key, (started - refill + TimeSpan.FromMinutes(1).Ticks).ToString());
+        UserStatusManager.Instance.RefreshStatus();
+        Assert.Equal(lives - 1, UserItemManager.Instance.GetCount(4));
+        PlayerPrefs.SetString(key, (started - refill).ToString());
+        UserStatusManager.Instance.RefreshStatus();
+        Assert.Equal(lives, UserItemManager.Instance.GetCount(4));
     }
 
     // Reds first until the ten reds are in: the left moves become items, the stars, score and the

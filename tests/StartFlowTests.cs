@@ -146,6 +146,8 @@ public class StartFlowTests
     {
         string save = FirstStart();
         UserStatusManager.Instance.TryToSetClearedLevel(20);
+        // This weekend's sale is bought already, so on a weekend it does not come first.
+        UserStatusManager.Instance.SetLastWeekEndSaleTick(DateTime.Now.Ticks);
         TriggerExclusive();
         UserStatusManager.Instance.SetWeeklyCardTick(DateTime.Now.AddDays(-10).Ticks);
         Launch(save);

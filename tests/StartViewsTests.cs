@@ -139,6 +139,8 @@ public class StartViewsTests
     {
         StartScreen();
         int coins = Coins();
+        // This weekend's pack is bought already, so on a weekend the pack grid shows no fourth cell.
+        UserStatusManager.Instance.SetLastWeekEndSaleTick(DateTime.Now.Ticks);
         Press("TopDiamond");
         Transform grid = Get("DiamondView/Panel/Scroll/content/Grid").transform;
         Assert.Equal(GameDiamondManager.DiamondProductCount, grid.childCount);
@@ -176,6 +178,26 @@ public class StartViewsTests
         Assert.Equal(0, UserItemManager.Instance.GetCount(4));
         Assert.Equal(5, Coins());
         Assert.True(Shown("DiamondView") && Shown("RestoreLifeView"));
+    }
+
+    // With no lives a start opens the refill view instead, as unlimited time that has ended does not count; with
+    // unlimited time running the level starts and keeps the lives.
+    [Fact]
+    public void UnlimitedTimeStartsALevelWithNoLivesUntilItEnds()
+    {
+        StartScreen();
+        SetLives(0);
+        PlayerPrefs.SetString(UserStatusManager.Instance.GetCurrentUserId() + "_Status.UnlimitedEndTick", DateTime.Now.AddMinutes(-1).Ticks.ToString());
+        Press("JumpToNextScene1");
+        Assert.True(Shown("RestoreLifeView"));
+        Assert.Null(GameMain.Instance);
+
+        Press("RestoreLifeView/Panel/CloseLives");
+        UserStatusManager.Instance.AddUnlimited(60);
+        Press("JumpToNextScene1");
+        EngineLoop.Run(3f);
+        Assert.NotNull(GameMain.Instance);
+        Assert.Equal(0, UserItemManager.Instance.GetCount(4));
     }
 
     [Fact]
