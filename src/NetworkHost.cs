@@ -180,9 +180,15 @@ public class NetworkHost : Singleton<NetworkHost>
             mFinishLogIn = true;
             return;
         }
+        UserStatusManager.Instance.SetCurrentUserFBId(result.AccessToken.UserId);
         StartCoroutine(crFetchData());
         mFinishLogIn = true;
         CitrusEventManager.instance.Raise(new FacebookLogInEvent());
+        // The first sign-in pays the connect reward.
+        if (UserStatusManager.Instance.GetFacebookReward() == 0)
+        {
+            CitrusEventManager.instance.Raise(new FacebookRewardAnimationEvent());
+        }
         if (mLogInPlace == FacebookLogInPlace.AskForStamina)
         {
             CitrusEventManager.instance.Raise(new ShowAskForStaminaEvent());

@@ -1201,6 +1201,11 @@ public class UserStatusManager
         return GetCurrentUserFBId().Length > 0;
     }
 
+    public void SetCurrentUserFBId(string id)
+    {
+        SetString("FBId", id);
+    }
+
     public string GetName()
     {
         return GetString("Name");
