@@ -226,6 +226,7 @@ public class GameMenuMain : UnitySceneWithCommonPopups
     {
         CitrusEventManager.instance.AddListener<ShowMessageEvent>(OnShowMessageEvent);
         CitrusEventManager.instance.AddListener<ShowRewardEvent>(OnShowRewardEvent);
+        CitrusEventManager.instance.AddListener<ShowAskForStaminaEvent>(OnShowAskForStaminaEvent);
         CitrusEventManager.instance.AddListener<ShowDiamondEvent>(OnShowDiamondEvent);
         CitrusEventManager.instance.AddListener<ShowFeedbackEvent>(OnShowFeedbackEvent);
         CitrusEventManager.instance.AddListener<BlockUserInput>(OnBlockUserInput);
@@ -235,6 +236,7 @@ public class GameMenuMain : UnitySceneWithCommonPopups
     {
         CitrusEventManager.instance.RemoveListener<ShowMessageEvent>(OnShowMessageEvent);
         CitrusEventManager.instance.RemoveListener<ShowRewardEvent>(OnShowRewardEvent);
+        CitrusEventManager.instance.RemoveListener<ShowAskForStaminaEvent>(OnShowAskForStaminaEvent);
         CitrusEventManager.instance.RemoveListener<ShowDiamondEvent>(OnShowDiamondEvent);
         CitrusEventManager.instance.RemoveListener<ShowFeedbackEvent>(OnShowFeedbackEvent);
         CitrusEventManager.instance.RemoveListener<BlockUserInput>(OnBlockUserInput);
@@ -248,6 +250,11 @@ public class GameMenuMain : UnitySceneWithCommonPopups
     void OnShowRewardEvent(ShowRewardEvent e)
     {
         ShowRewards(e.ItemIds, e.ItemCounts, 0);
+    }
+
+    void OnShowAskForStaminaEvent(ShowAskForStaminaEvent e)
+    {
+        ShowFriendHelpView(UIFriendHelpView.FriendHelpMode.AskForStamina, 0);
     }
 
     void OnShowDiamondEvent(ShowDiamondEvent e)
