@@ -157,19 +157,33 @@ public class StartFlowTests
         Assert.NotEqual(Application.version, UserStatusManager.Instance.GetSaleVersion());
     }
 
+    // The first sign-in links the player and pays the connect reward with its popup; the next start shows no prompt,
+    // and a later sign-in pays nothing.
     [Fact]
-    public void TheFacebookPromptSignsInAndCloses()
+    public void TheFacebookPromptSignsInAndPaysTheConnectRewardOnce()
     {
         string save = FirstStart();
         UserStatusManager.Instance.TryToSetClearedLevel(6);
         Launch(save);
         WaitFor("FBConnectView(Clone)");
         Press("FBConnectView(Clone)/Panel/SignIn");
-        EngineLoop.Run(1f);
-        Assert.True(FB.IsLoggedIn);
+        WaitFor("CommonPopUpView/rewardGroup");
+        Assert.Equal("x100", TextOf("CommonPopUpView/rewardGroup/rewardGrid/RewardCell(Clone)/number"));
+        Assert.Equal(120, UserItemManager.Instance.GetCount(1));
+        Assert.True(UserStatusManager.Instance.FBIdExsits());
+        Press("CommonPopUpView/Close");
         Assert.Null(EngineLoop.Find("FBConnectView(Clone)"));
         WaitFor("GameInitLoading/Content");
-        Assert.Equal("Level 7", TextOf("GameInitLoading/Content/JumpToNextScene2/Label"));
+
+        FB.LogOut();
+        Launch(save);
+        WaitFor("GameInitLoading/Content");
+        Assert.Null(Get("FBConnectView(Clone)"));
+        UserItemManager.Instance.TryRemoveItem(4, 1);
+        Press("GameInitLoading/Content/Lives");
+        Press("RestoreLifeView/Panel/AskFriends");
+        Assert.True(FB.IsLoggedIn);
+        Assert.Equal(120, UserItemManager.Instance.GetCount(1));
     }
 
     [Fact]

@@ -86,6 +86,19 @@ public class WorldMapTests
         Assert.True(Facebook.Unity.FB.IsLoggedIn);
     }
 
+    // With no life left, Play offers the refill, and asking friends there signs in and opens the friend view.
+    [Fact]
+    public void AskingFriendsForLivesSignsInAndOpensTheFriendView()
+    {
+        StartMap(6, 0);
+        UserItemManager.Instance.TryRemoveItem(4, 5);
+        EnterFirstWorld();
+        Press("GameMenuMain/WorldView/LevelRoot/Level7");
+        Press("GameMenuMain/root/LoadLevelView(Clone)/Panel/Play");
+        Press("GameMenuMain/root/RestoreLifeView/Panel/AskFriends");
+        Assert.NotNull(Get("GameMenuMain/root/FriendHelpView/Panel/inviteGroup/Invite"));
+    }
+
     [Fact]
     public void AGainedSkinShowsItsNameInTheSkinCollectionUntilClosed()
     {
