@@ -32,7 +32,6 @@ public class AdsUtility : Singleton<AdsUtility>
     private bool mInterstitialShowing = false;
     private bool mRewardedLoaded = false;
     private bool mBannerWanted = false;
-    private bool mBannerShown = false;
     private bool mInIAP = false;
 
     /// <summary>
@@ -110,11 +109,14 @@ public class AdsUtility : Singleton<AdsUtility>
     }
 
     /// <summary>
-    /// Shows the banner when the game wants it, no purchase is running and the network filled it.
+    /// Asks the network for the banner when the game wants it and no purchase is running.
     /// </summary>
     public void UpdateBannerInfo()
     {
-        mBannerShown = mBannerWanted && !mInIAP && RequestAd();
+        if (mBannerWanted && !mInIAP)
+        {
+            RequestAd();
+        }
     }
 
     /// <summary>

@@ -12,14 +12,11 @@ using UnityEngine.UI;
 /// <summary>
 /// The game's link to its game server and to Facebook: cloud save, friends, scores, feedback, the
 /// theme table and the store controller. No game server is reachable: the data fetch finishes at
-/// once with no remote data, uploads and posts are kept locally and go nowhere, friend and score
+/// once with no remote data, uploads and posts go nowhere, friend and score
 /// lists stay empty, feedback is accepted and recorded.
 /// </summary>
 public class NetworkHost : Singleton<NetworkHost>
 {
-    // The local copy of the last upload: what the server would hold.
-    const string UploadKey = "NetworkHost.Upload";
-
     public List<GameTheme> GameThemeArray = new List<GameTheme>();
 
     /// <summary>
@@ -122,42 +119,11 @@ public class NetworkHost : Singleton<NetworkHost>
     }
 
     /// <summary>
-    /// Uploads the player's state in the cloud-save form. The server is not reachable, so the
-    /// upload is only kept locally; bForce (overwrite a newer cloud save) changes nothing then.
+    /// Uploads the player's state to the cloud save. The server is not reachable, so the upload
+    /// goes nowhere; bForce (overwrite a newer cloud save) changes nothing then.
     /// </summary>
     public void UploadAllUserData(bool bForce = false)
     {
-        PlayerPrefs.SetString(UploadKey, SerializeUserData());
-    }
-
-    /// <summary>
-    /// The last upload, as the server would have received it; empty before any.
-    /// </summary>
-    public string GetLastUpload()
-    {
-        return PlayerPrefs.GetString(UploadKey, string.Empty);
-    }
-
-    string SerializeUserData()
-    {
-        Dictionary<string, object> items = new Dictionary<string, object>();
-        Dictionary<string, object> itemTable;
-        if (GDEDataManager.GetAllDataBySchema("Item", out itemTable))
-        {
-            foreach (object record in itemTable.Values)
-            {
-                int itemId = GameDataManager.ReadInt((Dictionary<string, object>)record, "id");
-                items[itemId.ToString(CultureInfo.InvariantCulture)] = UserItemManager.Instance.GetCount(itemId).ToString(CultureInfo.InvariantCulture);
-            }
-        }
-        Dictionary<string, object> misc = new Dictionary<string, object>();
-        misc.Add("mlv", UserStatusManager.Instance.GetClearedLevel());
-        misc.Add("items", items);
-        Dictionary<string, object> root = new Dictionary<string, object>();
-        root.Add("UDID", GetUDID());
-        root.Add("FBId", UserStatusManager.Instance.GetCurrentUserFBId());
-        root.Add("Misc", misc);
-        return MiniJSON.Json.Serialize(root);
     }
 
     /// <summary>

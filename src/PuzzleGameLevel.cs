@@ -63,7 +63,6 @@ public class PuzzleGameLevel
         mLimitUsed.Clear();
         GameScore = 0;
         PlayerRoundCounter = 0;
-        NormalNodeGenerateCounter = 0;
         PreWin = false;
         mWin = false;
     }

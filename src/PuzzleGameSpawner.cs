@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// </summary>
 public class PuzzleGameSpawner
 {
-    public PuzzleNodeInstance.NodeKey NextKey(PuzzleBlockInstance at)
+    public PuzzleNodeInstance.NodeKey NextKey()
     {
         PuzzleGameLevel level = GameMain.Instance.Level;
         List<GameDroppingSet.DropProp> drops = new List<GameDroppingSet.DropProp>();
@@ -33,10 +33,6 @@ public class PuzzleGameSpawner
         key.Prop.Combo = picked.Prop.Combo;
         key.Prop.CollectionId = picked.Prop.CollectionId;
         key.Prop.HitPoint = picked.Prop.HitPoint;
-        if (key.Prop.Type == PuzzleNodeInstance.NodeType.Normal)
-        {
-            level.NormalNodeGenerateCounter++;
-        }
         return key;
     }
 

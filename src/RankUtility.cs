@@ -4,17 +4,12 @@ using CitrusFramework;
 
 /// <summary>
 /// Friends' scores per level, from the game server. The server is a plain stand-in that is never
-/// reachable: posted scores are kept here and go nowhere, and every level's friend list is empty.
+/// reachable: posted scores go nowhere, and every level's friend list is empty.
 /// </summary>
 public class RankUtility : Singleton<RankUtility>
 {
-    // How many refetches of friend scores the posts may make until ResetFetchCount.
-    const int MaxFetchCount = 3;
-
     private Dictionary<int, List<FriendScore>> mFriendScores = new Dictionary<int, List<FriendScore>>();
-    private Dictionary<int, int> mPostedScores = new Dictionary<int, int>();
     private FriendScore mDefeatedFriendScore = null;
-    private int mFetchCount = 0;
 
     /// <summary>
     /// The level's ranking with the player's new score in it, best first. A friend whose score the
@@ -61,27 +56,20 @@ public class RankUtility : Singleton<RankUtility>
         mDefeatedFriendScore = null;
     }
 
+    /// <summary>
+    /// Lets the next posts refetch the friend scores; the stand-in server is never fetched from.
+    /// </summary>
     public void ResetFetchCount()
     {
-        mFetchCount = 0;
     }
 
     /// <summary>
     /// Posts the level's score, then refetches the level's friend scores. The server is not
-    /// reachable: the best score is kept locally and each fetch returns an empty list.
+    /// reachable: the post goes nowhere and the fetch returns an empty list.
     /// </summary>
     public IEnumerator crSetScore(int levelId, int score)
     {
-        int posted;
-        if (!mPostedScores.TryGetValue(levelId, out posted) || score > posted)
-        {
-            mPostedScores[levelId] = score;
-        }
-        if (mFetchCount < MaxFetchCount)
-        {
-            mFetchCount++;
-            mFriendScores[levelId] = new List<FriendScore>();
-        }
+        mFriendScores[levelId] = new List<FriendScore>();
         yield break;
     }
 }

@@ -7,7 +7,7 @@ using UnityEngine;
 public class UIRating : UIMoveAnimationView
 {
     const int RatingReward = 25;
-    const string StoreUrl = "market://details?id=com.keplerlite";
+    const string StoreUrl = "https://store.example/app";
 
     public void Rate()
     {

@@ -31,10 +31,6 @@ public class UserItemManager
 
     private static UserItemManager sSelf;
 
-    public UserItemManager()
-    {
-    }
-
     public static UserItemManager Instance
     {
         get

@@ -276,9 +276,9 @@ public class UserStatusManager
         return GetInt("OutOfLifeTime", 0);
     }
 
-    public void SetOutOfLifeTime(int a0)
+    public void SetOutOfLifeTime(int count)
     {
-        SetInt("OutOfLifeTime", a0);
+        SetInt("OutOfLifeTime", count);
     }
 
     #endregion
@@ -339,9 +339,9 @@ public class UserStatusManager
         return GetDaily("PlayCount");
     }
 
-    public void SetPlayCount(int a0)
+    public void SetPlayCount(int count)
     {
-        SetDaily("PlayCount", a0);
+        SetDaily("PlayCount", count);
     }
 
     public int GetTotalPlayCount()
@@ -349,14 +349,14 @@ public class UserStatusManager
         return GetInt("TotalPlayCount", 0);
     }
 
-    public void SetTotalPlayCount(int a0)
+    public void SetTotalPlayCount(int count)
     {
-        SetInt("TotalPlayCount", a0);
+        SetInt("TotalPlayCount", count);
     }
 
-    public void SetTotalPlayCountBefore(int a0)
+    public void SetTotalPlayCountBefore(int count)
     {
-        SetInt("TotalPlayCountBefore", a0);
+        SetInt("TotalPlayCountBefore", count);
     }
 
     public int GetTotalFailTime()
@@ -364,14 +364,14 @@ public class UserStatusManager
         return GetInt("TotalFailTime", 0);
     }
 
-    public void SetTotalFailTime(int a0)
+    public void SetTotalFailTime(int count)
     {
-        SetInt("TotalFailTime", a0);
+        SetInt("TotalFailTime", count);
     }
 
-    public void SetTotalChallengeTime(int a0)
+    public void SetTotalChallengeTime(int count)
     {
-        SetInt("TotalChallengeTime", a0);
+        SetInt("TotalChallengeTime", count);
     }
 
     #endregion
@@ -408,14 +408,14 @@ public class UserStatusManager
         SetLong("FailPackageTimer", 0);
     }
 
-    public void SetFailPurchaseCount(int a0)
+    public void SetFailPurchaseCount(int count)
     {
-        SetInt("FailPurchaseCount", a0);
+        SetInt("FailPurchaseCount", count);
     }
 
-    public void SetLastFailPurchaseCount(int a0)
+    public void SetLastFailPurchaseCount(int count)
     {
-        SetInt("LastFailPurchaseCount", a0);
+        SetInt("LastFailPurchaseCount", count);
     }
 
     // The weekend pack can be bought once per weekend (Saturday and Sunday).
@@ -431,9 +431,9 @@ public class UserStatusManager
         SetLong("LastWeekEndSaleTick", ticks);
     }
 
-    public void SetNextPack(int a0)
+    public void SetNextPack(int pack)
     {
-        SetInt("NextPack", a0);
+        SetInt("NextPack", pack);
     }
 
     // The pack to offer: the exclusive one while it is open, else the weekend one on a weekend
@@ -457,9 +457,9 @@ public class UserStatusManager
         return GetInt("StarterPackStatus", 0);
     }
 
-    public void SetStarterPackStatus(int a0)
+    public void SetStarterPackStatus(int status)
     {
-        SetInt("StarterPackStatus", a0);
+        SetInt("StarterPackStatus", status);
     }
 
     public int GetHotDealPurchase()
@@ -467,9 +467,9 @@ public class UserStatusManager
         return GetInt("HotDealPurchase", 0);
     }
 
-    public void SetHotDealPurchase(int a0)
+    public void SetHotDealPurchase(int purchased)
     {
-        SetInt("HotDealPurchase", a0);
+        SetInt("HotDealPurchase", purchased);
     }
 
     public int GetDavinciPurchase()
@@ -478,12 +478,12 @@ public class UserStatusManager
     }
 
     // Remembers each coin pack whose doubled offer was bought.
-    public void PurchasedDoubleCoin(int a0)
+    public void PurchasedDoubleCoin(int pack)
     {
         List<string> list = GetList("DoubleCoin");
-        if (!list.Contains(a0.ToString()))
+        if (!list.Contains(pack.ToString()))
         {
-            list.Add(a0.ToString());
+            list.Add(pack.ToString());
             SetString("DoubleCoin", string.Join(",", list.ToArray()));
         }
     }
@@ -498,9 +498,9 @@ public class UserStatusManager
         return GetDaily("WeeklyCardStatus");
     }
 
-    public void SetWeeklyCardStatus(long a0)
+    public void SetWeeklyCardStatus(long status)
     {
-        SetDaily("WeeklyCardStatus", (int)a0);
+        SetDaily("WeeklyCardStatus", (int)status);
     }
 
     public long GetWeeklyCardTick()
@@ -518,9 +518,9 @@ public class UserStatusManager
         return GetInt("CardRenewStatus", 0);
     }
 
-    public void SetCardRenewStatus(long a0)
+    public void SetCardRenewStatus(long status)
     {
-        SetInt("CardRenewStatus", (int)a0);
+        SetInt("CardRenewStatus", (int)status);
     }
 
     public int GetCardSaleNotif()
@@ -528,9 +528,9 @@ public class UserStatusManager
         return GetInt("CardSaleNotif", 0);
     }
 
-    public void SetCardSaleNotif(int a0)
+    public void SetCardSaleNotif(int status)
     {
-        SetInt("CardSaleNotif", a0);
+        SetInt("CardSaleNotif", status);
     }
 
     public long GetCardSaleTick()
@@ -548,9 +548,9 @@ public class UserStatusManager
         return GetInt("TotalWeekly", 0);
     }
 
-    public void SetTotalWeekly(int a0)
+    public void SetTotalWeekly(int count)
     {
-        SetInt("TotalWeekly", a0);
+        SetInt("TotalWeekly", count);
     }
 
     #endregion
@@ -562,9 +562,9 @@ public class UserStatusManager
         return GetInt("IAPCount", 0);
     }
 
-    public void SetIAPCount(int a0)
+    public void SetIAPCount(int count)
     {
-        SetInt("IAPCount", a0);
+        SetInt("IAPCount", count);
     }
 
     public int GetIAPValue()
@@ -572,9 +572,9 @@ public class UserStatusManager
         return GetInt("IAPValue", 0);
     }
 
-    public void SetIAPValue(int a0)
+    public void SetIAPValue(int cents)
     {
-        SetInt("IAPValue", a0);
+        SetInt("IAPValue", cents);
     }
 
     public int GetIAPMax()
@@ -597,9 +597,9 @@ public class UserStatusManager
         return GetLong("TotalStaminaIAPTime");
     }
 
-    public void SetTotalStaminaIAPTime(long a0)
+    public void SetTotalStaminaIAPTime(long count)
     {
-        SetLong("TotalStaminaIAPTime", a0);
+        SetLong("TotalStaminaIAPTime", count);
     }
 
     public long GetTotalHammerIAPTime()
@@ -607,9 +607,9 @@ public class UserStatusManager
         return GetLong("TotalHammerIAPTime");
     }
 
-    public void SetTotalHammerIAPTime(long a0)
+    public void SetTotalHammerIAPTime(long count)
     {
-        SetLong("TotalHammerIAPTime", a0);
+        SetLong("TotalHammerIAPTime", count);
     }
 
     public int GetTotalStaminaPurchaseTime()
@@ -617,9 +617,9 @@ public class UserStatusManager
         return GetInt("TotalStaminaPurchaseTime", 0);
     }
 
-    public void SetTotalStaminaPurchaseTime(int a0)
+    public void SetTotalStaminaPurchaseTime(int count)
     {
-        SetInt("TotalStaminaPurchaseTime", a0);
+        SetInt("TotalStaminaPurchaseTime", count);
     }
 
     public int GetTotalHammerPurchaseTime()
@@ -627,9 +627,9 @@ public class UserStatusManager
         return GetInt("TotalHammerPurchaseTime", 0);
     }
 
-    public void SetTotalHammerPurchaseTime(int a0)
+    public void SetTotalHammerPurchaseTime(int count)
     {
-        SetInt("TotalHammerPurchaseTime", a0);
+        SetInt("TotalHammerPurchaseTime", count);
     }
 
     #endregion
@@ -641,9 +641,9 @@ public class UserStatusManager
         return GetDaily("AdFreeStaminaTime");
     }
 
-    public void SetAdFreeStaminaTime(int a0)
+    public void SetAdFreeStaminaTime(int count)
     {
-        SetDaily("AdFreeStaminaTime", a0);
+        SetDaily("AdFreeStaminaTime", count);
     }
 
     public long GetAdFreeStaminaTick()
@@ -661,9 +661,9 @@ public class UserStatusManager
         return GetDaily("AdFreeHammerTime");
     }
 
-    public void SetAdFreeHammerTime(int a0)
+    public void SetAdFreeHammerTime(int count)
     {
-        SetDaily("AdFreeHammerTime", a0);
+        SetDaily("AdFreeHammerTime", count);
     }
 
     public long GetAdFreeHammerTick()
@@ -681,9 +681,9 @@ public class UserStatusManager
         return GetDaily("AdCoinShopTime");
     }
 
-    public void SetAdCoinShopTime(int a0)
+    public void SetAdCoinShopTime(int count)
     {
-        SetDaily("AdCoinShopTime", a0);
+        SetDaily("AdCoinShopTime", count);
     }
 
     public long GetAdCoinShopTick()
@@ -701,9 +701,9 @@ public class UserStatusManager
         return GetDaily("PlusFiveAdCount");
     }
 
-    public void SetPlusFiveAdCount(int a0)
+    public void SetPlusFiveAdCount(int count)
     {
-        SetDaily("PlusFiveAdCount", a0);
+        SetDaily("PlusFiveAdCount", count);
     }
 
     public void SetPlusFiveAdTicks(long dayTicks)
@@ -716,9 +716,9 @@ public class UserStatusManager
         return GetDaily("FreeSkinAdCount");
     }
 
-    public void SetFreeSkinAdCount(int a0)
+    public void SetFreeSkinAdCount(int count)
     {
-        SetDaily("FreeSkinAdCount", a0);
+        SetDaily("FreeSkinAdCount", count);
     }
 
     public void SetFreeSkinAdTicks(long freeSkinAdTicks)
@@ -789,9 +789,9 @@ public class UserStatusManager
         return GetInt("LastThemeTimerId", 0);
     }
 
-    public void SetLastThemeTimerId(int a0)
+    public void SetLastThemeTimerId(int id)
     {
-        SetInt("LastThemeTimerId", a0);
+        SetInt("LastThemeTimerId", id);
     }
 
     public int GetLastThemeCount()
@@ -809,9 +809,9 @@ public class UserStatusManager
         return GetDaily("ThemeTriggerToday");
     }
 
-    public void SetThemeTriggerToday(int a0)
+    public void SetThemeTriggerToday(int count)
     {
-        SetDaily("ThemeTriggerToday", a0);
+        SetDaily("ThemeTriggerToday", count);
     }
 
     public int GetThemeTriggerTotal()
@@ -819,14 +819,14 @@ public class UserStatusManager
         return GetInt("ThemeTriggerTotal", 0);
     }
 
-    public void SetThemeTriggerTotal(int a0)
+    public void SetThemeTriggerTotal(int count)
     {
-        SetInt("ThemeTriggerTotal", a0);
+        SetInt("ThemeTriggerTotal", count);
     }
 
-    public void SetEnterThemeTrigger(int a0)
+    public void SetEnterThemeTrigger(int entered)
     {
-        SetInt("EnterThemeTrigger", a0);
+        SetInt("EnterThemeTrigger", entered);
     }
 
     public long GetCatThemeNotifTimer()
@@ -844,9 +844,9 @@ public class UserStatusManager
         return GetInt("HalloweenEvent", 0);
     }
 
-    public void SetHaveNewSkin(int a0)
+    public void SetHaveNewSkin(int status)
     {
-        SetInt("HaveNewSkin", a0);
+        SetInt("HaveNewSkin", status);
     }
 
     #endregion
@@ -881,9 +881,9 @@ public class UserStatusManager
         return GetInt("SunflowerTicket", 0);
     }
 
-    public void TryAddSunflowerTicket(int a0)
+    public void TryAddSunflowerTicket(int tickets)
     {
-        SetInt("SunflowerTicket", GetSunflowerTicket() + a0);
+        SetInt("SunflowerTicket", GetSunflowerTicket() + tickets);
     }
 
     public int GetSunflowerProgress()
@@ -976,9 +976,9 @@ public class UserStatusManager
         return GetInt("RatingReward", 0);
     }
 
-    public void SetRatingReward(int a0)
+    public void SetRatingReward(int reward)
     {
-        SetInt("RatingReward", a0);
+        SetInt("RatingReward", reward);
     }
 
     // How many times the rating was asked; each ask records the level it was asked at.
@@ -987,9 +987,9 @@ public class UserStatusManager
         return GetInt("RatingTime", 0);
     }
 
-    public void SetRatingMaxLevel(int a0)
+    public void SetRatingMaxLevel(int level)
     {
-        SetInt("RatingMaxLevel", a0);
+        SetInt("RatingMaxLevel", level);
         SetInt("RatingTime", GetRatingTime() + 1);
     }
 
@@ -998,9 +998,9 @@ public class UserStatusManager
         return GetInt("FBLikeReward", 0);
     }
 
-    public void SetFBLikeReward(int a0)
+    public void SetFBLikeReward(int reward)
     {
-        SetInt("FBLikeReward", a0);
+        SetInt("FBLikeReward", reward);
     }
 
     public int GetFBLikeTime()
@@ -1008,9 +1008,9 @@ public class UserStatusManager
         return GetInt("FBLikeTime", 0);
     }
 
-    public void SetFBLikeTime(int a0)
+    public void SetFBLikeTime(int count)
     {
-        SetInt("FBLikeTime", a0);
+        SetInt("FBLikeTime", count);
     }
 
     public int GetFacebookReward()
@@ -1018,9 +1018,9 @@ public class UserStatusManager
         return GetInt("FacebookReward", 0);
     }
 
-    public void SetFacebookReward(int a0)
+    public void SetFacebookReward(int status)
     {
-        SetInt("FacebookReward", a0);
+        SetInt("FacebookReward", status);
     }
 
     public int GetClaimPackage3()
@@ -1028,9 +1028,9 @@ public class UserStatusManager
         return GetInt("ClaimPackage3", 0);
     }
 
-    public void SetClaimPackage3(int a0)
+    public void SetClaimPackage3(int claimed)
     {
-        SetInt("ClaimPackage3", a0);
+        SetInt("ClaimPackage3", claimed);
     }
 
     public int GetClaimPackage5()
@@ -1038,9 +1038,9 @@ public class UserStatusManager
         return GetInt("ClaimPackage5", 0);
     }
 
-    public void SetClaimPackage5(int a0)
+    public void SetClaimPackage5(int claimed)
     {
-        SetInt("ClaimPackage5", a0);
+        SetInt("ClaimPackage5", claimed);
     }
 
     public int GetClaimPackage7()
@@ -1048,9 +1048,9 @@ public class UserStatusManager
         return GetInt("ClaimPackage7", 0);
     }
 
-    public void SetClaimPackage7(int a0)
+    public void SetClaimPackage7(int claimed)
     {
-        SetInt("ClaimPackage7", a0);
+        SetInt("ClaimPackage7", claimed);
     }
 
     // A claw prize not yet shown; -1 when there is none.
@@ -1059,9 +1059,9 @@ public class UserStatusManager
         return GetInt("UnfinishedClawRewardId", -1);
     }
 
-    public void SetUnfinishedClawRewardId(int a0)
+    public void SetUnfinishedClawRewardId(int id)
     {
-        SetInt("UnfinishedClawRewardId", a0);
+        SetInt("UnfinishedClawRewardId", id);
     }
 
     public int GetDuplicateItemExchange()
@@ -1093,9 +1093,9 @@ public class UserStatusManager
         return GetInt("Feedback", 0);
     }
 
-    public void SetFeedback(int a0)
+    public void SetFeedback(int count)
     {
-        SetInt("Feedback", a0);
+        SetInt("Feedback", count);
     }
 
     public int GetFeedbackDaily()
@@ -1103,9 +1103,9 @@ public class UserStatusManager
         return GetDaily("FeedbackDaily");
     }
 
-    public void SetFeedbackDaily(int a0)
+    public void SetFeedbackDaily(int count)
     {
-        SetDaily("FeedbackDaily", a0);
+        SetDaily("FeedbackDaily", count);
     }
 
     public void SetFeedbackEmail(string text)
@@ -1119,9 +1119,9 @@ public class UserStatusManager
         return GetInt("MusicToggle", 1) == 1;
     }
 
-    public void SetMusicToggle(long a0)
+    public void SetMusicToggle(long toggle)
     {
-        SetInt("MusicToggle", (int)a0);
+        SetInt("MusicToggle", (int)toggle);
     }
 
     public bool GetSoundToggle()
@@ -1129,9 +1129,9 @@ public class UserStatusManager
         return GetInt("SoundToggle", 1) == 1;
     }
 
-    public void SetSoundToggle(long a0)
+    public void SetSoundToggle(long toggle)
     {
-        SetInt("SoundToggle", (int)a0);
+        SetInt("SoundToggle", (int)toggle);
     }
 
     public bool GetNotificationToggle()
@@ -1139,9 +1139,9 @@ public class UserStatusManager
         return GetInt("NotificationToggle", 1) == 1;
     }
 
-    public void SetNotificationToggle(int a0)
+    public void SetNotificationToggle(int toggle)
     {
-        SetInt("NotificationToggle", a0);
+        SetInt("NotificationToggle", toggle);
     }
 
     public string GetVersion()

@@ -242,6 +242,37 @@ public class StartFlowTests
         Assert.True(EngineLoop.QuitRequested);
     }
 
+    // Rewards stored from the server wait for the next start: each list in turn is added with its popup, an
+    // unlimited-lives reward then shows its hours, and the handed-out lists are gone from the save.
+    [Fact]
+    public void StoredRewardsAreHandedOutWithTheirPopupsAtTheNextStart()
+    {
+        string save = FirstStart();
+        int coins = UserItemManager.Instance.GetCount(1);
+        UserStatusManager.Instance.AddRewardList(new RewardList(new int[] { 50, 0, 0, 2 }));
+        UserStatusManager.Instance.AddRewardList(new RewardList(new int[] { 0, 3 }));
+        UserStatusManager.Instance.SaveData();
+        Launch(save);
+
+        WaitFor("RewardView(Clone)/Panel/Reward1");
+        Assert.Null(Get("RewardView(Clone)/Panel/Reward2"));
+        Assert.Equal("x50", Get("RewardView(Clone)/Panel/Reward0").GetComponent<UIReward>().number.text);
+        Assert.Equal(coins + 50, UserItemManager.Instance.GetCount(1));
+        Assert.Equal(0, UserItemManager.Instance.GetCount(401));
+        Press("RewardView(Clone)/Panel/Collect");
+        WaitFor("UnlimitedView(Clone)");
+        Assert.True(UserStatusManager.Instance.HaveUnlimitedStamina());
+        Press("UnlimitedView(Clone)/Panel/OK");
+
+        WaitFor("RewardView(Clone)/Panel/Reward0");
+        Assert.Null(Get("RewardView(Clone)/Panel/Reward1"));
+        Assert.Equal(3, UserItemManager.Instance.GetCount(401));
+        Press("RewardView(Clone)/Panel/Collect");
+        WaitFor("GameInitLoading/Content");
+        Assert.Empty(UserStatusManager.Instance.GetRewardList());
+        Assert.Null(EngineLoop.LastError);
+    }
+
     // Enough failed levels in a row open the 24-hour exclusive offer now.
     static void TriggerExclusive()
     {
