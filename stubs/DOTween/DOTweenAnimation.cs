@@ -65,7 +65,11 @@ namespace DG.Tweening
             {
                 t = transform.DOScale(end, duration);
             }
-            tween = t.SetDelay(delay).SetEase(easeCurve).OnComplete(() => onComplete.Invoke());
+            tween = t.SetDelay(delay).SetEase(easeCurve).OnComplete(() =>
+            {
+                onComplete.Invoke();
+                ListenerBinding.Fire(gameObject, id);
+            });
         }
 
         /// <summary>Restarts every DOTweenAnimation on this game object whose id is id.</summary>

@@ -58,17 +58,9 @@ namespace UnityEngine
             Fire(stateName);
         }
 
-        // Calls the animation events that a view description bound to this name, at the end of the frame.
         void Fire(string name)
         {
-            foreach (Component binding in mGameObject.mComponents.ToArray())
-            {
-                ListenerBinding b = binding as ListenerBinding;
-                if (b != null && b.mEvent == name)
-                {
-                    Engine.Later(() => b.Call(null));
-                }
-            }
+            ListenerBinding.Fire(mGameObject, name);
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
