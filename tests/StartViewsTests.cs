@@ -273,4 +273,14 @@ public class StartViewsTests
         Launch(save);
         Assert.Equal(coins + 100, Coins());
     }
+
+    // The Setting button's badge shows while the theme list holds more themes than the player has seen (none yet);
+    // the Shop button's free-coins badge stays off, as no ad can be watched.
+    [Fact]
+    public void TheStartScreenBadgesShowWhenTheirConditionsHold()
+    {
+        StartScreen();
+        Assert.True(Shown("GameInitLoading/Content/Setting/newButton"));
+        Assert.False(Get("GameInitLoading/Content/Shop").GetComponent<UIShopButton>().freeButton.activeSelf);
+    }
 }

@@ -1,9 +1,11 @@
+using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static GameFixture;
 
-// The world map scene, started by name: level buttons, map rewards, unlocking the next world, the skin collection.
+// The world map scene, started by name: level buttons, map rewards, unlocking the next world, the skin collection,
+// the starter pack, the side menu and its tabs, the background.
 public class WorldMapTests
 {
     // Starts the map on a fresh save with this progress and these coins, and lets it load its data.
@@ -137,5 +139,73 @@ public class WorldMapTests
         EngineLoop.Run(3f);
         Assert.Equal(0, UserItemManager.Instance.GetCount(402));
         Assert.NotNull(Get("PuzzleNodeItemArea3"));
+    }
+
+    // Registered today, the player sees the starter pack's countdown to 3 days after registration; registered 4 days
+    // ago, no button.
+    [Fact]
+    public void TheStarterPackButtonCountsDownThreeDaysFromRegistration()
+    {
+        StartMap(0, 0);
+        Assert.Equal("2D 23H\nRemaining", TextOf("GameMenuMain/mapHud/SellEventButton/CountDown"));
+        string key = UserStatusManager.Instance.GetCurrentUserId() + "_Status.RegisterDate";
+        PlayerPrefs.SetString(key, DateTime.Now.AddDays(-4).Ticks.ToString());
+        EngineLoop.LoadScene("GameMenuMain");
+        EngineLoop.Run(1f);
+        Assert.Null(Get("GameMenuMain/mapHud/SellEventButton"));
+    }
+
+    [Fact]
+    public void TheStarterPackBuyEndsUnpaidAndCloseHidesIt()
+    {
+        StartMap(0, 30);
+        Press("GameMenuMain/mapHud/SellEventButton");
+        Press("GameMenuMain/mapHud/SellEventView/BuyBtn");
+        Assert.NotNull(Get("FailPurchaseView(Clone)"));
+        Assert.Equal(30, UserItemManager.Instance.GetCount(1));
+        Press("GameMenuMain/mapHud/SellEventView/CloseBtn");
+        Assert.Null(Get("GameMenuMain/mapHud/SellEventView"));
+        Assert.NotNull(Get("GameMenuMain/mapHud/SellEventButton"));
+    }
+
+    // The mail tab slides the side menu out and shows the inbox, empty with no friends; the shield slides it back.
+    [Fact]
+    public void TheMailTabSlidesTheSideMenuOutWithTheInboxAndTheShieldBack()
+    {
+        StartMap(0, 0);
+        Transform menu = Get("GameMenuMain/RightColume").transform;
+        Press("GameMenuMain/RightColume/Tabs/MailTab");
+        Assert.Equal(-300f, menu.localPosition.x);
+        Assert.NotNull(Get("GameMenuMain/RightColume/Views/MailView/emptyGroup"));
+        Assert.Null(Get("GameMenuMain/RightColume/Views/MailView/nonEmptyGroup"));
+        Press("GameMenuMain/RightColume/shield");
+        Assert.Equal(0f, menu.localPosition.x);
+        Assert.Null(Get("GameMenuMain/RightColume/Views/MailView"));
+    }
+
+    [Fact]
+    public void TheNewsTabListsTheNoticesOfTheGameData()
+    {
+        StartMap(0, 0);
+        Press("GameMenuMain/RightColume/Tabs/NewsTab");
+        UISystemNoticeCell[] cells = Get("GameMenuMain/RightColume/Views/NewsView").GetComponentsInChildren<UISystemNoticeCell>();
+        Assert.Equal(new[] { "Welcome", "Sunflower event", "Themes" }, Array.ConvertAll(cells, c => c.title.text));
+    }
+
+    // The far layer follows the planet list's scroll at 0.3 of its speed, the clouds at 0.6.
+    [Fact]
+    public void TheBackgroundFollowsThePlanetList()
+    {
+        StartMap(0, 0);
+        Transform grid = Get("GameMenuMain/PlanetIndex/planetGrid").transform;
+        UIPlanetBackground background = Get("GameMenuMain/PlanetBackground").GetComponent<UIPlanetBackground>();
+        grid.localPosition = Vector3.zero;
+        EngineLoop.Frame();
+        float back = background.mostBackGroup.localPosition.y;
+        float clouds = background.cloudGroup.localPosition.y;
+        grid.localPosition = new Vector3(0f, 100f, 0f);
+        EngineLoop.Frame();
+        Assert.Equal(30f, background.mostBackGroup.localPosition.y - back, 3);
+        Assert.Equal(60f, background.cloudGroup.localPosition.y - clouds, 3);
     }
 }
