@@ -536,6 +536,30 @@ public class LevelSceneTests
         Assert.Equal(hammers + (third ? 1 : 0), UserItemManager.Instance.GetCount(401));
     }
 
+    // With 24 stars from levels 2 to 9, a win of level 1 passes the second chest's 25: the star bar
+    // counts this level's stars in and Next waits until the chest, one hammer, is opened.
+    [Fact]
+    public void TheStarChestAtALaterThresholdOpensAndBringsBackNext()
+    {
+        GameMain main = StartLevelOne();
+        for (int level = 2; level <= 9; level++)
+        {
+            UserDataManager.Instance.LevelDataSave.SetLevelStarNum(level, 3);
+        }
+        while (main.State == GameMain.GameState.Running)
+        {
+            TapGroup(PuzzleNodeInstance.NodeValue.Red, false);
+        }
+        int stars = main.Level.GetStarsNum();
+        Assert.True(RunUntil(() => Get("PuzzleGameEndUI/StarText") != null && TextOf("PuzzleGameEndUI/StarText") == (14 + stars) + "/15", 30f), "no star bar; " + EngineLoop.LastError);
+        Assert.Null(Get("PuzzleGameEndUI/Next"));
+
+        Press("PuzzleGameEndUI/TreasureBoxButton");
+        Assert.NotNull(Get("PuzzleGameEndUI/Next"));
+        Assert.Equal("x1", TextOf("PuzzleGameEndUI/Gift/Amount"));
+        Assert.Equal((stars - 1) + "/20", TextOf("PuzzleGameEndUI/StarText"));
+    }
+
     // The +5 price climbs with each purchase in the level (90, 150, 250) and stays at the last one.
     [Fact]
     public void ThePlusFivePriceFollowsTheTableByUseCount()
