@@ -236,6 +236,22 @@ public class PuzzleModelTests
         Assert.Equal(2, Count(PuzzleNodeInstance.NodeType.LockedExpanding));
     }
 
+    // Level 5: ice at (1,5), (2,5), (4,5) and (5,5) beside the chocolates, whose only normal
+    // neighbours are (1,6) and (5,6). Three turns that hit nothing low on the board spread the
+    // chocolate onto those two cells and then nowhere: all four ice pieces stay.
+    [Fact]
+    public void ChocolateNeverSpreadsOntoIce()
+    {
+        Play(5);
+        for (int turn = 0; turn < 3; turn++)
+        {
+            PuzzleNodeInstance high = BestGroup(g => g.TrueForAll(n => n.StayingBlock.Coord.y < 4) ? -g.Count : int.MinValue + 1);
+            TapAndSettle(high.StayingBlock.Coord.x, high.StayingBlock.Coord.y);
+        }
+        Assert.Equal(4, Count(PuzzleNodeInstance.NodeType.LockedExpanding));
+        Assert.Equal(4, Count(PuzzleNodeInstance.NodeType.LockedNormal));
+    }
+
     // Level 7: a spice at (1,0) over two greens and four yellows. Popping the yellows and then the
     // greens lets it fall to the bottom row, where it leaves the board and counts.
     [Fact]
