@@ -1048,7 +1048,7 @@ public class GamePuzzleNodeChocolate : GamePuzzleNode
 {
 }
 
-public class GamePuzzleNodeColorCake : GamePuzzleNode
+public class GamePuzzleNodeColorCake : GamePuzzleNodeCake
 {
 }
 

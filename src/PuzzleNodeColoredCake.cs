@@ -10,6 +10,7 @@ public class PuzzleNodeColoredCake : PuzzleLockerNodeNoneColor
 	:base( key, block, subBlocks )
 	{
 		HitPoint = key.Prop.HitPoint;
+		Value = key.Prop.Value;
 	}
 	
 	

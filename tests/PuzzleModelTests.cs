@@ -252,6 +252,28 @@ public class PuzzleModelTests
         Assert.Equal(4, Count(PuzzleNodeInstance.NodeType.LockedNormal));
     }
 
+    // Level 5: the red cake at (3,6) has two hit points and (3,5) is its only normal neighbour. A
+    // red pair put at (3,4)-(3,5), as a refill could bring it, costs it one; a second pair the last.
+    [Fact]
+    public void ColouredCakesLoseAHitPointPerPopOfTheirColourBesideThem()
+    {
+        Play(5);
+        PuzzleNodeInstance cake = NodeAt(3, 6);
+        for (int left = 1; left >= 0; left--)
+        {
+            foreach (int y in new[] { 4, 5 })
+            {
+                PuzzleNodeInstance.NodeKey red = new PuzzleNodeInstance.NodeKey();
+                red.Prop.Value = PuzzleNodeInstance.NodeValue.Red;
+                red.Force = true;
+                ((PuzzleBlockInstance)GameMain.Instance.GetScene().GetBlock(3, y)).ExecuteKey(red);
+            }
+            TapAndSettle(3, 5);
+            Assert.Equal(left, cake.HitPoint);
+            Assert.Equal(left > 0, OnBoard(cake));
+        }
+    }
+
     // Level 7: a spice at (1,0) over two greens and four yellows. Popping the yellows and then the
     // greens lets it fall to the bottom row, where it leaves the board and counts.
     [Fact]
