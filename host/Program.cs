@@ -101,7 +101,10 @@ static class Program
         if (!node.gameObject.activeSelf) return;
         StringBuilder line = new StringBuilder(new string(' ', depth * 2)).Append(node.name);
         Text text = node.GetComponent<Text>();
-        if (text != null && !string.IsNullOrEmpty(text.text)) line.Append(" \"").Append(text.text).Append('"');
+        if (text != null && text.enabled && !string.IsNullOrEmpty(text.text)) line.Append(" \"").Append(text.text).Append('"');
+        GamePuzzleNode piece = node.GetComponent<GamePuzzleNode>();
+        PuzzleBlock cell = piece == null || piece.NodeInstance == null ? null : piece.NodeInstance.StayingBlock;
+        if (cell != null) line.Append($" ({cell.Coord.x}, {cell.Coord.y})");
         if (node.GetComponent<Button>() != null) line.Append(" [button]");
         Toggle toggle = node.GetComponent<Toggle>();
         if (toggle != null) line.Append(toggle.isOn ? " [on]" : " [off]");
