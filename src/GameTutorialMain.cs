@@ -37,6 +37,10 @@ public class GameTutorialMain : Singleton<GameTutorialMain>
     List<GameDataTutorial.TutorialStep> mSteps;
     int mStepIndex;
     string mDoneKey;
+    /// <summary>
+    /// The level scene the running tutorial belongs to.
+    /// </summary>
+    GameMain mLevel;
 
     Coroutine mTyping;
     List<Canvas> mOverrideCanvases = new List<Canvas>();
@@ -49,6 +53,18 @@ public class GameTutorialMain : Singleton<GameTutorialMain>
         mMask = view.GetComponentInChildren<UITutorialMask>(true);
         mArrow = view.GetComponentInChildren<UITutorialDownArrow>(true);
         HideAllComponents();
+    }
+
+    /// <summary>
+    /// A tutorial whose level scene has been left ends there without being kept as done, so it
+    /// starts again the next time its level is entered.
+    /// </summary>
+    void Update()
+    {
+        if (mSteps != null && mLevel == null)
+        {
+            EndTutorial();
+        }
     }
 
     /// <summary>
@@ -142,6 +158,7 @@ public class GameTutorialMain : Singleton<GameTutorialMain>
         mSteps = steps;
         mStepIndex = 0;
         mDoneKey = doneKey;
+        mLevel = GameMain.Instance;
         GameTutorialManager.Instance.RunTutorial = true;
         ShowStep();
         return true;
@@ -179,6 +196,11 @@ public class GameTutorialMain : Singleton<GameTutorialMain>
             return;
         }
         PlayerPrefs.SetInt(mDoneKey, 1);
+        EndTutorial();
+    }
+
+    void EndTutorial()
+    {
         mSteps = null;
         GameTutorialManager.Instance.RunTutorial = false;
         RemoveAllOveride();
