@@ -22,8 +22,16 @@ public class GrowingNumber : MonoBehaviour
         mTarget = value;
     }
 
+    /// <summary>
+    /// Starts growing to a new target; asking again for the target it already grows to (as a view
+    /// does each frame) keeps the growth going.
+    /// </summary>
     public void AddTo(int target)
     {
+        if (target == mTarget)
+        {
+            return;
+        }
         mStart = mCurrent;
         mTarget = target;
         mTimer = 0f;
