@@ -137,14 +137,15 @@ namespace UnityEngine.Purchasing
 
         public void InitiatePurchase(Product product)
         {
+            bool paid = succeedNext;
+            succeedNext = false;
             if (product == null)
             {
                 NextFrame(() => listener.OnPurchaseFailed(null, PurchaseFailureReason.ProductUnavailable));
                 return;
             }
-            if (succeedNext)
+            if (paid)
             {
-                succeedNext = false;
                 string transactionId = Guid.NewGuid().ToString("N");
                 NextFrame(() =>
                 {
