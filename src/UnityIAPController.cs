@@ -97,8 +97,8 @@ public class UnityIAPController : IStoreListener
     }
 
     /// <summary>
-    /// The store's product (with its price text), or null before the store is ready or for an
-    /// unknown id.
+    /// The store's product (with its price text), or null before the store is ready, for an
+    /// unknown id, or while the store has no price text for it (the caller shows its own price).
     /// </summary>
     public Product GetProductById(string productId)
     {
@@ -106,7 +106,12 @@ public class UnityIAPController : IStoreListener
         {
             return null;
         }
-        return mStore.products.WithID(productId);
+        Product product = mStore.products.WithID(productId);
+        if (product == null || string.IsNullOrEmpty(product.metadata.localizedPriceString))
+        {
+            return null;
+        }
+        return product;
     }
 
     /// <summary>
