@@ -121,7 +121,7 @@ public class UIWeeklyCardSaleView : UIMoveAnimationView
 
         if (mode == ViewMode.WeeklyCard)
         {
-            purchaseId = "com.example.weeklycard";
+            purchaseId = "com.keplerlite.weeklycard";
             priceValue = 2.99f;
         }
         else if (mode == ViewMode.WeekendSale)
