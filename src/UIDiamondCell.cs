@@ -5,13 +5,16 @@ using CitrusFramework;
 
 /// <summary>
 /// One cell of the coin shop: a coin pack (coins, price, unlimited-lives mark) bought through the
-/// store. The weekly card cell only drops the pack marks; its button opens the weekly card offer
-/// of the shop (UIDiamondView.OnPressQuestionMark).
+/// store. The weekly card cell shows the card's coins of all seven days and its price; its button
+/// opens the weekly card offer of the shop (UIDiamondView.OnPressQuestionMark).
 /// </summary>
 public class UIDiamondCell : MonoBehaviour
 {
     // Coin pack n (from 1) is sold under this prefix plus n.
     const string ProductPrefix = "com.keplerlite.diamond";
+    // The weekly card pays 25 coins a day for 7 days, for 2.99 dollars.
+    const int CardCoins = 175;
+    const float CardPrice = 2.99f;
 
     public Text diamondLabel;
     public Text priceLabel;
@@ -24,21 +27,29 @@ public class UIDiamondCell : MonoBehaviour
         mData = GameDiamondManager.Instance.GetDiamondDataByItemId(ProductPrefix + (index + 1));
         diamondLabel.text = mData.diamondInformation.Diamond.ToString();
         unlimitedMark.SetActive(mData.diamondInformation.Unlimited == 1);
-        Product product = Singleton<NetworkHost>.Instance.iapController.GetProductById(mData.ProductId);
-        if (product != null && product.metadata != null && product.metadata.localizedPriceString != null)
-        {
-            priceLabel.text = product.metadata.localizedPriceString;
-        }
-        else
-        {
-            priceLabel.text = "$" + mData.diamondInformation.Price;
-        }
+        ShowPrice(mData.ProductId, mData.diamondInformation.Price);
     }
 
     public void SetSpecialDiamondCell(UIMoveAnimationView shop)
     {
         mData = null;
         unlimitedMark.SetActive(false);
+        diamondLabel.text = CardCoins.ToString();
+        ShowPrice(UnityIAPController.WeeklyCardProductId, CardPrice);
+    }
+
+    // The store's price text when it has one, else the game's own price.
+    void ShowPrice(string productId, float price)
+    {
+        Product product = Singleton<NetworkHost>.Instance.iapController.GetProductById(productId);
+        if (product != null && product.metadata != null && product.metadata.localizedPriceString != null)
+        {
+            priceLabel.text = product.metadata.localizedPriceString;
+        }
+        else
+        {
+            priceLabel.text = "$" + price;
+        }
     }
 
     public void OnPurchase()

@@ -20,7 +20,7 @@ public class UnityIAPController : IStoreListener
     }
 
     // The weekly card's product; its price and coins are fixed by the purchase code.
-    const string WeeklyCardProductId = "com.keplerlite.weeklycard";
+    public const string WeeklyCardProductId = "com.keplerlite.weeklycard";
 
     /// <summary>
     /// Per pack index (0-2 ordinary, Pack.Weekend, Pack.Exclusive): product id, price in dollars,
