@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Facebook.Unity;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 using static GameFixture;
@@ -270,6 +271,71 @@ public class StartFlowTests
         Press("RewardView(Clone)/Panel/Collect");
         WaitFor("GameInitLoading/Content");
         Assert.Empty(UserStatusManager.Instance.GetRewardList());
+        Assert.Null(EngineLoop.LastError);
+    }
+
+    // Past day 7 a card with its renew flag offers the renewal once; Renew opens the card sale, whose unpaid Buy
+    // leaves the coins as they were.
+    [Fact]
+    public void AnEndedWeeklyCardOffersItsRenewalAndTheSale()
+    {
+        string save = FirstStart();
+        UserStatusManager.Instance.SetWeeklyCardTick(DateTime.Now.AddDays(-8).Ticks);
+        UserStatusManager.Instance.SetCardRenewStatus(1);
+        Launch(save);
+        Press(WaitFor("CardRenewView(Clone)/Panel/Renew"));
+        WaitFor("WeeklyCardSaleView(Clone)");
+        Assert.Equal("WEEKLY CARD", TextOf("WeeklyCardSaleView(Clone)/Panel/title"));
+        Assert.Equal("$2.99", TextOf("WeeklyCardSaleView(Clone)/Panel/price"));
+        Press("WeeklyCardSaleView(Clone)/Panel/Buy");
+        WaitFor("FailPurchaseView(Clone)");
+        Assert.Equal(20, UserItemManager.Instance.GetCount(1));
+        Assert.Equal(0, UserStatusManager.Instance.GetCardRenewStatus());
+    }
+
+    // A free trial over for more than an hour offers its theme once at the next start; a paid offer makes the theme
+    // owned and shows it gained.
+    [Fact]
+    public void AnExpiredTrialOffersItsThemeAndAPaidOfferGrantsIt()
+    {
+        string save = FirstStart();
+        UserStatusManager.Instance.SetThemeTimerAtIndex(0, DateTime.Now.AddHours(-2).Ticks);
+        Launch(save);
+        WaitFor("ThemePurchaseView(Clone)");
+        Assert.Equal("$1.99", TextOf("ThemePurchaseView(Clone)/Panel/price"));
+        Assert.Equal(-1, UserStatusManager.Instance.GetThemeTimerAtIndex(0));
+        StandInStore.SucceedNextPurchase();
+        Press("ThemePurchaseView(Clone)/Panel/Buy");
+        WaitFor("ThemeGainView(Clone)");
+        Assert.Contains("CAT CAT THEME", TextOf("ThemeGainView(Clone)/Panel/themeText"));
+        Assert.True(UserStatusManager.Instance.HaveObtainedTheme("Catcat"));
+        Press("ThemeGainView(Clone)/Panel/OK");
+        Assert.Null(Get("ThemePurchaseView(Clone)"));
+        Assert.Null(EngineLoop.LastError);
+    }
+
+    // A paid theme whose receipt was still waiting when the app stopped is granted at the next start, with its gain
+    // view, and the start screen follows.
+    [Fact]
+    public void APurchaseLeftWaitingIsFinishedAtTheNextStart()
+    {
+        string save = FirstStart();
+        IAPData data = new IAPData();
+        data.ItemID = "com.keplerlite.theme1";
+        data.Receipt = "r1";
+        data.State = IAPData.IAPState.FinishPurchase;
+        // The tokens the store's answer is saved with; the receipt check then fails to reach its server.
+        data.tokens["transactionId"] = "r1";
+        data.tokens["signature"] = "";
+        data.tokens["originalJson"] = "";
+        UserSocialManager.Instance.SocialSave.VerityIAPDic[data.Receipt] = data;
+        UserSocialManager.Instance.SaveData();
+        Launch(save);
+        WaitFor("ThemeGainView(Clone)");
+        Assert.True(UserStatusManager.Instance.HaveObtainedTheme("Catcat"));
+        Assert.Null(Get("GameInitLoading/Content"));
+        Press("ThemeGainView(Clone)/Panel/OK");
+        WaitFor("GameInitLoading/Content");
         Assert.Null(EngineLoop.LastError);
     }
 

@@ -283,4 +283,48 @@ public class StartViewsTests
         Assert.True(Shown("GameInitLoading/Content/Setting/newButton"));
         Assert.False(Get("GameInitLoading/Content/Shop").GetComponent<UIShopButton>().freeButton.activeSelf);
     }
+
+    // The shop's card cell (shown once the card's level is cleared) opens the card sale; a paid card adds the first
+    // day's 25 coins and shows day 1 of 7.
+    [Fact]
+    public void AWeeklyCardBoughtFromTheShopPaysItsFirstDay()
+    {
+        StartScreen();
+        int coins = Coins();
+        UserStatusManager.Instance.TryToSetClearedLevel((GameArrayManager.Instance.ArrayDic[(int)GameArrayManager.ArrayType.LevelValue] as GameDataArray).Value[0]);
+        Press("TopDiamond");
+        Assert.Equal("175", TextOf("CardCell/Coins"));
+        Assert.Equal("$2.99", TextOf("CardCell/Price"));
+        Press("CardCell");
+        Assert.Equal("$2.99", TextOf("WeeklyCardSaleView(Clone)/Panel/price"));
+        StandInStore.SucceedNextPurchase();
+        Press("WeeklyCardSaleView(Clone)/Panel/Buy");
+        WaitFor("CardRewardView(Clone)");
+        Assert.Equal("DAYS:1/7", TextOf("CardRewardView(Clone)/Panel/rewardDay"));
+        Assert.Equal(coins + 25, Coins());
+        Assert.Equal(1, UserStatusManager.Instance.GetWeeklyCardStatus());
+        Assert.Null(EngineLoop.LastError);
+    }
+
+    // A paid offer pack adds its coins, hammers and unlimited hours with their popups, and the next pack is offered.
+    [Fact]
+    public void AnOfferPackBoughtFromItsCellAddsItsRewards()
+    {
+        StartScreen();
+        int coins = Coins();
+        Press("TopDiamond");
+        // The weekend and exclusive cells come first; the third cell is the first ordinary pack.
+        GameObject cell = Get("DiamondView/Panel/Scroll/content/PackGrid").transform.GetChild(2).gameObject;
+        Assert.Equal("$1.99", TextIn(cell, "priceLabel"));
+        StandInStore.SucceedNextPurchase();
+        Press(cell.GetComponentInChildren<Button>().gameObject);
+        WaitFor("RewardView(Clone)");
+        Assert.Equal(coins + 500, Coins());
+        Assert.Equal(2, UserItemManager.Instance.GetCount(401));
+        Assert.Equal(1, UserStatusManager.Instance.FindNextValidPack());
+        Press("RewardView(Clone)/Panel/Collect");
+        WaitFor("UnlimitedView(Clone)");
+        Assert.True(UserStatusManager.Instance.HaveUnlimitedStamina());
+        Assert.Null(EngineLoop.LastError);
+    }
 }
