@@ -312,6 +312,8 @@ public class StartViewsTests
     {
         StartScreen();
         int coins = Coins();
+        // This weekend's pack is bought already, so on a weekend the next pack to offer is the ordinary one.
+        UserStatusManager.Instance.SetLastWeekEndSaleTick(DateTime.Now.Ticks);
         Press("TopDiamond");
         // The weekend and exclusive cells come first; the third cell is the first ordinary pack.
         GameObject cell = Get("DiamondView/Panel/Scroll/content/PackGrid").transform.GetChild(2).gameObject;
