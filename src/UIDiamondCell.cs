@@ -42,7 +42,7 @@ public class UIDiamondCell : MonoBehaviour
     void ShowPrice(string productId, float price)
     {
         Product product = Singleton<NetworkHost>.Instance.iapController.GetProductById(productId);
-        if (product != null && product.metadata != null && product.metadata.localizedPriceString != null)
+        if (product != null)
         {
             priceLabel.text = product.metadata.localizedPriceString;
         }
