@@ -277,6 +277,24 @@ public class LevelSceneTests
         Assert.Equal(coins + 25, UserItemManager.Instance.GetCount(1));
     }
 
+    // Next after a win at a connect level (6) offers the Facebook sign-in; signing in there pays the connect reward
+    // with its popup.
+    [Fact]
+    public void SigningInAtTheConnectPromptAfterAWinPaysTheConnectReward()
+    {
+        WinLevelOne();
+        PoolManager.Init(Resources.Load("Pool/PoolMenu") as GameObject);
+        UserStatusManager.Instance.TryToSetClearedLevel(6);
+        int coins = UserItemManager.Instance.GetCount(1);
+        EngineLoop.Click(Get("PuzzleGameEndUI/Next"));
+        Assert.True(RunUntil(() => Pressable("HiliteLayer/FBConnectView(Clone)/Panel/SignIn"), 10f), "no connect prompt; " + EngineLoop.LastError);
+        EngineLoop.Click(Get("HiliteLayer/FBConnectView(Clone)/Panel/SignIn"));
+        Assert.True(RunUntil(() => Get("HiliteLayer/CommonPopUpView/rewardGroup") != null, 5f), "no reward; " + EngineLoop.LastError);
+        Assert.Equal("x100", TextOf("HiliteLayer/CommonPopUpView/rewardGroup/rewardGrid/RewardCell(Clone)/number"));
+        Assert.Equal(coins + 100, UserItemManager.Instance.GetCount(1));
+        Assert.Equal(2, UserStatusManager.Instance.GetFacebookReward());
+    }
+
     // Next after the last level: the finish-all view says so, and closing it returns to the start.
     [Fact]
     public void NextAfterTheLastLevelShowsTheFinishAllView()
@@ -402,6 +420,8 @@ public class LevelSceneTests
     public void AskingFriendsForLivesOffersTheInviteWhenNoFriendPlays()
     {
         StartLevelOne();
+        // The sign-in pays the connect reward; its popup comes from the menu pool that the skipped start scene registers.
+        PoolManager.Init(Resources.Load("Pool/PoolMenu") as GameObject);
         UserItemManager.Instance.TryRemoveItem(4, UserItemManager.Instance.GetCount(4));
         EngineLoop.Click(Get("puzzleHub/pauseButton"));
         Assert.True(RunUntil(() => Pressable("HiliteLayer/SettingView1(Clone)/Panel/RetryGroup/Retry"), 5f), "no settings; " + EngineLoop.LastError);

@@ -208,4 +208,25 @@ public class WorldMapTests
         Assert.Equal(30f, background.mostBackGroup.localPosition.y - back, 3);
         Assert.Equal(60f, background.cloudGroup.localPosition.y - clouds, 3);
     }
+
+    // The Facebook button opens the connect offer with its reward; its LogIn signs in, which closes it and pays the
+    // reward once; after that LogIn pays nothing more, and Close closes it.
+    [Fact]
+    public void TheFacebookButtonOffersTheConnectRewardThatLogInPaysOnce()
+    {
+        StartMap(1, 0);
+        Press("GameMenuMain/FacebookTrigger");
+        Assert.Equal("+100", TextOf("GameMenuMain/root/FacebookTriggerView/earning"));
+        Press("GameMenuMain/root/FacebookTriggerView/LogIn");
+        Assert.Null(Get("GameMenuMain/root/FacebookTriggerView"));
+        Assert.Equal("x100", TextOf("GameMenuMain/root/CommonPopUpView/rewardGroup/rewardGrid/RewardCell(Clone)/number"));
+        Assert.Equal(100, UserItemManager.Instance.GetCount(1));
+        Press("GameMenuMain/root/CommonPopUpView/Close");
+
+        Press("GameMenuMain/FacebookTrigger");
+        Press("GameMenuMain/root/FacebookTriggerView/LogIn");
+        Assert.Equal(100, UserItemManager.Instance.GetCount(1));
+        Press("GameMenuMain/root/FacebookTriggerView/Close");
+        Assert.Null(Get("GameMenuMain/root/FacebookTriggerView"));
+    }
 }
