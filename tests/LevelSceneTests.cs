@@ -414,7 +414,7 @@ public class LevelSceneTests
         Assert.NotNull(Get("HiliteLayer/FriendHelpView/Panel/warningText"));
         EngineLoop.Click(Get("HiliteLayer/FriendHelpView/Panel/inviteGroup/Invite"));
         Assert.True(RunUntil(() => Get("HiliteLayer/FriendHelpView/Panel/title") != null, 5f), "no invite; " + EngineLoop.LastError);
-        Assert.Equal("Invite_Friend_Des", TextOf("HiliteLayer/FriendHelpView/Panel/title"));
+        Assert.Equal("Invite your friends to play!", TextOf("HiliteLayer/FriendHelpView/Panel/title"));
     }
 
     // With no hammer left, the hammer offers three for coins at the item's price.

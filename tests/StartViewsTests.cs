@@ -116,15 +116,15 @@ public class StartViewsTests
         message.text = "Too short to read";
         email.text = "me@example.org";
         Press("Send");
-        Assert.Equal("Feedback_words_lack", TakeMessage());
+        Assert.Equal("Please write at least 20 characters.", TakeMessage());
 
         message.text = "The third level is far too hard for me.";
         email.text = "";
         Press("Send");
-        Assert.Equal("Feedback_Email_Empty", TakeMessage());
+        Assert.Equal("Please enter your email.", TakeMessage());
         email.text = "me.example.org";
         Press("Send");
-        Assert.Equal("Feedback_Email_Wrong", TakeMessage());
+        Assert.Equal("Please enter a valid email.", TakeMessage());
         Assert.Empty(Singleton<NetworkHost>.Instance.Feedbacks);
 
         email.text = "me@example.org";

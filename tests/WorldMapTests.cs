@@ -52,7 +52,7 @@ public class WorldMapTests
         Assert.Equal("5", TextOf("GameMenuMain/root/MapRewardView(Clone)/Panel/Level"));
         Press("GameMenuMain/root/MapRewardView(Clone)/Panel/Close");
         Press("GameMenuMain/WorldView/LevelRoot/Level10/Group/Reward");
-        Assert.Equal("Map_Reward_Des", TextOf("GameMenuMain/root/CommonPopUpView/textGroup/messageText"));
+        Assert.Equal("Pass this level to win its reward!", TextOf("GameMenuMain/root/CommonPopUpView/textGroup/messageText"));
     }
 
     [Fact]
