@@ -309,7 +309,8 @@ public class UIThemeCell : MonoBehaviour
             }
             else
             {
-                DateTime uninstallTime = new DateTime(trialTime);
+                // -1 marks a trial that is over and whose offer was shown.
+                DateTime uninstallTime = new DateTime(Math.Max(trialTime, 0L));
                 uninstallTime = uninstallTime.AddHours(1);
                 int remainHour = 0;
                 DateTime nowTime = UnbiasedTime.Instance.Now();

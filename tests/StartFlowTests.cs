@@ -314,6 +314,21 @@ public class StartFlowTests
         Assert.Null(EngineLoop.LastError);
     }
 
+    // A trial whose offer was closed unbought has no time left in the themes view.
+    [Fact]
+    public void AfterARefusedTrialOfferTheThemesViewShowsNoTimeLeft()
+    {
+        string save = FirstStart();
+        UserStatusManager.Instance.SetThemeTimerAtIndex(0, DateTime.Now.AddHours(-2).Ticks);
+        Launch(save);
+        WaitFor("ThemePurchaseView(Clone)");
+        Press("ThemePurchaseView(Clone)/Panel/Close");
+        Press("GameInitLoading/Content/Theme");
+        EngineLoop.Run(2f);
+        Assert.Equal("0 Hour Left", TextOf("Theme2/TrialLabel"));
+        Assert.Null(EngineLoop.LastError);
+    }
+
     // A paid theme whose receipt was still waiting when the app stopped is granted at the next start, with its gain
     // view, and the start screen follows.
     [Fact]
