@@ -218,6 +218,18 @@ public class LevelSceneTests
         return main;
     }
 
+    // Wins level 1, counts the cleared levels as this many, presses Next and waits until the offer that then opens in
+    // place of the next level has this button pressable.
+    static void NextAtClearedLevel(int cleared, string offerButton)
+    {
+        WinLevelOne();
+        // The start scene, which these tests skip, registers the menu pool with the reward popup.
+        PoolManager.Init(Resources.Load("Pool/PoolMenu") as GameObject);
+        UserStatusManager.Instance.TryToSetClearedLevel(cleared);
+        EngineLoop.Click(Get("PuzzleGameEndUI/Next"));
+        Assert.True(RunUntil(() => Pressable(offerButton), 10f), "no " + offerButton + "; " + EngineLoop.LastError);
+    }
+
     // Next as soon as the end screen is there: the next level opens in place of the end screen.
     [Fact]
     public void NextOnTheEndScreenOpensLevelTwo()
@@ -236,13 +248,8 @@ public class LevelSceneTests
     [Fact]
     public void NextAtARatingLevelOffersTheRatingWhoseRateEarnsCoins()
     {
-        WinLevelOne();
-        // The start scene, which this test skips, registers the menu pool with the reward popup.
-        PoolManager.Init(Resources.Load("Pool/PoolMenu") as GameObject);
-        UserStatusManager.Instance.TryToSetClearedLevel(8);
+        NextAtClearedLevel(8, "HiliteLayer/RatingView(Clone)/Panel/Rate");
         int coins = UserItemManager.Instance.GetCount(1);
-        EngineLoop.Click(Get("PuzzleGameEndUI/Next"));
-        Assert.True(RunUntil(() => Pressable("HiliteLayer/RatingView(Clone)/Panel/Rate"), 10f), "no rating; " + EngineLoop.LastError);
 
         EngineLoop.Click(Get("HiliteLayer/RatingView(Clone)/Panel/Rate"));
         Assert.True(RunUntil(() => Get("HiliteLayer/CommonPopUpView/Close") != null, 10f), "no reward; " + EngineLoop.LastError);
@@ -257,19 +264,12 @@ public class LevelSceneTests
     [Fact]
     public void NextAtAnAdsOrLikeLevelOffersTheShopOrThePage()
     {
-        WinLevelOne();
-        UserStatusManager.Instance.TryToSetClearedLevel(12);
-        EngineLoop.Click(Get("PuzzleGameEndUI/Next"));
-        Assert.True(RunUntil(() => Pressable("HiliteLayer/NoAdsView(Clone)/Panel/Shop"), 10f), "no ads offer; " + EngineLoop.LastError);
+        NextAtClearedLevel(12, "HiliteLayer/NoAdsView(Clone)/Panel/Shop");
         EngineLoop.Click(Get("HiliteLayer/NoAdsView(Clone)/Panel/Shop"));
         Assert.True(RunUntil(() => Get("HiliteLayer/DiamondView") != null, 5f), "no shop; " + EngineLoop.LastError);
 
-        WinLevelOne();
-        PoolManager.Init(Resources.Load("Pool/PoolMenu") as GameObject);
-        UserStatusManager.Instance.TryToSetClearedLevel(14);
+        NextAtClearedLevel(14, "HiliteLayer/FBLikeView(Clone)/Panel/Like");
         int coins = UserItemManager.Instance.GetCount(1);
-        EngineLoop.Click(Get("PuzzleGameEndUI/Next"));
-        Assert.True(RunUntil(() => Pressable("HiliteLayer/FBLikeView(Clone)/Panel/Like"), 10f), "no like offer; " + EngineLoop.LastError);
         EngineLoop.Click(Get("HiliteLayer/FBLikeView(Clone)/Panel/Like"));
         EngineLoop.Pause(true);
         EngineLoop.Pause(false);
@@ -282,12 +282,8 @@ public class LevelSceneTests
     [Fact]
     public void SigningInAtTheConnectPromptAfterAWinPaysTheConnectReward()
     {
-        WinLevelOne();
-        PoolManager.Init(Resources.Load("Pool/PoolMenu") as GameObject);
-        UserStatusManager.Instance.TryToSetClearedLevel(6);
+        NextAtClearedLevel(6, "HiliteLayer/FBConnectView(Clone)/Panel/SignIn");
         int coins = UserItemManager.Instance.GetCount(1);
-        EngineLoop.Click(Get("PuzzleGameEndUI/Next"));
-        Assert.True(RunUntil(() => Pressable("HiliteLayer/FBConnectView(Clone)/Panel/SignIn"), 10f), "no connect prompt; " + EngineLoop.LastError);
         EngineLoop.Click(Get("HiliteLayer/FBConnectView(Clone)/Panel/SignIn"));
         Assert.True(RunUntil(() => Get("HiliteLayer/CommonPopUpView/rewardGroup") != null, 5f), "no reward; " + EngineLoop.LastError);
         Assert.Equal("x100", TextOf("HiliteLayer/CommonPopUpView/rewardGroup/rewardGrid/RewardCell(Clone)/number"));
