@@ -768,8 +768,6 @@ public class GameInitLoading : UnitySceneWithCommonPopups
 				continue;
 			} else if (data.tokens.Count == 0) {
 				UserSocialManager.Instance.SocialSave.VerityIAPDic.Remove (data.Receipt); // no token!
-				// If the theme array is empty, none of the branches removes the entry, and the
-				// outer while repeats without yielding.
 				continue;
 			} else if (NetworkHost.Instance.GameThemeArray.Count > 0) {
 				// This IAP is not verified.
@@ -795,6 +793,9 @@ public class GameInitLoading : UnitySceneWithCommonPopups
 				while (bDealingIAPs) {
 					yield return null;
 				}
+			} else {
+				// The theme table is not loaded yet; the receipt stays saved and waits for it.
+				yield return null;
 			}
 		}
 

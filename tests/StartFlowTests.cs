@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -335,16 +336,7 @@ public class StartFlowTests
     public void APurchaseLeftWaitingIsFinishedAtTheNextStart()
     {
         string save = FirstStart();
-        IAPData data = new IAPData();
-        data.ItemID = "com.keplerlite.theme1";
-        data.Receipt = "r1";
-        data.State = IAPData.IAPState.FinishPurchase;
-        // The tokens the store's answer is saved with; the receipt check then fails to reach its server.
-        data.tokens["transactionId"] = "r1";
-        data.tokens["signature"] = "";
-        data.tokens["originalJson"] = "";
-        UserSocialManager.Instance.SocialSave.VerityIAPDic[data.Receipt] = data;
-        UserSocialManager.Instance.SaveData();
+        SaveWaitingThemePurchase();
         Launch(save);
         WaitFor("ThemeGainView(Clone)");
         Assert.True(UserStatusManager.Instance.HaveObtainedTheme("Catcat"));
@@ -352,6 +344,44 @@ public class StartFlowTests
         Press("ThemeGainView(Clone)/Panel/OK");
         WaitFor("GameInitLoading/Content");
         Assert.Null(EngineLoop.LastError);
+    }
+
+    // While the theme table has not come, the waiting purchase keeps the start-up waiting, frames still running;
+    // once the table is there, the purchase is finished as above.
+    [Fact]
+    public void APurchaseLeftWaitingWaitsForTheThemeTableWithoutFreezingTheStart()
+    {
+        string save = FirstStart();
+        SaveWaitingThemePurchase();
+        Launch(save);
+        while (!GameAssetManager.Instance.IsDownloadEnd())
+        {
+            EngineLoop.Frame();
+        }
+        NetworkHost.Instance.GameThemeArray.Clear();
+        Assert.True(Task.Run(() => EngineLoop.Run(3f)).Wait(TimeSpan.FromSeconds(20)), "the start froze");
+        Assert.Null(Get("ThemeGainView(Clone)"));
+        Assert.Null(Get("GameInitLoading/Content"));
+        Assert.Single(UserSocialManager.Instance.SocialSave.VerityIAPDic);
+
+        NetworkHost.Instance.SetupTheme();
+        WaitFor("ThemeGainView(Clone)");
+        Assert.True(UserStatusManager.Instance.HaveObtainedTheme("Catcat"));
+    }
+
+    // A paid theme whose receipt check had not ended, saved with the tokens of the store's answer; the check then
+    // fails to reach its server.
+    static void SaveWaitingThemePurchase()
+    {
+        IAPData data = new IAPData();
+        data.ItemID = "com.keplerlite.theme1";
+        data.Receipt = "r1";
+        data.State = IAPData.IAPState.FinishPurchase;
+        data.tokens["transactionId"] = "r1";
+        data.tokens["signature"] = "";
+        data.tokens["originalJson"] = "";
+        UserSocialManager.Instance.SocialSave.VerityIAPDic[data.Receipt] = data;
+        UserSocialManager.Instance.SaveData();
     }
 
     // Enough failed levels in a row open the 24-hour exclusive offer now.
