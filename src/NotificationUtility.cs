@@ -82,6 +82,15 @@ public class NotificationUtility : Singleton<NotificationUtility>
         LocalNotification.CancelNotification(Package5);
         LocalNotification.CancelNotification(Package7);
 
+        LocalNotification.CancelNotification(CardSaleStart);
+        LocalNotification.CancelNotification(CardRenew);
+        LocalNotification.CancelNotification(SFStart);
+        LocalNotification.CancelNotification(SFDay2);
+        LocalNotification.CancelNotification(SFDay3);
+        LocalNotification.CancelNotification(SFDay4);
+        LocalNotification.CancelNotification(CatThemeFirstTime);
+        LocalNotification.CancelNotification(CatThemeFinishTrial);
+
         for (int i = RandomNoticeId; i < RandomNoticeId + RandomNoticeCount * RandomTipTime.Length; i++)
         {
             LocalNotification.CancelNotification(i);

@@ -226,6 +226,26 @@ public class StartFlowTests
         Assert.DoesNotContain(LocalNotification.Scheduled, e => e.Id == 2 || e.Id == 3);
     }
 
+    // The weekly card, event and theme notices are cleared at resume too, so with the toggle turned off the next
+    // pause leaves nothing scheduled.
+    [Fact]
+    public void WithNotificationsTurnedOffNoNoticeStaysAfterResumeAndPause()
+    {
+        FirstStart();
+        EngineLoop.Pause(true);
+        Assert.Contains(LocalNotification.Scheduled, e => e.Id == 105 && e.Title == "NEW EVENT!");
+        EngineLoop.Pause(false);
+        Assert.Empty(LocalNotification.Scheduled);
+
+        EngineLoop.Pause(true);
+        EngineLoop.Pause(false);
+        Press("GameInitLoading/Content/Setting");
+        Press("SettingView(Clone)/Panel/Notification");
+        Assert.False(UserStatusManager.Instance.GetNotificationToggle());
+        EngineLoop.Pause(true);
+        Assert.Empty(LocalNotification.Scheduled);
+    }
+
     [Fact]
     public void TheBackKeyQuitsOnlyWhenNoPopupIsOpen()
     {
