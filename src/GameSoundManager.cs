@@ -232,10 +232,12 @@ public class GameSoundManager : Singleton<GameSoundManager>
           while (AdsUtility.Instance.WithInterstitial()) {
                yield return null;
           }
+          // A playing track fades out over one second before the start clip begins.
+          float fadeOut = BGMSource.isPlaying ? 1.0f : 0f;
           PlayBGM(startClip);
           if (loopClip != null)
           {
-               yield return new WaitForSeconds(startClip.length);
+               yield return new WaitForSeconds(fadeOut + startClip.length);
                // The loop clip starts only if nothing else replaced the start clip while it
                // played.
                if (BGMSource.clip == startClip) {

@@ -404,6 +404,26 @@ public class StartFlowTests
         UserSocialManager.Instance.SaveData();
     }
 
+    // A start clip asked for while music plays begins after the one-second fade-out and then plays its whole length
+    // before its loop clip follows.
+    [Fact]
+    public void AStartClipAfterPlayingMusicPlaysItsWholeLengthBeforeTheLoop()
+    {
+        FirstStart();
+        AudioSource music = GameSoundManager.Instance.GetComponent<AudioSource>();
+        Assert.True(music.isPlaying);
+        AudioClip start = new AudioClip();
+        typeof(AudioClip).GetProperty("length").SetValue(start, 3f);
+        AudioClip loop = new AudioClip();
+        GameSoundManager.Instance.StartCoroutine(GameSoundManager.Instance.crPlayBGM(start, loop));
+        EngineLoop.Run(1.2f);
+        Assert.Same(start, music.clip);
+        EngineLoop.Run(2.6f);
+        Assert.Same(start, music.clip);
+        EngineLoop.Run(0.4f);
+        Assert.Same(loop, music.clip);
+    }
+
     // Enough failed levels in a row open the 24-hour exclusive offer now.
     static void TriggerExclusive()
     {
