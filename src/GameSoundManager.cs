@@ -179,10 +179,10 @@ public class GameSoundManager : Singleton<GameSoundManager>
           if (BGMSource.volume == 0) {
                BGMSource.Stop();
           }
+          MusicCoroutine = null;
           if (cb != null) {
                cb();
           }
-          MusicCoroutine = null;
      }
 
      public void StopBGM()
