@@ -46,7 +46,8 @@ public class GiftUtility : Singleton<GiftUtility>
     /// <summary>
     /// Expects "type=" before the first "&amp;" and "code=" running to the end:
     /// "...type=a&amp;code=XYZ" gives type "a" and code "XYZ". Status is Confirming while the
-    /// request is out. A URL missing any marker ends as NoGift with Error.
+    /// request is out. A URL missing any marker, or with "type=" after the first "&amp;", ends as
+    /// NoGift with Error.
     /// </summary>
     public void UrlDown(string url)
     {
@@ -54,7 +55,7 @@ public class GiftUtility : Singleton<GiftUtility>
 
         string head_type = "type=";
         string head_code = "code=";
-        if (url.Contains(head_type) && url.Contains(head_code) && url.Contains("&"))
+        if (url.Contains(head_type) && url.Contains(head_code) && url.Contains("&") && url.IndexOf(head_type) < url.IndexOf("&"))
         {
             int index = url.IndexOf(head_type) + head_type.Length;
             int index_and = url.IndexOf("&");
