@@ -112,8 +112,6 @@ public class GameAssetManager : Singleton<GameAssetManager>
 
 			GameDebug.Log("version is " + BundledThemeVersion);
 
-            int currentThemeVersion = cacheData.GetMaxVersionNumber("theme/" + UserStatusManager.Instance.GetCurrentThemeType().ToLower());
-
             bInThemeTime = GameUtility.IsInThemeTime();
 
             // In a limited theme time, first time when opening a game, we need to use the theme asset stored in the Resources Directory.
@@ -128,6 +126,8 @@ public class GameAssetManager : Singleton<GameAssetManager>
                 // memory.
                 CopiedLimitedTheme = bInThemeTime;
             }
+            // Read after the copy, which may have set the current theme and its cached version.
+            int currentThemeVersion = cacheData.GetMaxVersionNumber("theme/" + UserStatusManager.Instance.GetCurrentThemeType().ToLower());
 
             // Init Unlocked themes
             string CurrentThemeType = UserStatusManager.Instance.GetCurrentThemeType();

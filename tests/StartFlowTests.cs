@@ -404,6 +404,25 @@ public class StartFlowTests
         UserSocialManager.Instance.SaveData();
     }
 
+    // An owned theme cached at a version older than the app's own copy is replaced by that copy at the next start and
+    // stays the current theme.
+    [Fact]
+    public void AnOwnedThemeCachedAtAnOlderVersionStaysCurrentOnTheShippedCopy()
+    {
+        string save = FirstStart();
+        UserStatusManager.Instance.ObtainTheme("Catcat");
+        UserStatusManager.Instance.SetCurrentThemeType("Catcat");
+        UserStatusManager.Instance.SaveData();
+        UserCacheData cache = new UserCacheData();
+        cache.Load();
+        cache.SetMaxVersionNumber("theme/catcat", 50);
+        cache.Save();
+        Launch(save);
+        WaitFor("GameInitLoading/Content");
+        Assert.Equal("Catcat", UserStatusManager.Instance.GetCurrentThemeType());
+        Assert.True(GameAssetManager.Instance.HaveBundle("theme/catcat"));
+    }
+
     // A start clip asked for while music plays begins after the one-second fade-out and then plays its whole length
     // before its loop clip follows.
     [Fact]
