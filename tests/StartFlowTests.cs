@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -225,6 +226,26 @@ public class StartFlowTests
         Assert.DoesNotContain(LocalNotification.Scheduled, e => e.Id == 2 || e.Id == 3);
     }
 
+    // The weekly card, event and theme notices are cleared at resume too, so with the toggle turned off the next
+    // pause leaves nothing scheduled.
+    [Fact]
+    public void WithNotificationsTurnedOffNoNoticeStaysAfterResumeAndPause()
+    {
+        FirstStart();
+        EngineLoop.Pause(true);
+        Assert.Contains(LocalNotification.Scheduled, e => e.Id == 105 && e.Title == "NEW EVENT!");
+        EngineLoop.Pause(false);
+        Assert.Empty(LocalNotification.Scheduled);
+
+        EngineLoop.Pause(true);
+        EngineLoop.Pause(false);
+        Press("GameInitLoading/Content/Setting");
+        Press("SettingView(Clone)/Panel/Notification");
+        Assert.False(UserStatusManager.Instance.GetNotificationToggle());
+        EngineLoop.Pause(true);
+        Assert.Empty(LocalNotification.Scheduled);
+    }
+
     [Fact]
     public void TheBackKeyQuitsOnlyWhenNoPopupIsOpen()
     {
@@ -335,16 +356,7 @@ public class StartFlowTests
     public void APurchaseLeftWaitingIsFinishedAtTheNextStart()
     {
         string save = FirstStart();
-        IAPData data = new IAPData();
-        data.ItemID = "com.keplerlite.theme1";
-        data.Receipt = "r1";
-        data.State = IAPData.IAPState.FinishPurchase;
-        // The tokens the store's answer is saved with; the receipt check then fails to reach its server.
-        data.tokens["transactionId"] = "r1";
-        data.tokens["signature"] = "";
-        data.tokens["originalJson"] = "";
-        UserSocialManager.Instance.SocialSave.VerityIAPDic[data.Receipt] = data;
-        UserSocialManager.Instance.SaveData();
+        SaveWaitingThemePurchase();
         Launch(save);
         WaitFor("ThemeGainView(Clone)");
         Assert.True(UserStatusManager.Instance.HaveObtainedTheme("Catcat"));
@@ -352,6 +364,83 @@ public class StartFlowTests
         Press("ThemeGainView(Clone)/Panel/OK");
         WaitFor("GameInitLoading/Content");
         Assert.Null(EngineLoop.LastError);
+    }
+
+    // While the theme table has not come, the waiting purchase keeps the start-up waiting, frames still running;
+    // once the table is there, the purchase is finished as above.
+    [Fact]
+    public void APurchaseLeftWaitingWaitsForTheThemeTableWithoutFreezingTheStart()
+    {
+        string save = FirstStart();
+        SaveWaitingThemePurchase();
+        Launch(save);
+        while (!GameAssetManager.Instance.IsDownloadEnd())
+        {
+            EngineLoop.Frame();
+        }
+        NetworkHost.Instance.GameThemeArray.Clear();
+        Assert.True(Task.Run(() => EngineLoop.Run(3f)).Wait(TimeSpan.FromSeconds(20)), "the start froze");
+        Assert.Null(Get("ThemeGainView(Clone)"));
+        Assert.Null(Get("GameInitLoading/Content"));
+        Assert.Single(UserSocialManager.Instance.SocialSave.VerityIAPDic);
+
+        NetworkHost.Instance.SetupTheme();
+        WaitFor("ThemeGainView(Clone)");
+        Assert.True(UserStatusManager.Instance.HaveObtainedTheme("Catcat"));
+    }
+
+    // A paid theme whose receipt check had not ended, saved with the tokens of the store's answer; the check then
+    // fails to reach its server.
+    static void SaveWaitingThemePurchase()
+    {
+        IAPData data = new IAPData();
+        data.ItemID = "com.keplerlite.theme1";
+        data.Receipt = "r1";
+        data.State = IAPData.IAPState.FinishPurchase;
+        data.tokens["transactionId"] = "r1";
+        data.tokens["signature"] = "";
+        data.tokens["originalJson"] = "";
+        UserSocialManager.Instance.SocialSave.VerityIAPDic[data.Receipt] = data;
+        UserSocialManager.Instance.SaveData();
+    }
+
+    // An owned theme cached at a version older than the app's own copy is replaced by that copy at the next start and
+    // stays the current theme.
+    [Fact]
+    public void AnOwnedThemeCachedAtAnOlderVersionStaysCurrentOnTheShippedCopy()
+    {
+        string save = FirstStart();
+        UserStatusManager.Instance.ObtainTheme("Catcat");
+        UserStatusManager.Instance.SetCurrentThemeType("Catcat");
+        UserStatusManager.Instance.SaveData();
+        UserCacheData cache = new UserCacheData();
+        cache.Load();
+        cache.SetMaxVersionNumber("theme/catcat", 50);
+        cache.Save();
+        Launch(save);
+        WaitFor("GameInitLoading/Content");
+        Assert.Equal("Catcat", UserStatusManager.Instance.GetCurrentThemeType());
+        Assert.True(GameAssetManager.Instance.HaveBundle("theme/catcat"));
+    }
+
+    // A start clip asked for while music plays begins after the one-second fade-out and then plays its whole length
+    // before its loop clip follows.
+    [Fact]
+    public void AStartClipAfterPlayingMusicPlaysItsWholeLengthBeforeTheLoop()
+    {
+        FirstStart();
+        AudioSource music = GameSoundManager.Instance.GetComponent<AudioSource>();
+        Assert.True(music.isPlaying);
+        AudioClip start = new AudioClip();
+        typeof(AudioClip).GetProperty("length").SetValue(start, 3f);
+        AudioClip loop = new AudioClip();
+        GameSoundManager.Instance.StartCoroutine(GameSoundManager.Instance.crPlayBGM(start, loop));
+        EngineLoop.Run(1.2f);
+        Assert.Same(start, music.clip);
+        EngineLoop.Run(2.6f);
+        Assert.Same(start, music.clip);
+        EngineLoop.Run(0.4f);
+        Assert.Same(loop, music.clip);
     }
 
     // Enough failed levels in a row open the 24-hour exclusive offer now.
