@@ -387,14 +387,14 @@ public class UIPuzzleGameEnd : UIMoveAnimationView
 
 	/// <summary>
 	/// Index of the last threshold reached, -1 if below the first. Thresholds [10, 25, 45]: 9 gives
-	/// -1, 10 gives 0, 30 gives 1. Needs StarLevel ascending and a total below its last entry, else
-	/// index id+1 runs past the end.
+	/// -1, 10 gives 0, 30 gives 1, and 45 or more stays on the last step, 1, so that id+1 is always
+	/// an entry. Needs StarLevel ascending.
 	/// </summary>
 	private int GetAchivementId(int currentStar)
     {
         GameDataAchievement gameDataAchievement = GameAchievementManager.Instance.AchievementDic[0] as GameDataAchievement;
         int id = -1;
-        for (; id < gameDataAchievement.Achievement.StarLevel.Count; id++)
+        for (; id + 2 < gameDataAchievement.Achievement.StarLevel.Count; id++)
         {
             if (gameDataAchievement.Achievement.StarLevel[id + 1] > currentStar)
             {
