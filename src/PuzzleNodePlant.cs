@@ -243,11 +243,11 @@ public class PuzzleNodePlant : PuzzleNodeInstance
     {
         if (Item == ItemType.V1)
         {
-            // This mirrors GetEffectiveNode: Down or Right gives 3-HitPoint. Example: HitPoint 3
-            // with Down gives sub node 0. The result is used directly as an mSubNodes index.
-            return dir == PuzzleScene.PuzzleDir.Down ? (3 - HitPoint) : (HitPoint - 2);
+            // This mirrors GetEffectiveNode: Down or Right gives HitPoint-2. Example: HitPoint 3
+            // with Down gives sub node 1. The result is used directly as an mSubNodes index.
+            return dir == PuzzleScene.PuzzleDir.Down ? (HitPoint - 2) : (3 - HitPoint);
         }
-        return dir == PuzzleScene.PuzzleDir.Right ? (3 - HitPoint) : (HitPoint - 2);
+        return dir == PuzzleScene.PuzzleDir.Right ? (HitPoint - 2) : (3 - HitPoint);
     }
 
     public int GetIndexFromHitPoint()
