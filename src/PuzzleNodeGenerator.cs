@@ -21,8 +21,8 @@ public class PuzzleNodeGenerator : PuzzleNodeInstance {
 	public override void Pop ( PuzzlePoppingMethod popMethod )
 	{
 		DoDamage( popMethod.Damage );
-		// Exactly zero is checked, so damage that skips past zero never removes it.
-		if( HitPoint == 0 )	{
+		// Damage that takes it to zero or past it removes it.
+		if( HitPoint <= 0 )	{
 			// The block stops spawning new nodes before the generator itself goes.
 			StayingBlock.CanGenerateNewNode = false;
 			base.Pop( CreatePoppingMethod( PuzzlePoppingMethod.ElimitateType.SelfPop) );
