@@ -1824,7 +1824,7 @@ public class GameMain : UnitySceneWithCommonPopups
                     UserDataManager.Instance.LevelDataSave.SetLevelStarNum((int)Level.Id, star);
                     UserDataManager.Instance.LevelDataSave.SetLevelScores((int)Level.Id, Level.GameScore);
 
-                    int curStarCount = UserDataManager.Instance.LevelDataSave.GetLevelStarCount(0, (int)Level.Id);
+                    int curStarCount = UserDataManager.Instance.LevelDataSave.GetLevelStarCount(0, GameLevelManager.Instance.GetLevelCount());
                     GameDataAchievement gda = GameAchievementManager.Instance.AchievementDic[0] as GameDataAchievement;
                     for (int i = 0; i < gda.Achievement.StarLevel.Count; i++)
                     {

@@ -576,6 +576,26 @@ public class LevelSceneTests
         Assert.Equal((stars - 1) + "/20", TextOf("PuzzleGameEndUI/StarText"));
     }
 
+    // The same 24 stars from levels 2 to 9: the win of level 1 that passes 25 also grants that
+    // chest's hammer, on top of the third star's one.
+    [Fact]
+    public void AWinOfAnEarlierLevelThatPassesAThresholdGrantsItsChest()
+    {
+        GameMain main = StartLevelOne();
+        for (int level = 2; level <= 9; level++)
+        {
+            UserDataManager.Instance.LevelDataSave.SetLevelStarNum(level, 3);
+        }
+        int hammers = UserItemManager.Instance.GetCount(401);
+        while (main.State == GameMain.GameState.Running)
+        {
+            TapGroup(PuzzleNodeInstance.NodeValue.Red, false);
+        }
+        Assert.True(RunUntil(() => Get("PuzzleGameEndUI/StarText") != null, 30f), "no end screen; " + EngineLoop.LastError);
+
+        Assert.Equal(hammers + 1 + (main.Level.GetStarsNum() == 3 ? 1 : 0), UserItemManager.Instance.GetCount(401));
+    }
+
     // The +5 price climbs with each purchase in the level (90, 150, 250) and stays at the last one.
     [Fact]
     public void ThePlusFivePriceFollowsTheTableByUseCount()
