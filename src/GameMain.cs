@@ -1825,16 +1825,18 @@ public class GameMain : UnitySceneWithCommonPopups
                     UserDataManager.Instance.LevelDataSave.SetLevelScores((int)Level.Id, Level.GameScore);
 
                     int curStarCount = UserDataManager.Instance.LevelDataSave.GetLevelStarCount(0, GameLevelManager.Instance.GetLevelCount());
+                    int newStar = Mathf.Max(star - oriStar, 0);
                     GameDataAchievement gda = GameAchievementManager.Instance.AchievementDic[0] as GameDataAchievement;
                     for (int i = 0; i < gda.Achievement.StarLevel.Count; i++)
                     {
                         int targetStarCount = gda.Achievement.StarLevel[i];
 
-                        // A star achievement is granted when this level's stars push the running
-                        // total from below a threshold to at or above it. With curStarCount - star
-                        // = 8 and star = 3, a threshold of 10 is hit (8 < 10 ≤ 11). At most one
-                        // reward is granted per win because of the break.
-                        if (curStarCount - star < targetStarCount && curStarCount >= targetStarCount)
+                        // A star achievement is granted when this level's new stars (those above
+                        // the saved ones) push the running total from below a threshold to at or
+                        // above it. With curStarCount - newStar = 8 and newStar = 3, a threshold of
+                        // 10 is hit (8 < 10 ≤ 11). At most one reward is granted per win because of
+                        // the break.
+                        if (curStarCount - newStar < targetStarCount && curStarCount >= targetStarCount)
                         {
                             GameDebug.Log("Got star reward at achivement " + i);
                             int reward = gda.Achievement.RewardType[i];
@@ -1877,7 +1879,7 @@ public class GameMain : UnitySceneWithCommonPopups
 
                             break;
                         }
-                        else if (curStarCount - star > targetStarCount)
+                        else if (curStarCount - newStar > targetStarCount)
                         {
                             continue;
                         }

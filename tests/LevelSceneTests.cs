@@ -596,6 +596,28 @@ public class LevelSceneTests
         Assert.Equal(hammers + 1 + (main.Level.GetStarsNum() == 3 ? 1 : 0), UserItemManager.Instance.GetCount(401));
     }
 
+    // Level 1 replayed with its three stars saved and the total at the first chest's 10: the win
+    // pays only the repeat reward (5 coins), not that chest's 20 coins again.
+    [Fact]
+    public void AReplayWithNoNewStarGrantsNoChestAgain()
+    {
+        GameFixture.Start();
+        for (int level = 1; level <= 3; level++)
+        {
+            UserDataManager.Instance.LevelDataSave.SetLevelStarNum(level, 3);
+        }
+        UserDataManager.Instance.LevelDataSave.SetLevelStarNum(4, 1);
+        GameMain main = StartLevel(false, new int[0], true);
+        int coins = UserItemManager.Instance.GetCount(1);
+        while (main.State == GameMain.GameState.Running)
+        {
+            TapGroup(PuzzleNodeInstance.NodeValue.Red, false);
+        }
+        Assert.True(RunUntil(() => Get("PuzzleGameEndUI/Next") != null, 30f), "no end screen; " + EngineLoop.LastError);
+
+        Assert.Equal(coins + 5, UserItemManager.Instance.GetCount(1));
+    }
+
     // The +5 price climbs with each purchase in the level (90, 150, 250) and stays at the last one.
     [Fact]
     public void ThePlusFivePriceFollowsTheTableByUseCount()
