@@ -714,7 +714,7 @@ public class GamePuzzleNode : MonoBehaviourEx, IPointerDownHandler, IPointerUpHa
                 });
 
                 transform
-                .DOJump(target, 2.0f, 1, duration)
+                .DOJump(target, jumpPower, jumps, duration)
                 .OnComplete(() => {
                     cb();
 
