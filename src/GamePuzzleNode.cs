@@ -430,6 +430,10 @@ public class GamePuzzleNode : MonoBehaviourEx, IPointerDownHandler, IPointerUpHa
                 // (which nulls NodeInstance) would leave the callback with nothing to act on.
                 UnityTimer.Start(GameMain.Instance, delay,
                 () => {
+                    if (NodeInstance == null)
+                    {
+                        return;
+                    }
                     foreach (PuzzleState state in NodeInstance.PuzzleStatus)
                     {
                         state.OnNodePopped();
@@ -456,6 +460,10 @@ public class GamePuzzleNode : MonoBehaviourEx, IPointerDownHandler, IPointerUpHa
             {
                 UnityTimer.Start(GameMain.Instance, delay,
                 () => {
+                    if (NodeInstance == null)
+                    {
+                        return;
+                    }
                     foreach (PuzzleState state in NodeInstance.PuzzleStatus)
                     {
                         state.Pop(method);
