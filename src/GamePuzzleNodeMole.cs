@@ -60,6 +60,7 @@ public class GamePuzzleNodeMole : GamePuzzleNode
         NodeInstance.HitPoint = MoleHitPoint;
         MoleActCounter = 1;
         MoleHittedCounter = 5;
+        mLastIdlePower = 1;
     }
 
     /// <summary>
@@ -107,6 +108,7 @@ public class GamePuzzleNodeMole : GamePuzzleNode
         if (MoleHittedCounter == 4)
         {
             NodeInstance.HitPoint = MoleHitPoint;
+            mLastIdlePower = 1;
         }
         else if (MoleActCounter > defaultValue)
         {
