@@ -242,21 +242,22 @@ public class GamePuzzleNodeMole : GamePuzzleNode
                 items.RemoveAt(r);
             }
             items = shuffledItems;
-            // Ranks All items first and Area3 ahead of V1 and H1; the comparer never returns 0.
+            // Ranks All items first, then Area3, then the rest (V1, H1); items of one rank compare
+            // equal, so the shuffle decides among them.
             items.Sort((i1, i2) =>
             {
                 if (i1.StayingNode.Item == PuzzleNodeInstance.ItemType.All)
                 {
-                    return -1;
+                    return i2.StayingNode.Item == PuzzleNodeInstance.ItemType.All ? 0 : -1;
                 }
                 else if (i1.StayingNode.Item == PuzzleNodeInstance.ItemType.Area3)
                 {
-                    if (i2.StayingNode.Item == PuzzleNodeInstance.ItemType.V1 || i2.StayingNode.Item == PuzzleNodeInstance.ItemType.H1)
+                    if (i2.StayingNode.Item != PuzzleNodeInstance.ItemType.All && i2.StayingNode.Item != PuzzleNodeInstance.ItemType.Area3)
                     {
                         return -1;
                     }
                 }
-                return 1;
+                return i2.StayingNode.Item == PuzzleNodeInstance.ItemType.All || (i2.StayingNode.Item == PuzzleNodeInstance.ItemType.Area3 && i1.StayingNode.Item != PuzzleNodeInstance.ItemType.Area3) ? 1 : 0;
             });
             for (int i = 0; i < items.Count && total < toStealCount; i++, total++)
             {
