@@ -29,6 +29,8 @@ public class PuzzleStars : MonoBehaviourEx
         }
 
         nowStarsNum = starNumber;
+        // Lightings still pending from an earlier count are dropped.
+        StopAllCoroutines();
         int starsMaxNum = starsList.Count;
         // Counts above the number of images are clamped, so indexing stays in range.
         if (nowStarsNum > starsMaxNum)
