@@ -1892,7 +1892,7 @@ public class GameMain : UnitySceneWithCommonPopups
 
 
                     PuzzleGameEndUI.gameObject.SetActive(true);
-                    PuzzleGameEndUI.SetWin(true, Level.GameScore, mLevelRewardItems, star, oriStar > 0);
+                    PuzzleGameEndUI.SetWin(true, Level.GameScore, mLevelRewardItems, star, oriStar);
                     PuzzleGameEndUI.UpdateRank(friendscorecurrentList);
                 }
 

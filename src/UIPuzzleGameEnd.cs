@@ -59,6 +59,7 @@ public class UIPuzzleGameEnd : UIMoveAnimationView
     public Text earning;
 	private int starCount;
     private bool oldScore;
+    private int mOriStar;
     private bool bShowShare = false;
 
 	GrowingNumber mStarBarNumber;
@@ -104,9 +105,9 @@ public class UIPuzzleGameEnd : UIMoveAnimationView
 		int starCount = GameMain.Instance.Level.GetStarsNum();
 		// Total stars across all levels, already including this level's stars.
 		int starProgress = UserDataManager.Instance.LevelDataSave.GetLevelStarCount(0, GameLevelManager.Instance.GetLevelCount());
-        // If this level's stars crossed an achievement threshold, Next stays hidden until the
-        // chest is opened.
-        if(GetAchivementId(starProgress) != GetAchivementId(starProgress - starCount))
+        // If this level's stars above the saved ones crossed an achievement threshold, Next stays
+        // hidden until the chest is opened.
+        if(GetAchivementId(starProgress) != GetAchivementId(starProgress - Mathf.Max(starCount - mOriStar, 0)))
         {
             Next.gameObject.SetActive(false);
         }
@@ -142,11 +143,13 @@ public class UIPuzzleGameEnd : UIMoveAnimationView
 	}
 
     /// <summary>
-    /// When bOldScore is set, CheckGoToNext later leaves the level unadvanced and without a popup.
+    /// oriStar is the level's saved stars before this win. When there were some, CheckGoToNext
+    /// later leaves the level unadvanced and without a popup.
     /// </summary>
-    public void SetWin(bool w,int score,List<KeyValuePair<GameDataItem, int>> itemList, int starNum, bool bOldScore)
+    public void SetWin(bool w,int score,List<KeyValuePair<GameDataItem, int>> itemList, int starNum, int oriStar)
     {
-        oldScore = bOldScore;
+        oldScore = oriStar > 0;
+        mOriStar = oriStar;
         
         CitrusFramework.Singleton<BIUtility>.Instance.CompleteGame(GameMain.Instance.Level.GameScore,
             GameMain.Instance.Level.GetStarsNum(),
@@ -155,7 +158,7 @@ public class UIPuzzleGameEnd : UIMoveAnimationView
             GameMain.Instance.Level.PlayerRoundCounter,
             GameMain.Instance.fTotalIAP, 
             GameMain.Instance.fTotalCoinCost, 
-            bOldScore);
+            oldScore);
 
         int levelLast = UserStatusManager.Instance.GetLastVisitedLevel();
 
@@ -378,11 +381,11 @@ public class UIPuzzleGameEnd : UIMoveAnimationView
 	}
 
 	/// <summary>
-	/// Total stars minus this level's stars, i.e. the count before this play.
+	/// Total stars minus this level's stars above the saved ones, i.e. the count before this play.
 	/// </summary>
 	private int GetStarBeforeLevel()
 	{
-		return UserDataManager.Instance.LevelDataSave.GetLevelStarCount(0, GameLevelManager.Instance.GetLevelCount()) - GameMain.Instance.Level.GetStarsNum();
+		return UserDataManager.Instance.LevelDataSave.GetLevelStarCount(0, GameLevelManager.Instance.GetLevelCount()) - Mathf.Max(GameMain.Instance.Level.GetStarsNum() - mOriStar, 0);
 	}
 
 	/// <summary>
@@ -430,20 +433,20 @@ public class UIPuzzleGameEnd : UIMoveAnimationView
 	}
     
     /// <summary>
-    /// starCount is how many of this level's stars to add on top of the base; 0 sets the bar
-    /// instantly, non-zero animates it.
+    /// starCount is how many of this level's stars are lit; those above the saved ones are added on
+    /// top of the base. 0 sets the bar instantly, non-zero animates it.
     /// </summary>
     public void UpdateStarInfo(int starCount, bool isPostTeasure)
     {
 		int levelStar = GameMain.Instance.Level.GetStarsNum();
 		int starProgress = UserDataManager.Instance.LevelDataSave.GetLevelStarCount(0, GameLevelManager.Instance.GetLevelCount());
 
-		// Before the chest opens, the base excludes this level's stars so they can be added one by
-		// one.
-		int currentStar = isPostTeasure ? starProgress : (starProgress - levelStar);
+		// Before the chest opens, the base excludes this level's stars above the saved ones so they
+		// can be added one by one.
+		int currentStar = isPostTeasure ? starProgress : (starProgress - Mathf.Max(levelStar - mOriStar, 0));
 		
 		int totalStar = GetCurrentStarStep(currentStar);
-		int overStar = GetCurrentStarOverAchivement(currentStar, starCount);
+		int overStar = GetCurrentStarOverAchivement(currentStar, Mathf.Max(starCount - mOriStar, 0));
 		
         StarText.text = overStar.ToString() + "/" +totalStar.ToString();
 		// Integer percent, capped at 100 when the level's stars overflow the step: 18 of 15 is

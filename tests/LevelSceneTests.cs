@@ -597,7 +597,8 @@ public class LevelSceneTests
     }
 
     // Level 1 replayed with its three stars saved and the total at the first chest's 10: the win
-    // pays only the repeat reward (5 coins), not that chest's 20 coins again.
+    // pays only the repeat reward (5 coins), not that chest's 20 coins again, and the end screen's
+    // bar stays at 0 of the next chest's 15 with Next shown and no chest to open.
     [Fact]
     public void AReplayWithNoNewStarGrantsNoChestAgain()
     {
@@ -613,9 +614,12 @@ public class LevelSceneTests
         {
             TapGroup(PuzzleNodeInstance.NodeValue.Red, false);
         }
-        Assert.True(RunUntil(() => Get("PuzzleGameEndUI/Next") != null, 30f), "no end screen; " + EngineLoop.LastError);
+        Assert.True(RunUntil(() => Get("PuzzleGameEndUI/StarText") != null, 30f), "no end screen; " + EngineLoop.LastError);
+        EngineLoop.Run(8f);
 
         Assert.Equal(coins + 5, UserItemManager.Instance.GetCount(1));
+        Assert.Equal("0/15", TextOf("PuzzleGameEndUI/StarText"));
+        Assert.NotNull(Get("PuzzleGameEndUI/Next"));
     }
 
     // The +5 price climbs with each purchase in the level (90, 150, 250) and stays at the last one.
