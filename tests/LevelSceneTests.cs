@@ -576,6 +576,52 @@ public class LevelSceneTests
         Assert.Equal((stars - 1) + "/20", TextOf("PuzzleGameEndUI/StarText"));
     }
 
+    // The same 24 stars from levels 2 to 9: the win of level 1 that passes 25 also grants that
+    // chest's hammer, on top of the third star's one.
+    [Fact]
+    public void AWinOfAnEarlierLevelThatPassesAThresholdGrantsItsChest()
+    {
+        GameMain main = StartLevelOne();
+        for (int level = 2; level <= 9; level++)
+        {
+            UserDataManager.Instance.LevelDataSave.SetLevelStarNum(level, 3);
+        }
+        int hammers = UserItemManager.Instance.GetCount(401);
+        while (main.State == GameMain.GameState.Running)
+        {
+            TapGroup(PuzzleNodeInstance.NodeValue.Red, false);
+        }
+        Assert.True(RunUntil(() => Get("PuzzleGameEndUI/StarText") != null, 30f), "no end screen; " + EngineLoop.LastError);
+
+        Assert.Equal(hammers + 1 + (main.Level.GetStarsNum() == 3 ? 1 : 0), UserItemManager.Instance.GetCount(401));
+    }
+
+    // Level 1 replayed with its three stars saved and the total at the first chest's 10: the win
+    // pays only the repeat reward (5 coins), not that chest's 20 coins again, and the end screen's
+    // bar stays at 0 of the next chest's 15 with Next shown and no chest to open.
+    [Fact]
+    public void AReplayWithNoNewStarGrantsNoChestAgain()
+    {
+        GameFixture.Start();
+        for (int level = 1; level <= 3; level++)
+        {
+            UserDataManager.Instance.LevelDataSave.SetLevelStarNum(level, 3);
+        }
+        UserDataManager.Instance.LevelDataSave.SetLevelStarNum(4, 1);
+        GameMain main = StartLevel(false, new int[0], true);
+        int coins = UserItemManager.Instance.GetCount(1);
+        while (main.State == GameMain.GameState.Running)
+        {
+            TapGroup(PuzzleNodeInstance.NodeValue.Red, false);
+        }
+        Assert.True(RunUntil(() => Get("PuzzleGameEndUI/StarText") != null, 30f), "no end screen; " + EngineLoop.LastError);
+        EngineLoop.Run(8f);
+
+        Assert.Equal(coins + 5, UserItemManager.Instance.GetCount(1));
+        Assert.Equal("0/15", TextOf("PuzzleGameEndUI/StarText"));
+        Assert.NotNull(Get("PuzzleGameEndUI/Next"));
+    }
+
     // The +5 price climbs with each purchase in the level (90, 150, 250) and stays at the last one.
     [Fact]
     public void ThePlusFivePriceFollowsTheTableByUseCount()
