@@ -64,11 +64,12 @@ public class UIRestoreLifeView : UIMoveAnimationView
 
 	/// <summary>
 	/// When the diamond view closes, the purchase is retried, so topping up coins there completes
-	/// the refill with no second tap.
+	/// the refill with no second tap; lives that refilled to the cap meanwhile cost nothing.
 	/// </summary>
 	void OnDiamondViewPostCloseEvent( DiamondViewPostCloseEvent e )
 	{
-		TryToPurchase();
+		if( UserItemManager.Instance.GetCount( (int)NonConsumableItem.HEART ) < limit )
+			TryToPurchase();
 	}
 
 	void OnAdRestoreLifeFinishEvent( AdRestoreLifeFinishEvent e )

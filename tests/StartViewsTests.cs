@@ -180,6 +180,27 @@ public class StartViewsTests
         Assert.True(Shown("DiamondView") && Shown("RestoreLifeView"));
     }
 
+    // Lives that refill to the cap while the shop is open are not bought again when the shop closes.
+    [Fact]
+    public void LivesRefilledWhileTheShopIsOpenCostNoCoinsWhenItCloses()
+    {
+        StartScreen();
+        int price = GameValueManager.Instance.GetValue(GameValueSection.HEART_MONEY_UNIT).Value;
+        int cap = GameValueManager.Instance.GetValue(GameValueSection.MAX_HEART_FOR_USER).Value;
+        SetLives(0);
+        SetCoins(5);
+        Press("Lives");
+        Press("Buy");
+        Assert.True(Shown("DiamondView"));
+
+        SetLives(cap);
+        SetCoins(price + 5);
+        Press("DiamondView/Panel/CloseShop");
+        Assert.False(Shown("DiamondView"));
+        Assert.Equal(cap, UserItemManager.Instance.GetCount(4));
+        Assert.Equal(price + 5, Coins());
+    }
+
     // With no lives a start opens the refill view instead, as unlimited time that has ended does not count; with
     // unlimited time running the level starts and keeps the lives.
     [Fact]
