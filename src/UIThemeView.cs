@@ -78,14 +78,15 @@ public class UIThemeView : UIMoveAnimationView
     {
         UIThemeCell[] themeCells = Content.GetComponentsInChildren<UIThemeCell>();
 
-        // Once cells exist, reopening only reloads their sprites (cleared on disable) instead of
-        // setting them up again.
-        if (themeCells.Length > 0)
+        // Once every theme has a cell, reopening only reloads their sprites (cleared on disable)
+        // instead of setting them up again; the grid is still placed, or its entry animation played.
+        if (themeCells.Length > 0 && themeCells.Length >= Singleton<NetworkHost>.Instance.GameThemeArray.Count)
         {
             for (int j = 0; j < themeCells.Length; j++)
             {
                 themeCells[j].SetupImage();
             }
+            PreUIAnimation();
             return;
         }
         

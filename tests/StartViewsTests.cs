@@ -241,6 +241,27 @@ public class StartViewsTests
         Assert.Null(EngineLoop.LastError);
     }
 
+    // A theme added to the table after the cells were built gets its cell when the view reopens, and the first cell,
+    // hidden at the close for the new theme's entry, drops in again.
+    [Fact]
+    public void AThemeAddedAfterTheViewWasBuiltGetsACellWhenItReopens()
+    {
+        StartScreen();
+        Press("Theme");
+        EngineLoop.Run(2f);
+        Singleton<NetworkHost>.Instance.GameThemeArray.Add(new GameTheme(new System.Collections.Generic.Dictionary<string, object>
+        {
+            { "ThemeName", "Candy" }, { "ShownName", "Candy" }, { "ProductId", "com.keplerlite.theme2" }, { "Price", "1.99" }, { "TimerId", 1 }
+        }));
+        Press("CloseThemes");
+
+        Press("Theme");
+        EngineLoop.Run(2f);
+        Assert.True(Shown("Theme1/anim") && Shown("Theme2") && Shown("Theme3"));
+        Assert.Equal(3, UserStatusManager.Instance.GetLastThemeCount());
+        Assert.Null(EngineLoop.LastError);
+    }
+
     [Fact]
     public void TheSunflowerEventRefusesALevelBelowItsThreshold()
     {
