@@ -36,9 +36,8 @@ public class UIPlayerIcon : MonoBehaviour {
 	
 	void Update ()
     {
-        // Resetting the cooldown every frame keeps it at zero, so the bubble branch below never
-        // runs.
-        mBubbleCD = 0;
+        // The bubble shows for 5 seconds after ten seconds; its timer then restarts the count.
+        mBubbleCD += Time.deltaTime;
 
         if(mBubbleCD > BubbleTimer && !Bubble.activeSelf)
         {

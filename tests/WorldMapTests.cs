@@ -192,6 +192,16 @@ public class WorldMapTests
         Assert.Equal(new[] { "Welcome", "Sunflower event", "Themes" }, Array.ConvertAll(cells, c => c.title.text));
     }
 
+    // Every ten seconds on the map the player's icon shows a speech bubble, for five seconds.
+    [Fact]
+    public void ThePlayerIconShowsABubbleForFiveSeconds()
+    {
+        StartMap(0, 0);
+        Assert.NotEmpty(WaitFor("GameMenuMain/PlayerIcon/Bubble").GetComponent<Text>().text);
+        EngineLoop.Run(6f);
+        Assert.Null(Get("GameMenuMain/PlayerIcon/Bubble"));
+    }
+
     // The far layer follows the planet list's scroll at 0.3 of its speed, the clouds at 0.6.
     [Fact]
     public void TheBackgroundFollowsThePlanetList()
