@@ -96,14 +96,14 @@ public class UIPopupPanelEx : UIPopupPanel
 			t.gameObject.SetActive(true);
 			UIUtility.SetText(t.transform,text);
 			if(cb!=null){
+				t.enabled = true;
 				t.onClick.AddListener( () => {
 					cb();
 				} );
 			}
 			else{
 				// With a label but no callback the button stays visible but its Button component
-				// is disabled and it does nothing; the component is not re-enabled here on later
-				// calls.
+				// is disabled and it does nothing; a later call with a callback enables it again.
 				t.enabled = false;
 			}
 		}
