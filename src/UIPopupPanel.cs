@@ -24,7 +24,7 @@ public class UIPopupPanel : MonoBehaviour
 			{
 				GameObject canvas = GameObject.Find("HUD");
 				GameObject go = GameAssetManager.LoadUIGameObject("Pop/PopupPanel");
-				if(canvas != null)
+				if(canvas != null && go != null)
 				{
 					go.transform.SetParent(canvas.transform, false);
 				}

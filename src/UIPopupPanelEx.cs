@@ -31,7 +31,7 @@ public class UIPopupPanelEx : UIPopupPanel
 				GameObject root = GameAssetManager.LoadUIGameObject("Pop/PopupPanelEx");
 					
 				// Without a "HUD" object the loaded panel stays at the scene root.
-				if (hud != null)
+				if (hud != null && root != null)
 				{
 					root.transform.SetParent(hud.transform, false);
 				}
