@@ -58,7 +58,7 @@ public class UICharacter : UIObject
             {
                 //hide others
                 UICharacter uc = UILoadLevelView.activeCharacter;
-                if (uc)
+                if (uc && uc != this && uc.isChecked)
                     uc.ShowCheckPic();
                 UILoadLevelView.activeCharacter = this;
             }
