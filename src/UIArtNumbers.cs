@@ -27,15 +27,17 @@ public class UIArtNumbers : MonoBehaviourEx
     }
     #region internal function
     /// <summary>
-    /// Digits are added from the lowest up, so 42 adds 2 and then 4; zero or a negative value adds
-    /// nothing.
+    /// Digits are added from the lowest up, each placed before the ones added so far, so 42 adds 2
+    /// and then 4 before it; zero or a negative value adds nothing.
     /// </summary>
     protected void AddNumbers(int num)
     {
+        int first = numbersGrid.childCount;
         while(num > 0)
         {
             int temp = num % 10;
             AddNumber(temp);
+            numbersGrid.GetChild(numbersGrid.childCount - 1).SetSiblingIndex(first);
             num /= 10;
         }
     }
