@@ -137,7 +137,7 @@ public class UIDiamondView : UIMoveAnimationView
 
 		adGroup.SetActive(false);
 
-		base.CommonPopupShow(bNoFade);
+		base.CommonPopupShow(bNoFade, onClosed);
 	}
 
 	public override void PostShow()
