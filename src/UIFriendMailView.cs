@@ -112,12 +112,15 @@ public class UIFriendMailView : MonoBehaviour
                 string id = requestDictObject["id"] as string;
                 Singleton<NetworkHost>.Instance.DeleteMessage(id);
                 removeObjectList.Add(requestObject);
+                if (i < childCount)
+                {
+                    grid.GetChild(i).gameObject.SetActive(false);
+                }
                 continue;
             }
 
             UIMailItem mailItem = null;
-            // Row i matches request i, so a skipped request leaves its row with whatever it showed
-            // before.
+            // Row i matches request i; the row of a skipped request is hidden above.
             if (i < childCount)
             {
                 mailItem = grid.GetChild(i).GetComponent<UIMailItem>();
@@ -139,11 +142,12 @@ public class UIFriendMailView : MonoBehaviour
 
         removeObjectList.Clear();
 
-        // Rows beyond requestCount are hidden. The count was taken before removals, so rows for
-        // removed requests are not hidden here.
+        // Rows beyond requestCount are hidden. The count was taken before removals; the rows of
+        // removed requests were hidden in the loop.
         for (int i = requestCount; i < childCount; i++)
         {
             grid.GetChild(i).gameObject.SetActive(false);
         }
+        UpdateGroup(UserSocialManager.Instance.SocialSave.RequestsList.Count == 0);
     }
 }
