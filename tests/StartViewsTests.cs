@@ -180,6 +180,27 @@ public class StartViewsTests
         Assert.True(Shown("DiamondView") && Shown("RestoreLifeView"));
     }
 
+    // Lives that refill to the cap while the shop is open are not bought again when the shop closes.
+    [Fact]
+    public void LivesRefilledWhileTheShopIsOpenCostNoCoinsWhenItCloses()
+    {
+        StartScreen();
+        int price = GameValueManager.Instance.GetValue(GameValueSection.HEART_MONEY_UNIT).Value;
+        int cap = GameValueManager.Instance.GetValue(GameValueSection.MAX_HEART_FOR_USER).Value;
+        SetLives(0);
+        SetCoins(5);
+        Press("Lives");
+        Press("Buy");
+        Assert.True(Shown("DiamondView"));
+
+        SetLives(cap);
+        SetCoins(price + 5);
+        Press("DiamondView/Panel/CloseShop");
+        Assert.False(Shown("DiamondView"));
+        Assert.Equal(cap, UserItemManager.Instance.GetCount(4));
+        Assert.Equal(price + 5, Coins());
+    }
+
     // With no lives a start opens the refill view instead, as unlimited time that has ended does not count; with
     // unlimited time running the level starts and keeps the lives.
     [Fact]
@@ -217,6 +238,27 @@ public class StartViewsTests
 
         Press("Theme1");
         Assert.Equal("Classic", UserStatusManager.Instance.GetCurrentThemeType());
+        Assert.Null(EngineLoop.LastError);
+    }
+
+    // A theme added to the table after the cells were built gets its cell when the view reopens, and the first cell,
+    // hidden at the close for the new theme's entry, drops in again.
+    [Fact]
+    public void AThemeAddedAfterTheViewWasBuiltGetsACellWhenItReopens()
+    {
+        StartScreen();
+        Press("Theme");
+        EngineLoop.Run(2f);
+        Singleton<NetworkHost>.Instance.GameThemeArray.Add(new GameTheme(new System.Collections.Generic.Dictionary<string, object>
+        {
+            { "ThemeName", "Candy" }, { "ShownName", "Candy" }, { "ProductId", "com.keplerlite.theme2" }, { "Price", "1.99" }, { "TimerId", 1 }
+        }));
+        Press("CloseThemes");
+
+        Press("Theme");
+        EngineLoop.Run(2f);
+        Assert.True(Shown("Theme1/anim") && Shown("Theme2") && Shown("Theme3"));
+        Assert.Equal(3, UserStatusManager.Instance.GetLastThemeCount());
         Assert.Null(EngineLoop.LastError);
     }
 
