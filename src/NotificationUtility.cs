@@ -191,7 +191,7 @@ public class NotificationUtility : Singleton<NotificationUtility>
         // Every notice below depends on the player's notification toggle.
         if (UserStatusManager.Instance.GetNotificationToggle())
         {
-            int maxStamina = GameValueManager.Instance.GetValue(RandomNoticeId).Value;
+            int maxStamina = GameValueManager.Instance.GetValue(11).Value;
             int waitMinute = GameValueManager.Instance.GetValue(3).Value;
             int currentStamina = UserItemManager.Instance.GetCount(4);
 
@@ -230,10 +230,10 @@ public class NotificationUtility : Singleton<NotificationUtility>
             {
                 string title = "SPECIAL GIFT!";
                 string content = "We prepared a SPECIAL GIFT for you! Come and see it!";
-                // Fires at 10:00 four days from today; the 10 added is RandomNoticeCount. At 15:20
+                // Fires at 10:00 four days from today. At 15:20
                 // that is 91 h minus 20 min. The later packs follow two and four days after, each
                 // only while unclaimed.
-                int rest = (96 - nowTime.Hour + RandomNoticeCount) * 60 * 60 - nowTime.Minute * 60 - nowTime.Second;
+                int rest = (96 - nowTime.Hour + 10) * 60 * 60 - nowTime.Minute * 60 - nowTime.Second;
                 if (UserStatusManager.Instance.GetClaimPackage3() == 0)
                 {
                     SendNotificationWithId(Package3, nowTime.AddSeconds(rest), rest, content, title, repeat: 0);
