@@ -220,10 +220,10 @@ public class NotificationUtility : Singleton<NotificationUtility>
             DateTime nowTime = DateTime.Now;
             // Seconds to 20:30 tomorrow, never today: at 10:00:00 this is 34.5 h, or 124200 s. It
             // then repeats daily.
-            int restDays = (24 - nowTime.Hour + 20) * 60 * 60 + (30 - nowTime.Minute) * 60 - nowTime.Second;
+            int restSeconds = (24 - nowTime.Hour + 20) * 60 * 60 + (30 - nowTime.Minute) * 60 - nowTime.Second;
             SendNotificationWithId(RemindId,
-                nowTime.AddSeconds(restDays),
-                restDays,
+                nowTime.AddSeconds(restSeconds),
+                restSeconds,
                 "Your DAILY BONUS is waiting! Claim it now!",
                 "DAILY BONUS!",
                 1);
@@ -308,13 +308,13 @@ public class NotificationUtility : Singleton<NotificationUtility>
                 title = "NEW EVENT!";
                 content = "Daily Tickets are ready for the NEW EVENT!";
                 int s2 = SecondsTillNextDayOfWeek(6, nowTime);
-                // Despite the name, true means no week is added, because the next Saturday 09:00
+                // True means no week is added, because the next Saturday 09:00
                 // already falls after this weekend. Otherwise, with sunflower progress of 10 or
                 // more, the coming Saturday is skipped for the one after.
-                bool needAdd7Days = todayDayOfWeek == 0 || todayDayOfWeek == 1 ||
+                bool alreadyNextWeek = todayDayOfWeek == 0 || todayDayOfWeek == 1 ||
                                     (todayDayOfWeek == 6 && nowTime.Hour >= 9);
 
-                if( UserStatusManager.Instance.GetSunflowerProgress() >= 10 && !needAdd7Days)
+                if( UserStatusManager.Instance.GetSunflowerProgress() >= 10 && !alreadyNextWeek)
                 {
                     s2 += SecondsPerDay * 7;
                 }
@@ -324,9 +324,9 @@ public class NotificationUtility : Singleton<NotificationUtility>
                 int s3 = SecondsTillNextDayOfWeek(0, nowTime);
 
                 // Same rule for Sunday: no week is added on Monday or after Sunday 09:00.
-                needAdd7Days = todayDayOfWeek == 1 || (todayDayOfWeek == 0 && nowTime.Hour >= 9);
+                alreadyNextWeek = todayDayOfWeek == 1 || (todayDayOfWeek == 0 && nowTime.Hour >= 9);
 
-                if( UserStatusManager.Instance.GetSunflowerProgress() >= 10 && !needAdd7Days)
+                if( UserStatusManager.Instance.GetSunflowerProgress() >= 10 && !alreadyNextWeek)
                 {
                     s3 += SecondsPerDay * 7;
                 }
@@ -336,9 +336,9 @@ public class NotificationUtility : Singleton<NotificationUtility>
                 int s4 = SecondsTillNextDayOfWeek(1, nowTime);
 
                 // For Monday, no week is added only after Monday 09:00.
-                needAdd7Days = todayDayOfWeek == 1 && nowTime.Hour >= 9;
+                alreadyNextWeek = todayDayOfWeek == 1 && nowTime.Hour >= 9;
 
-                if( UserStatusManager.Instance.GetSunflowerProgress() >= 10 && !needAdd7Days)
+                if( UserStatusManager.Instance.GetSunflowerProgress() >= 10 && !alreadyNextWeek)
                 {
                     s4 += SecondsPerDay * 7;
                 }
