@@ -43,8 +43,7 @@ public class GameUtility
             }
         }
 
-        var result = contents[i];
-        return result;
+        return contents[i];
     }
 
     /// <summary>
