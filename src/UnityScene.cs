@@ -81,7 +81,7 @@ public class UnityScene : MonoBehaviour
      /// Forces the object to draw above the rest of the UI by giving it its own sorting canvas and
      /// a raycaster so it still takes clicks.
      /// </summary>
-     protected void AddComponentOveride(GameObject component, int sortingOrder = 1100, string layerName = "PopUpMenu")
+     protected void AddComponentOveride(GameObject component, int sortingOrder = DefaultSortingOrder, string layerName = "PopUpMenu")
      {
           Canvas canvas = component.GetComponent<Canvas>();
           if (canvas == null)
