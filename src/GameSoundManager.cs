@@ -113,8 +113,8 @@ public class GameSoundManager : Singleton<GameSoundManager>
           // Follows the main camera so the sources stay at the listener.
           this.transform.position = Camera.main.transform.position;
 
-          List<string> arr = new List<string>(mSFXCDDic.Keys);
-          foreach (string key in arr)
+          List<string> keys = new List<string>(mSFXCDDic.Keys);
+          foreach (string key in keys)
           {
                mSFXCDDic[key] += Time.deltaTime;
           }
