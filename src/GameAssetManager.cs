@@ -248,12 +248,12 @@ public class GameAssetManager : Singleton<GameAssetManager>
         mBundleId = GetBundleId(bundleMap);
         if (!bLocalLoad && !string.IsNullOrEmpty(mBundleId))
         {
-            StartCoroutine(WWWWithTimeOut("GameBundleTable.txt", (wwwLoacl, name2) =>
+            StartCoroutine(WWWWithTimeOut("GameBundleTable.txt", (wwwLocal, name2) =>
             {
                 // The remote bundle id is compared with the local GameBundleTable.txt. When they
                 // match, later bundle loads read from StreamingAssets instead of the network,
                 // because bLocalLoad is passed into each load.
-                bLocalLoad = this.mBundleId.Equals(wwwLoacl.text);
+                bLocalLoad = this.mBundleId.Equals(wwwLocal.text);
                 OnLoadBundleVersion(bundleMap, name);
             }, null, 0, LoadBundleTimeOut, true, false, true));
         }
@@ -658,7 +658,7 @@ public class GameAssetManager : Singleton<GameAssetManager>
     public static GameObject LoadGameObject(string prefabPath, bool fromBundle = false)
     {
         // This creates a new instance of the loaded prefab, not the prefab itself.
-        return Object.Instantiate(LoadPrefab(prefabPath, fromBundle)) as GameObject;
+        return Object.Instantiate(LoadPrefab(prefabPath, fromBundle));
     }
 
     public void SwitchBundleByNewScene(SceneType type)
