@@ -800,13 +800,13 @@ public class GameInitLoading : UnitySceneWithCommonPopups
 		}
 
 		//Check Rate and Like
-		int rate = (int)UserStatusManager.Instance.GetRatingReward ();
+		int rate = UserStatusManager.Instance.GetRatingReward ();
 		if (rate > 0) {
 			UserStatusManager.Instance.SetRatingReward (0); 
 			UserItemManager.Instance.AddItem (1, rate);
 			CitrusEventManager.instance.Raise<ResourceUpdateEvent> (new ResourceUpdateEvent ());
 		}
-		int like = (int)UserStatusManager.Instance.GetFBLikeReward ();
+		int like = UserStatusManager.Instance.GetFBLikeReward ();
 		if (like > 0) {
 			UserStatusManager.Instance.SetFBLikeReward (0); 
 			UserItemManager.Instance.AddItem (1, like);
@@ -836,8 +836,8 @@ public class GameInitLoading : UnitySceneWithCommonPopups
 			// after the 9th at 00:00, the 5-gift after the 7th, and the 3-gift after the 5th. Only
 			// the largest matching gift is given.
 			DateTime lastDay = new DateTime (lastPlay.Year, lastPlay.Month, lastPlay.Day);
-			DateTime nextDay = lastDay.AddDays (8);
-			if (nextDay.CompareTo (current) < 0) {
+			DateTime gift7Day = lastDay.AddDays (8);
+			if (gift7Day.CompareTo (current) < 0) {
 				GameDebug.Log ("You claim 7");
 				UserStatusManager.Instance.SetClaimPackage7 (1);
 				// The argument is the welcome-back reward table index (8, 7, 6 for the 7, 5 and 3
@@ -845,15 +845,15 @@ public class GameInitLoading : UnitySceneWithCommonPopups
 				yield return StartCoroutine (crProcessClaimPackage (8, "gift_back_7"));
 			} else {
 				// Check if: claim 5 gift
-				DateTime secondDay = lastDay.AddDays (6);
-				if (secondDay.CompareTo (current) < 0) {
+				DateTime gift5Day = lastDay.AddDays (6);
+				if (gift5Day.CompareTo (current) < 0) {
 					GameDebug.Log ("You claim 5");
 					UserStatusManager.Instance.SetClaimPackage5 (1);
 					yield return StartCoroutine (crProcessClaimPackage (7, "gift_back_5"));
 				} else {
 					// Check if: claim 3 gift
-					DateTime thirdDay = lastDay.AddDays (4);
-					if (thirdDay.CompareTo (current) < 0) {
+					DateTime gift3Day = lastDay.AddDays (4);
+					if (gift3Day.CompareTo (current) < 0) {
 						GameDebug.Log ("You claim 3");
 						UserStatusManager.Instance.SetClaimPackage3 (1);
 						yield return StartCoroutine (crProcessClaimPackage (6, "gift_back_3"));
