@@ -74,7 +74,7 @@ public class GamePuzzleNodeLaser : GamePuzzleNode
         bool bHit = false;
         // Stays true unless the walk runs off the grid; a stop at a blocker or a non-passable node
         // keeps it true.
-        bool bOut = true;
+        bool bInGrid = true;
         int counter = 0;
         if (dir != PuzzleDir.None)
         {
@@ -87,7 +87,7 @@ public class GamePuzzleNodeLaser : GamePuzzleNode
                 // 如果出界了/障碍物/结束
                 if (neighbour == null)
                 {
-                    bOut = false;
+                    bInGrid = false;
                     break;
                 }
                 // An invalid block stops the beam only when it also cannot be passed.
@@ -171,7 +171,7 @@ public class GamePuzzleNodeLaser : GamePuzzleNode
             Trail.Play();
             // The end effect and Stop trigger play only when the beam ended inside the grid, timed
             // to the last visited cell.
-            if (bOut)
+            if (bInGrid)
             {
                 UnityTimer.Start(GameMain.Instance, this.StepDelay * counter, () =>
                 {
