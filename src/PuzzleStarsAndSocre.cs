@@ -178,7 +178,7 @@ public class PuzzleStarsAndSocre : PuzzleStars
         // it.
         int score = mGrowingScore.GetCurrent() + extraScore;
 
-        bool g0 = false;
+        bool nonZeroSeen = false;
         // Digits from 10^5 down to 10^1, with the ones digit last; scoreTexts needs at least 6
         // entries. Leading zero digits are hidden.
         for (int i = 5; i > 0; i--)
@@ -186,17 +186,17 @@ public class PuzzleStarsAndSocre : PuzzleStars
             int mask = (int)Mathf.Pow(10, i);
 
             // Digit for this place, e.g. 12345 / 10000 gives 1, leaving 2345.
-            int v = score / mask;
+            int digit = score / mask;
 
-            scoreTexts[i].text = v.ToString();
+            scoreTexts[i].text = digit.ToString();
             score = score % mask;
 
-            if (!g0 && v > 0)
+            if (!nonZeroSeen && digit > 0)
             {
-                g0 = true;
+                nonZeroSeen = true;
             }
-            // g0 stays true once a nonzero digit is seen, so inner zeros still show.
-            scoreTexts[i].enabled = g0;
+            // nonZeroSeen stays true once a nonzero digit is seen, so inner zeros still show.
+            scoreTexts[i].enabled = nonZeroSeen;
         }
         // The ones digit is always shown, so a score of 0 reads "0".
         scoreTexts[0].text = score.ToString();
