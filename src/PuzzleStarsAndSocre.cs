@@ -49,7 +49,7 @@ public class PuzzleStarsAndSocre : PuzzleStars
         mGrowingScore = this.GetComponent<GrowingNumber>();
 
         // The particle is a child of this object, so it is destroyed along with it.
-        mParticle = GameObject.Instantiate(GrowingParticlePrefeb) as GameObject;
+        mParticle = GameObject.Instantiate(GrowingParticlePrefeb);
         mParticle.transform.SetParent(transform);
     }
 	// Update is called once per frame
