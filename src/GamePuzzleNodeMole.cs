@@ -226,10 +226,10 @@ public class GamePuzzleNodeMole : GamePuzzleNode
         int toStealCount = GetStealCount();
         var toSteal = new List<PuzzleBlockInstance>();
 
-        var fn = new List<PuzzleNodeInstance.NodeType>();
-        fn.Add(PuzzleNodeInstance.NodeType.Item);
-        fn.Add(PuzzleNodeInstance.NodeType.Normal);
-        var availableNodes = NodeInstance.StayingBlock.SceneInstance.GetNodeSets(fn, true);
+        var nodeTypes = new List<PuzzleNodeInstance.NodeType>();
+        nodeTypes.Add(PuzzleNodeInstance.NodeType.Item);
+        nodeTypes.Add(PuzzleNodeInstance.NodeType.Normal);
+        var availableNodes = NodeInstance.StayingBlock.SceneInstance.GetNodeSets(nodeTypes, true);
 
         var items = !availableNodes.ContainsKey(PuzzleNodeInstance.NodeType.Item) ? null : availableNodes[PuzzleNodeInstance.NodeType.Item];
         if (items != null)
