@@ -102,15 +102,13 @@ public class GamePuzzleNodeMole : GamePuzzleNode
         if (!IsInjured())
             MoleActCounter += 1;
 
-        int defaultValue = MoleGo;
-
         /// 如果受伤顽强值为4，把地鼠的生命重置到2
         if (MoleHittedCounter == 4)
         {
             NodeInstance.HitPoint = MoleHitPoint;
             mLastIdlePower = 1;
         }
-        else if (MoleActCounter > defaultValue)
+        else if (MoleActCounter > MoleGo)
         {
             Act();
             ResetActCounter();
