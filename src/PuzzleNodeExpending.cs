@@ -28,8 +28,8 @@ public class PuzzleNodeExpending : PuzzleLockerNodeNoneColor
 		var poppingNode = popMethod.NeighbourPopNode as PuzzleNodeInstance;
 		// A fenced popping neighbour cannot hit this tile. Assumes NeighbourPopNode is a
 		// PuzzleNodeInstance, otherwise this throws.
-		foreach ( PuzzleState fst in poppingNode.PuzzleStatus ) {
-			if ( fst.State == PuzzleNodeInstance.NodeState.Fence ) {
+		foreach ( PuzzleState state in poppingNode.PuzzleStatus ) {
+			if ( state.State == PuzzleNodeInstance.NodeState.Fence ) {
 				return false;
 			}
 		}
