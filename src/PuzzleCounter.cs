@@ -64,7 +64,7 @@ public class PuzzleCounter : MonoBehaviourEx
         TargetImage.rectTransform.sizeDelta = new Vector2(width, targetSprite.rect.height/ targetSprite.rect.width * width);
 
 
-        PuzzleCounterType t = UIUtilityManager.GetShadow(Type);
+        PuzzleCounterType shadowType = UIUtilityManager.GetShadow(Type);
 
 
 
@@ -75,7 +75,7 @@ public class PuzzleCounter : MonoBehaviourEx
             {
                 // Only the child whose index equals the shadow type is active; None activates a
                 // child only if one exists at that index.
-                shadowGroup.transform.GetChild(index).gameObject.SetActive(index == (int)t);
+                shadowGroup.transform.GetChild(index).gameObject.SetActive(index == (int)shadowType);
             }
         }
     }
