@@ -7,14 +7,14 @@ using UnityEngine;
 /// </summary>
 public class PuzzleNodeSnowMan : PuzzleNodeInstance
 {
-    const int PlantLenght = 4;
+    const int SnowManHitPoint = 4;
     private ItemType type;
     bool bHavePoppedThisTurn;
     List<PuzzleSubNode> mSubNodes = new List<PuzzleSubNode>();
     public PuzzleNodeSnowMan(NodeKey key, PuzzleBlock block, List<PuzzleBlock> subBlocks)
         : base(key, block, subBlocks)
     {
-        this.HitPoint = PlantLenght;
+        this.HitPoint = SnowManHitPoint;
 
         // Sub nodes go right, then down, then left of the root, which fills the square.
         var _block = block.GetCoordNeighbour(PuzzleScene.PuzzleDir.Right);
