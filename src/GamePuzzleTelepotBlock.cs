@@ -36,9 +36,9 @@ public class GamePuzzleTelepotBlock : MonoBehaviourEx
     /// <summary>
     /// True plays the arriving particles, false the departing ones.
     /// </summary>
-    public void PlayTelepotingFX(bool inout)
+    public void PlayTelepotingFX(bool coming)
     {
-        if(inout)
+        if(coming)
         {
             FXComing.Play();
         }
