@@ -5,12 +5,12 @@ using System.Linq;
 public class PuzzlePatternGroup
 {
     /// <summary>
-    /// Rule that decides whether compareNode belongs to the group built around baseBlock.
+    /// Rule that decides whether compareBlock belongs to the group built around baseBlock.
     /// </summary>
     public abstract class PatternFunc
     {
         // baseBlock 为中心
-        public abstract bool Compare(PuzzleBlock baseBlock, PuzzleBlock compareNode);
+        public abstract bool Compare(PuzzleBlock baseBlock, PuzzleBlock compareBlock);
     }
     public class PatternFuncHorizental : PatternFunc
     {
@@ -19,9 +19,9 @@ public class PuzzlePatternGroup
         {
             mYOffset = yOffset;
         }
-        public override bool Compare(PuzzleBlock baseBlock, PuzzleBlock compareNode)
+        public override bool Compare(PuzzleBlock baseBlock, PuzzleBlock compareBlock)
         {
-            return baseBlock.Coord.y + mYOffset == compareNode.Coord.y;
+            return baseBlock.Coord.y + mYOffset == compareBlock.Coord.y;
         }
     }
 
@@ -44,18 +44,18 @@ public class PuzzlePatternGroup
                 mRange[i] = i - length / 2;
             }
         }
-        public override bool Compare(PuzzleBlock baseBlock, PuzzleBlock compareNode)
+        public override bool Compare(PuzzleBlock baseBlock, PuzzleBlock compareBlock)
         {
             bool bRet = false;
             foreach (var item in mRange)
             {
-                if (baseBlock.Coord.x + item == compareNode.Coord.x)
+                if (baseBlock.Coord.x + item == compareBlock.Coord.x)
                 {
                     bRet = true;
                     break;
                 }
             }
-            return base.Compare(baseBlock, compareNode) && bRet;
+            return base.Compare(baseBlock, compareBlock) && bRet;
         }
     }
     public class PatternFuncVertical : PatternFunc
@@ -65,9 +65,9 @@ public class PuzzlePatternGroup
         {
             mXOffset = offset;
         }
-        public override bool Compare(PuzzleBlock baseBlock, PuzzleBlock compareNode)
+        public override bool Compare(PuzzleBlock baseBlock, PuzzleBlock compareBlock)
         {
-            return baseBlock.Coord.x + mXOffset == compareNode.Coord.x;
+            return baseBlock.Coord.x + mXOffset == compareBlock.Coord.x;
         }
     }
 
@@ -89,18 +89,18 @@ public class PuzzlePatternGroup
                 mRange[i] = i - length / 2;
             }
         }
-        public override bool Compare(PuzzleBlock baseBlock, PuzzleBlock compareNode)
+        public override bool Compare(PuzzleBlock baseBlock, PuzzleBlock compareBlock)
         {
             bool bRet = false;
             foreach (var item in mRange)
             {
-                if (baseBlock.Coord.y + item == compareNode.Coord.y)
+                if (baseBlock.Coord.y + item == compareBlock.Coord.y)
                 {
                     bRet = true;
                     break;
                 }
             }
-            return base.Compare(baseBlock, compareNode) && bRet;
+            return base.Compare(baseBlock, compareBlock) && bRet;
         }
     }
 
@@ -111,9 +111,9 @@ public class PuzzlePatternGroup
         {
             mValue = value;
         }
-        public override bool Compare(PuzzleBlock baseBlock, PuzzleBlock compareNode)
+        public override bool Compare(PuzzleBlock baseBlock, PuzzleBlock compareBlock)
         {
-            var targetNode = compareNode.StayingNode;
+            var targetNode = compareBlock.StayingNode;
             if (targetNode == null)
             {
                 return false;
@@ -128,7 +128,7 @@ public class PuzzlePatternGroup
         public PatternFuncAll()
         {
         }
-        public override bool Compare(PuzzleBlock baseBlock, PuzzleBlock compareNode)
+        public override bool Compare(PuzzleBlock baseBlock, PuzzleBlock compareBlock)
         {
             return true;
         }
