@@ -168,7 +168,7 @@ public class PuzzlePatternGroup
     public static int[] RangeArea7 = new int[] { 7, 7, 7, 7, 7, 7, 7 };
 
     /// <summary>
-    /// Blocks selected around the trigger by the chosen pattern.
+    /// Block the patterns are centred on; BlockList collects the blocks they select.
     /// </summary>
     protected PuzzleBlockInstance mTrigger;
     public PuzzleNodeInstance.NodeValue Value;
