@@ -141,7 +141,7 @@ public class PuzzleNodeBalloon : PuzzleNodeInstance
 	private bool IsPopedByPopMethod( PuzzlePoppingMethod popMethod )
 	{
 		// Compares references, so an equal but distinct method still counts as new.
-		return popMethod != null && (object)popMethod == (object)mCurrentPopMethod;
+		return popMethod != null && popMethod == mCurrentPopMethod;
 	}
 	
 	public override Vector3 GetPuzzleItemHitPoint()
