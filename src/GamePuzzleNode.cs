@@ -982,7 +982,7 @@ public class GamePuzzleNodeBucket : GamePuzzleHPNode
             // are placed, so the bucket never drops out through DoPop.
             if (mToPie == 0)
             {
-                NodeInstance.HitPoint = (short)3;
+                NodeInstance.HitPoint = 3;
                 FSM.DoIdle();
             }
         }
