@@ -23,7 +23,6 @@ public class GamePuzzleNodePlant : GamePuzzleHPNode
     {
         base.Reset();
         GetComponent<UnityEngine.UI.Image>().enabled = false;
-        var plantNode = NodeInstance as PuzzleNodePlant;
 
         // 判断方向.
         if (NodeInstance.Item == PuzzleNodeInstance.ItemType.V1)
