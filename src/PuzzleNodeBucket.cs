@@ -11,7 +11,7 @@ public class PuzzleNodeBucket : PuzzleNodeInstance
 	public PuzzleNodeBucket( PuzzleNodeInstance.NodeKey key, PuzzleBlock block, List<PuzzleBlock> subBlocks )
 	:base( key, block, subBlocks )
 	{
-		HitPoint = 3;
+		HitPoint = TriggerCount;
 	}
 
 	public override bool CanPopNeighbour ( PuzzlePoppingMethod popMethod )
