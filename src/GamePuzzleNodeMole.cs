@@ -102,15 +102,13 @@ public class GamePuzzleNodeMole : GamePuzzleNode
         if (!IsInjured())
             MoleActCounter += 1;
 
-        int defaultValue = MoleGo;
-
         /// 如果受伤顽强值为4，把地鼠的生命重置到2
         if (MoleHittedCounter == 4)
         {
             NodeInstance.HitPoint = MoleHitPoint;
             mLastIdlePower = 1;
         }
-        else if (MoleActCounter > defaultValue)
+        else if (MoleActCounter > MoleGo)
         {
             Act();
             ResetActCounter();
@@ -226,10 +224,10 @@ public class GamePuzzleNodeMole : GamePuzzleNode
         int toStealCount = GetStealCount();
         var toSteal = new List<PuzzleBlockInstance>();
 
-        var fn = new List<PuzzleNodeInstance.NodeType>();
-        fn.Add(PuzzleNodeInstance.NodeType.Item);
-        fn.Add(PuzzleNodeInstance.NodeType.Normal);
-        var availableNodes = NodeInstance.StayingBlock.SceneInstance.GetNodeSets(fn, true);
+        var nodeTypes = new List<PuzzleNodeInstance.NodeType>();
+        nodeTypes.Add(PuzzleNodeInstance.NodeType.Item);
+        nodeTypes.Add(PuzzleNodeInstance.NodeType.Normal);
+        var availableNodes = NodeInstance.StayingBlock.SceneInstance.GetNodeSets(nodeTypes, true);
 
         var items = !availableNodes.ContainsKey(PuzzleNodeInstance.NodeType.Item) ? null : availableNodes[PuzzleNodeInstance.NodeType.Item];
         if (items != null)
