@@ -88,7 +88,8 @@ public class UIReward : MonoBehaviour
 			reward.type = GiftType.UnlimitedLive;
 		}
 
-		// Ids that match no branch leave the type as default, and the label is then not updated.
+		// Ids that match no branch keep the default type, Coins, so the check below always passes
+		// and they are shown as coins.
 		if( reward.type != GiftType.error )
 			Setup( reward );
     }
