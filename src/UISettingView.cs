@@ -224,7 +224,7 @@ public class UISettingView : UIMoveAnimationView
 				Singleton<BIUtility>.Instance.LevelLifeTime ();
 				UserStatusManager.Instance.IncreaseFailTime ();
 				UserStatusManager.Instance.SetTotalFailTime (UserStatusManager.Instance.GetTotalFailTime () + 1);
-				if (UserItemManager.Instance.GetCount (4) <= 0) {
+				if (UserItemManager.Instance.GetCount ((int)NonConsumableItem.HEART) <= 0) {
 					UserStatusManager.Instance.SetOutOfLifeTime (UserStatusManager.Instance.GetOutOfLifeTime () + 1);
 					Singleton<BIUtility>.Instance.OutOfLife ();
 				}
@@ -285,7 +285,7 @@ public class UISettingView : UIMoveAnimationView
 		if (GameLevelManager.Instance.IsSpecialLevel) {
 			bStartLevel = UserStatusManager.Instance.GetSunflowerTicket()>0;
 		} else {
-			bStartLevel = UserStatusManager.Instance.HaveUnlimitedStamina() || UserItemManager.Instance.GetCount (4) >= lifeCost;
+			bStartLevel = UserStatusManager.Instance.HaveUnlimitedStamina() || UserItemManager.Instance.GetCount ((int)NonConsumableItem.HEART) >= lifeCost;
 		}
 		if (bStartLevel) {
 			RetryGame ();
