@@ -13,15 +13,15 @@ public class UIUpdateScale : MonoBehaviour
 	void Update () {
 		// Shrinks the object as it moves away from y = 0, capped at full size, then multiplied by
 		// PlanetScale.
-		float Scale ;
+		float distance ;
 		Vector3 pos = this.transform.position;
 
-		 Scale = Mathf.Abs(pos.y);
+		 distance = Mathf.Abs(pos.y);
 
 
 		// For example, y = 2 gives 0.5 and a scale of 0.6; any |y| of 1 or less, including 0
 		// (infinity), clamps to 1 and 1.2.
-		float myScale = 1/Scale;
+		float myScale = 1/distance;
 
 		if(myScale >= 1)
 		{
@@ -33,8 +33,8 @@ public class UIUpdateScale : MonoBehaviour
 
 	public bool IsInTheCenter()
 	{
-		Vector3 pos = this.transform.localScale;
+		Vector3 scale = this.transform.localScale;
 		// True only for scales strictly between 1.08 and 1.32, a band around the 1.2 maximum.
-		return pos.x > 1.08f && 	this.transform.localScale.x < 1.32f;
+		return scale.x > 1.08f && 	this.transform.localScale.x < 1.32f;
 	}
 }
