@@ -42,11 +42,11 @@ public class UIValueScrollBar : MonoBehaviour
         }
     }
 
-    public void Set(double num1, double num2, TextType type = TextType.None)
+    public void Set(double current, double total, TextType type = TextType.None)
     {
-        // Fill is num1 / num2; for 3 of 4 the size is 0.75. A num2 of 0 gives infinity or NaN, not
+        // Fill is current / total; for 3 of 4 the size is 0.75. A total of 0 gives infinity or NaN, not
         // an exception.
-        float size = (float)(num1 / num2);
+        float size = (float)(current / total);
         scrollBar.size = size;
 
         switch (type)
@@ -56,7 +56,7 @@ public class UIValueScrollBar : MonoBehaviour
                 break;
             case TextType.Fraction:
                 // Fraction text truncates both values to int, so 2.9 of 5 shows as 2/5.
-                UIUtility.SetText(text, UIUtility.GetFractionText((int)num1, (int)num2));
+                UIUtility.SetText(text, UIUtility.GetFractionText((int)current, (int)total));
                 break;
             case TextType.None:
                 // None clears the label instead of leaving the old text.
