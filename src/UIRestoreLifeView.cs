@@ -273,11 +273,11 @@ public class UIRestoreLifeView : UIMoveAnimationView
 		if( UserStatusManager.Instance.GetAdFreeStaminaTime() >=maxAdDailyTimes )
 			return false;
 
-		System.DateTime watchTime, timeout;
-		timeout = System.DateTime.MinValue;
+		System.DateTime watchTime, minTime;
+		minTime = System.DateTime.MinValue;
 		// The stored tick count is rebuilt into a DateTime; the interval is added in minutes, and
 		// the ad is blocked until that time has passed.
-		watchTime = timeout.AddTicks( UserStatusManager.Instance.GetAdFreeStaminaTick() );
+		watchTime = minTime.AddTicks( UserStatusManager.Instance.GetAdFreeStaminaTick() );
 		watchTime = watchTime.AddMinutes(adTimeInterval);
 		if( watchTime.CompareTo( System.DateTime.Now ) > 0 )
 		{
