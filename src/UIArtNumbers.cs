@@ -35,8 +35,7 @@ public class UIArtNumbers : MonoBehaviourEx
         int first = numbersGrid.childCount;
         while(num > 0)
         {
-            int temp = num % 10;
-            AddNumber(temp);
+            AddNumber(num % 10);
             numbersGrid.GetChild(numbersGrid.childCount - 1).SetSiblingIndex(first);
             num /= 10;
         }
