@@ -255,7 +255,7 @@ public class UIFriendHelpView : UIMoveAnimationView
             }
             else
             {
-                var friendItemObject = (GameObject)Instantiate(currentFriendPrefab);
+                var friendItemObject = Instantiate(currentFriendPrefab);
                 friendItemObject.transform.SetParent(grid.transform, false);
                 friendItem = friendItemObject.GetComponent<UICurrentFriend>();
             }

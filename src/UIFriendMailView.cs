@@ -128,7 +128,7 @@ public class UIFriendMailView : MonoBehaviour
             }
             else
             {
-                var mailItemObject = (GameObject)Instantiate(mailItemPrefab);
+                var mailItemObject = Instantiate(mailItemPrefab);
                 TransformUtility.SetParent(mailItemObject.transform, grid, false);
                 mailItem = mailItemObject.GetComponent<UIMailItem>();
             }

@@ -13,7 +13,7 @@ public class UIPlanetIndexView : MonoBehaviour
         // slot sits past the last planet.
         for (int i = 0; i < GameLevelManager.Instance.GetPlanetCount() + 3; ++i )
         {
-            GameObject obj = Instantiate(planetPrefab) as GameObject;
+            GameObject obj = Instantiate(planetPrefab);
             obj.transform.SetParent(planetGrid, false);
 
             UIPlanet uiPlanet = obj.GetComponent<UIPlanet>();
