@@ -73,7 +73,7 @@ public class UIPlayerIcon : MonoBehaviour {
     public void InitCharacter()
     {
         string name = GameSkillManager.Instance.GetCharPrefabNameById(
-            (int)UserStatusManager.Instance.GetLastUsedCharId());
+            UserStatusManager.Instance.GetLastUsedCharId());
         // The character is respawned only when the prefab name changes. The old one is returned to
         // the pool first.
         if (name != currentChar)
