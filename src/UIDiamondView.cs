@@ -96,7 +96,7 @@ public class UIDiamondView : UIMoveAnimationView
 		long daysPast = GameUtility.CalculateTheDayAfterTick(UserStatusManager.Instance.GetWeeklyCardTick(), UnbiasedTime.Instance.Now());
 		bool bCanPurchaseCard = daysPast > 7;
 		
-		UnityEngine.UI.GridLayoutGroup grid = gridRect.GetComponent<UnityEngine.UI.GridLayoutGroup>();
+		UnityEngine.UI.GridLayoutGroup gridLayout = gridRect.GetComponent<UnityEngine.UI.GridLayoutGroup>();
 
 		bool bUnlockCard = level <= UserStatusManager.Instance.GetClearedLevel();
 		int numberOffset = 4;
@@ -132,7 +132,7 @@ public class UIDiamondView : UIMoveAnimationView
 		}
 
 		content.anchoredPosition = new Vector2(0, 559.41f);
-		grid.padding.top = 133 + numberOffset * 280;
+		gridLayout.padding.top = 133 + numberOffset * 280;
 		content.sizeDelta = new Vector2(982, 1360 + numberOffset * 280);
 
 		adGroup.SetActive(false);
