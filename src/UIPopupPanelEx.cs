@@ -84,27 +84,27 @@ public class UIPopupPanelEx : UIPopupPanel
 			UIUtility.SetText(t,text);
 		}
 	}
-	void SetButton(Button t, string text, Callback cb){
+	void SetButton(Button button, string text, Callback cb){
 		// Listeners are cleared first so repeated popups never stack callbacks from earlier calls.
-		t.onClick.RemoveAllListeners();
+		button.onClick.RemoveAllListeners();
 		if (string.IsNullOrEmpty(text))
 		{
-			t.gameObject.SetActive(false);
+			button.gameObject.SetActive(false);
 		}
 		else
 		{
-			t.gameObject.SetActive(true);
-			UIUtility.SetText(t.transform,text);
+			button.gameObject.SetActive(true);
+			UIUtility.SetText(button.transform,text);
 			if(cb!=null){
-				t.enabled = true;
-				t.onClick.AddListener( () => {
+				button.enabled = true;
+				button.onClick.AddListener( () => {
 					cb();
 				} );
 			}
 			else{
 				// With a label but no callback the button stays visible but its Button component
 				// is disabled and it does nothing; a later call with a callback enables it again.
-				t.enabled = false;
+				button.enabled = false;
 			}
 		}
 	}
