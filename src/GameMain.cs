@@ -1516,7 +1516,7 @@ public class GameMain : UnitySceneWithCommonPopups
         DOTween.KillAll();
         StopAllCoroutines(); //important, if not, some coroutine will not stop
 
-        int StaminaTrialCost = (int)GameValueManager.Instance.GetValue(34).Value;
+        int StaminaTrialCost = GameValueManager.Instance.GetValue(34).Value;
         bool bSkipToLevel;
         if (GameLevelManager.Instance.IsSpecialLevel)
         {
@@ -1804,7 +1804,7 @@ public class GameMain : UnitySceneWithCommonPopups
                 }
 
                 Singleton<RankUtility>.Instance.ResetDefeatedFriendScore();
-                List<FriendScore> friendscorecurrentList = Singleton<RankUtility>.Instance.GetCurrentFriendScoreList((int)Level.Id, Level.GameScore);
+                List<FriendScore> friendscorecurrentList = Singleton<RankUtility>.Instance.GetCurrentFriendScoreList(Level.Id, Level.GameScore);
                 
                 if (GameLevelManager.Instance.IsSpecialLevel)
                 {
@@ -1820,9 +1820,9 @@ public class GameMain : UnitySceneWithCommonPopups
                 if (!GameLevelManager.Instance.IsSpecialLevel)
                 {
                     int star = Level.GetStarsNum();
-                    int oriStar = UserDataManager.Instance.LevelDataSave.GetLevelStarNum((int)Level.Id);
-                    UserDataManager.Instance.LevelDataSave.SetLevelStarNum((int)Level.Id, star);
-                    UserDataManager.Instance.LevelDataSave.SetLevelScores((int)Level.Id, Level.GameScore);
+                    int oriStar = UserDataManager.Instance.LevelDataSave.GetLevelStarNum(Level.Id);
+                    UserDataManager.Instance.LevelDataSave.SetLevelStarNum(Level.Id, star);
+                    UserDataManager.Instance.LevelDataSave.SetLevelScores(Level.Id, Level.GameScore);
 
                     int curStarCount = UserDataManager.Instance.LevelDataSave.GetLevelStarCount(0, GameLevelManager.Instance.GetLevelCount());
                     int newStar = Mathf.Max(star - oriStar, 0);
@@ -2253,7 +2253,7 @@ public class GameMain : UnitySceneWithCommonPopups
                 }
                 else
                 {
-                    int StaminaTrialCost = (int)GameValueManager.Instance.GetValue(34).Value;
+                    int StaminaTrialCost = GameValueManager.Instance.GetValue(34).Value;
                     // When the stamina count equals game value 11, the stamina timer is restarted
                     // before the charge.
                     if (UserItemManager.Instance.GetCount(4) == GameValueManager.Instance.GetValue(11).Value)
@@ -3105,7 +3105,7 @@ public class GameMain : UnitySceneWithCommonPopups
         }
         yield return new WaitForSeconds(0.5f);
 
-        int ratingReward = (int)UserStatusManager.Instance.GetRatingReward();
+        int ratingReward = UserStatusManager.Instance.GetRatingReward();
         if (ratingReward > 0)
         {
             // The stored reward is zeroed before it is granted, so it is paid once.
@@ -3157,7 +3157,7 @@ public class GameMain : UnitySceneWithCommonPopups
         }
         yield return new WaitForSeconds(0.5f);
 
-        int reward = (int)UserStatusManager.Instance.GetFBLikeReward();
+        int reward = UserStatusManager.Instance.GetFBLikeReward();
         if (reward > 0)
         {
             UserStatusManager.Instance.SetFBLikeReward(0);

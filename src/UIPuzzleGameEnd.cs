@@ -481,7 +481,7 @@ public class UIPuzzleGameEnd : UIMoveAnimationView
 		{
 			// Reward codes 1, 401 and 4 map to GiftSprites 0 to 2; any other code uses sprite 3
 			// with an "h" suffix.
-			int type = (int)gameDataAchievement.Achievement.RewardType[id];
+			int type = gameDataAchievement.Achievement.RewardType[id];
 			int spriteType;
 
 			if(type == 1)
