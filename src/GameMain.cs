@@ -1526,7 +1526,7 @@ public class GameMain : UnitySceneWithCommonPopups
         {
             // A retry loads the level directly only with unlimited stamina or enough stamina items
             // (item 4). Otherwise it opens the no-stamina popup.
-            bSkipToLevel = UserStatusManager.Instance.HaveUnlimitedStamina() || UserItemManager.Instance.GetCount(4) >= StaminaTrialCost;
+            bSkipToLevel = UserStatusManager.Instance.HaveUnlimitedStamina() || UserItemManager.Instance.GetCount(ItemType.Energy) >= StaminaTrialCost;
         }
         if (State == GameState.Reseting && bSkipToLevel)
         {
@@ -2256,11 +2256,11 @@ public class GameMain : UnitySceneWithCommonPopups
                     int StaminaTrialCost = GameValueManager.Instance.GetValue(34).Value;
                     // When the stamina count equals game value 11, the stamina timer is restarted
                     // before the charge.
-                    if (UserItemManager.Instance.GetCount(4) == GameValueManager.Instance.GetValue(11).Value)
+                    if (UserItemManager.Instance.GetCount(ItemType.Energy) == GameValueManager.Instance.GetValue(GameValueSection.MAX_HEART_FOR_USER).Value)
                     {
                         UserStatusManager.Instance.ResetTicks(UserStatus.StatusType.StaminaTicksUTC);
                     }
-                    UserItemManager.Instance.TryRemoveItem(4, StaminaTrialCost);
+                    UserItemManager.Instance.TryRemoveItem((int)ItemType.Energy, StaminaTrialCost);
                 }
             }
 
@@ -3111,9 +3111,9 @@ public class GameMain : UnitySceneWithCommonPopups
             // The stored reward is zeroed before it is granted, so it is paid once.
             UserStatusManager.Instance.SetRatingReward(0);
             Singleton<GameSoundManager>.Instance.Play(Singleton<GameSoundManager>.Instance.earnGoldSound, 0.1f, true, GameSoundManager.SFXPriority.Kickable);
-            UserItemManager.Instance.AddItem(1, ratingReward);
+            UserItemManager.Instance.AddItem((int)ItemType.Coin, ratingReward);
             CitrusFramework.CitrusEventManager.instance.Raise(new ResourceUpdateEvent());
-            CitrusFramework.CitrusEventManager.instance.Raise(new ShowRewardEvent(1, ratingReward));
+            CitrusFramework.CitrusEventManager.instance.Raise(new ShowRewardEvent((int)ItemType.Coin, ratingReward));
 
             while (HaveMessage())
             {
@@ -3162,9 +3162,9 @@ public class GameMain : UnitySceneWithCommonPopups
         {
             UserStatusManager.Instance.SetFBLikeReward(0);
             Singleton<GameSoundManager>.Instance.Play(Singleton<GameSoundManager>.Instance.earnGoldSound, 0.1f, true, GameSoundManager.SFXPriority.Kickable);
-            UserItemManager.Instance.AddItem(1, reward);
+            UserItemManager.Instance.AddItem((int)ItemType.Coin, reward);
             CitrusFramework.CitrusEventManager.instance.Raise(new ResourceUpdateEvent());
-            CitrusFramework.CitrusEventManager.instance.Raise(new ShowRewardEvent(1, reward));
+            CitrusFramework.CitrusEventManager.instance.Raise(new ShowRewardEvent((int)ItemType.Coin, reward));
 
             while (HaveMessage())
             {
