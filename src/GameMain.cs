@@ -1712,16 +1712,16 @@ public class GameMain : UnitySceneWithCommonPopups
                             // Days are counted from midnight of the start day, both days included.
                             // A level started yesterday at 23:00 and won today gives 1 + 1 = 2.
                             DateTime datetime = DateTime.MinValue.AddTicks(ticksstart); //ticks to datetime
-                            DateTime clearday = new DateTime(datetime.Year, datetime.Month, datetime.Day); //day of level begin
+                            DateTime startDay = new DateTime(datetime.Year, datetime.Month, datetime.Day); //day of level begin
                             DateTime today = UnbiasedTime.Instance.Now();
-                            int dayone = (today - clearday).Days;
-                            dayone++; //everday +1
-                            GameDebug.Log("You use " + dayone + " days to finish this level");
+                            int days = (today - startDay).Days;
+                            days++; //everday +1
+                            GameDebug.Log("You use " + days + " days to finish this level");
                             // Cleared so the next level's first attempt records a fresh start
                             // tick.
                             UserStatusManager.Instance.SetLevelStartTick(0); //refresh ticks
                             Singleton<BIUtility>.Instance.LevelLifeTime();
-                            Singleton<BIUtility>.Instance.LevelDoneTime(dayone);
+                            Singleton<BIUtility>.Instance.LevelDoneTime(days);
                             Singleton<BIUtility>.Instance.FinishGame(GameMain.Instance.Level.GameScore, GameMain.Instance.Level.GetStarsNum(), nPlusFiveCount, nHammerUseCount, GameMain.Instance.Level.PlayerRoundCounter, fTotalIAP, fTotalCoinCost);
                             UserStatusManager.Instance.SetTotalFailTime(0);
                             UserStatusManager.Instance.SetTotalChallengeTime(0);
