@@ -320,17 +320,17 @@ public class GameMain : UnitySceneWithCommonPopups
             case PuzzleNodeInstance.NodeType.DropCake: name += "PuzzleNodeDropCake"; break;
             case PuzzleNodeInstance.NodeType.Normal:
                 {
-                    // Normal nodes use '=' with a combo or normal prefix, so the colour suffix
-                    // picks between the two prefab families.
-                    string str = prop.Combo ? "PuzzleNodeCombo" : "PuzzleNodeNormal";
+                    // Normal nodes use '=' with a combo or normal prefix; the prefix picks between
+                    // the two prefab families and the colour suffix the prefab.
+                    string prefix = prop.Combo ? "PuzzleNodeCombo" : "PuzzleNodeNormal";
                     switch (prop.Value)
                     {
-                        case PuzzleNodeInstance.NodeValue.Blue: name = str + "Blue"; break;
-                        case PuzzleNodeInstance.NodeValue.Red: name = str + "Red"; break;
-                        case PuzzleNodeInstance.NodeValue.Yellow: name = str + "Yellow"; break;
-                        case PuzzleNodeInstance.NodeValue.Green: name = str + "Green"; break;
-                        case PuzzleNodeInstance.NodeValue.Purple: name = str + "Purple"; break;
-                        case PuzzleNodeInstance.NodeValue.Orange: name = str + "Orange"; break;
+                        case PuzzleNodeInstance.NodeValue.Blue: name = prefix + "Blue"; break;
+                        case PuzzleNodeInstance.NodeValue.Red: name = prefix + "Red"; break;
+                        case PuzzleNodeInstance.NodeValue.Yellow: name = prefix + "Yellow"; break;
+                        case PuzzleNodeInstance.NodeValue.Green: name = prefix + "Green"; break;
+                        case PuzzleNodeInstance.NodeValue.Purple: name = prefix + "Purple"; break;
+                        case PuzzleNodeInstance.NodeValue.Orange: name = prefix + "Orange"; break;
                     }
                 }
                 break;
