@@ -2918,7 +2918,6 @@ public class GameMain : UnitySceneWithCommonPopups
         {
             return;
         }
-        PuzzleBlockInstance block = node.NodeInstance.StayingBlock;
         Transform newParent = NodeMask.transform.GetChild(node.NodeInstance.StayingBlock.Coord.y);
         if (node.transform.parent == newParent)
         {
