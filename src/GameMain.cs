@@ -1797,7 +1797,7 @@ public class GameMain : UnitySceneWithCommonPopups
                 // GainLevelReward compares against the previously saved stars.
                 mLevelRewardItems = GainLevelReward();                
 
-                //If is level one don't earn any star, then get one for tutorial toggle
+                //If the level doesn't earn any star, then get one for tutorial toggle
                 if(Level.GameScore < Level.LData.MLevelData.star1)
                 {
                     Level.AddScore(Level.LData.MLevelData.star1 - Level.GameScore);
