@@ -70,10 +70,10 @@ public class UIPuzzleGamePause : UIMoveAnimationView {
         // Facebook ID text
         if (FacebookID != null)
         {
-            string userName = UserStatusManager.Instance.GetCurrentUserFBId();
-            if (!string.IsNullOrEmpty(userName))
+            string fbId = UserStatusManager.Instance.GetCurrentUserFBId();
+            if (!string.IsNullOrEmpty(fbId))
             {
-                FacebookID.text = "Facebook ID:" + userName;
+                FacebookID.text = "Facebook ID:" + fbId;
             }
             else
             {
