@@ -58,7 +58,7 @@ public class UIPuzzleGameEnd : UIMoveAnimationView
     public GameObject rankTitle;
     public Text earning;
 	private int starCount;
-    private bool oldScore;
+    private bool bOldScore;
     private int mOriStar;
     private bool bShowShare = false;
 
@@ -146,9 +146,9 @@ public class UIPuzzleGameEnd : UIMoveAnimationView
     /// oriStar is the level's saved stars before this win. When there were some, CheckGoToNext
     /// later leaves the level unadvanced and without a popup.
     /// </summary>
-    public void SetWin(bool w,int score,List<KeyValuePair<GameDataItem, int>> itemList, int starNum, int oriStar)
+    public void SetWin(bool isWin,int score,List<KeyValuePair<GameDataItem, int>> itemList, int starNum, int oriStar)
     {
-        oldScore = oriStar > 0;
+        bOldScore = oriStar > 0;
         mOriStar = oriStar;
         
         CitrusFramework.Singleton<BIUtility>.Instance.CompleteGame(GameMain.Instance.Level.GameScore,
@@ -158,14 +158,14 @@ public class UIPuzzleGameEnd : UIMoveAnimationView
             GameMain.Instance.Level.PlayerRoundCounter,
             GameMain.Instance.fTotalIAP, 
             GameMain.Instance.fTotalCoinCost, 
-            oldScore);
+            bOldScore);
 
         int levelLast = UserStatusManager.Instance.GetLastVisitedLevel();
 
         levelNum.text = "LEVEL " + levelLast.ToString();
-        Win.SetActive(w);
+        Win.SetActive(isWin);
         // A loss never offers Next.
-        if(!w)
+        if(!isWin)
         {
             Next.gameObject.SetActive(false);
         }
@@ -317,8 +317,8 @@ public class UIPuzzleGameEnd : UIMoveAnimationView
 		// level.
 		if (last == UserStatusManager.Instance.GetClearedLevel() && last < GameLevelManager.Instance.GetLevelCount())
 		{
-            GameLevelManager.Instance.GoToNextLevel = !oldScore;
-            GameLevelManager.Instance.ShowPopup = bShowPopup && !oldScore;
+            GameLevelManager.Instance.GoToNextLevel = !bOldScore;
+            GameLevelManager.Instance.ShowPopup = bShowPopup && !bOldScore;
         }
     }
 
