@@ -320,17 +320,17 @@ public class GameMain : UnitySceneWithCommonPopups
             case PuzzleNodeInstance.NodeType.DropCake: name += "PuzzleNodeDropCake"; break;
             case PuzzleNodeInstance.NodeType.Normal:
                 {
-                    // Normal nodes use '=' with a combo or normal prefix, so the colour suffix
-                    // picks between the two prefab families.
-                    string str = prop.Combo ? "PuzzleNodeCombo" : "PuzzleNodeNormal";
+                    // Normal nodes use '=' with a combo or normal prefix; the prefix picks between
+                    // the two prefab families and the colour suffix the prefab.
+                    string prefix = prop.Combo ? "PuzzleNodeCombo" : "PuzzleNodeNormal";
                     switch (prop.Value)
                     {
-                        case PuzzleNodeInstance.NodeValue.Blue: name = str + "Blue"; break;
-                        case PuzzleNodeInstance.NodeValue.Red: name = str + "Red"; break;
-                        case PuzzleNodeInstance.NodeValue.Yellow: name = str + "Yellow"; break;
-                        case PuzzleNodeInstance.NodeValue.Green: name = str + "Green"; break;
-                        case PuzzleNodeInstance.NodeValue.Purple: name = str + "Purple"; break;
-                        case PuzzleNodeInstance.NodeValue.Orange: name = str + "Orange"; break;
+                        case PuzzleNodeInstance.NodeValue.Blue: name = prefix + "Blue"; break;
+                        case PuzzleNodeInstance.NodeValue.Red: name = prefix + "Red"; break;
+                        case PuzzleNodeInstance.NodeValue.Yellow: name = prefix + "Yellow"; break;
+                        case PuzzleNodeInstance.NodeValue.Green: name = prefix + "Green"; break;
+                        case PuzzleNodeInstance.NodeValue.Purple: name = prefix + "Purple"; break;
+                        case PuzzleNodeInstance.NodeValue.Orange: name = prefix + "Orange"; break;
                     }
                 }
                 break;
@@ -1516,7 +1516,7 @@ public class GameMain : UnitySceneWithCommonPopups
         DOTween.KillAll();
         StopAllCoroutines(); //important, if not, some coroutine will not stop
 
-        int StaminaTrialCost = (int)GameValueManager.Instance.GetValue(34).Value;
+        int StaminaTrialCost = GameValueManager.Instance.GetValue(34).Value;
         bool bSkipToLevel;
         if (GameLevelManager.Instance.IsSpecialLevel)
         {
@@ -1526,7 +1526,7 @@ public class GameMain : UnitySceneWithCommonPopups
         {
             // A retry loads the level directly only with unlimited stamina or enough stamina items
             // (item 4). Otherwise it opens the no-stamina popup.
-            bSkipToLevel = UserStatusManager.Instance.HaveUnlimitedStamina() || UserItemManager.Instance.GetCount(4) >= StaminaTrialCost;
+            bSkipToLevel = UserStatusManager.Instance.HaveUnlimitedStamina() || UserItemManager.Instance.GetCount(ItemType.Energy) >= StaminaTrialCost;
         }
         if (State == GameState.Reseting && bSkipToLevel)
         {
@@ -1712,16 +1712,16 @@ public class GameMain : UnitySceneWithCommonPopups
                             // Days are counted from midnight of the start day, both days included.
                             // A level started yesterday at 23:00 and won today gives 1 + 1 = 2.
                             DateTime datetime = DateTime.MinValue.AddTicks(ticksstart); //ticks to datetime
-                            DateTime clearday = new DateTime(datetime.Year, datetime.Month, datetime.Day); //day of level begin
+                            DateTime startDay = new DateTime(datetime.Year, datetime.Month, datetime.Day); //day of level begin
                             DateTime today = UnbiasedTime.Instance.Now();
-                            int dayone = (today - clearday).Days;
-                            dayone++; //everday +1
-                            GameDebug.Log("You use " + dayone + " days to finish this level");
+                            int days = (today - startDay).Days;
+                            days++; //everday +1
+                            GameDebug.Log("You use " + days + " days to finish this level");
                             // Cleared so the next level's first attempt records a fresh start
                             // tick.
                             UserStatusManager.Instance.SetLevelStartTick(0); //refresh ticks
                             Singleton<BIUtility>.Instance.LevelLifeTime();
-                            Singleton<BIUtility>.Instance.LevelDoneTime(dayone);
+                            Singleton<BIUtility>.Instance.LevelDoneTime(days);
                             Singleton<BIUtility>.Instance.FinishGame(GameMain.Instance.Level.GameScore, GameMain.Instance.Level.GetStarsNum(), nPlusFiveCount, nHammerUseCount, GameMain.Instance.Level.PlayerRoundCounter, fTotalIAP, fTotalCoinCost);
                             UserStatusManager.Instance.SetTotalFailTime(0);
                             UserStatusManager.Instance.SetTotalChallengeTime(0);
@@ -1797,14 +1797,14 @@ public class GameMain : UnitySceneWithCommonPopups
                 // GainLevelReward compares against the previously saved stars.
                 mLevelRewardItems = GainLevelReward();                
 
-                //If is level one don't earn any star, then get one for tutorial toggle
+                //If the level doesn't earn any star, then get one for tutorial toggle
                 if(Level.GameScore < Level.LData.MLevelData.star1)
                 {
                     Level.AddScore(Level.LData.MLevelData.star1 - Level.GameScore);
                 }
 
                 Singleton<RankUtility>.Instance.ResetDefeatedFriendScore();
-                List<FriendScore> friendscorecurrentList = Singleton<RankUtility>.Instance.GetCurrentFriendScoreList((int)Level.Id, Level.GameScore);
+                List<FriendScore> friendscorecurrentList = Singleton<RankUtility>.Instance.GetCurrentFriendScoreList(Level.Id, Level.GameScore);
                 
                 if (GameLevelManager.Instance.IsSpecialLevel)
                 {
@@ -1820,9 +1820,9 @@ public class GameMain : UnitySceneWithCommonPopups
                 if (!GameLevelManager.Instance.IsSpecialLevel)
                 {
                     int star = Level.GetStarsNum();
-                    int oriStar = UserDataManager.Instance.LevelDataSave.GetLevelStarNum((int)Level.Id);
-                    UserDataManager.Instance.LevelDataSave.SetLevelStarNum((int)Level.Id, star);
-                    UserDataManager.Instance.LevelDataSave.SetLevelScores((int)Level.Id, Level.GameScore);
+                    int oriStar = UserDataManager.Instance.LevelDataSave.GetLevelStarNum(Level.Id);
+                    UserDataManager.Instance.LevelDataSave.SetLevelStarNum(Level.Id, star);
+                    UserDataManager.Instance.LevelDataSave.SetLevelScores(Level.Id, Level.GameScore);
 
                     int curStarCount = UserDataManager.Instance.LevelDataSave.GetLevelStarCount(0, GameLevelManager.Instance.GetLevelCount());
                     int newStar = Mathf.Max(star - oriStar, 0);
@@ -2253,14 +2253,14 @@ public class GameMain : UnitySceneWithCommonPopups
                 }
                 else
                 {
-                    int StaminaTrialCost = (int)GameValueManager.Instance.GetValue(34).Value;
+                    int StaminaTrialCost = GameValueManager.Instance.GetValue(34).Value;
                     // When the stamina count equals game value 11, the stamina timer is restarted
                     // before the charge.
-                    if (UserItemManager.Instance.GetCount(4) == GameValueManager.Instance.GetValue(11).Value)
+                    if (UserItemManager.Instance.GetCount(ItemType.Energy) == GameValueManager.Instance.GetValue(GameValueSection.MAX_HEART_FOR_USER).Value)
                     {
                         UserStatusManager.Instance.ResetTicks(UserStatus.StatusType.StaminaTicksUTC);
                     }
-                    UserItemManager.Instance.TryRemoveItem(4, StaminaTrialCost);
+                    UserItemManager.Instance.TryRemoveItem((int)ItemType.Energy, StaminaTrialCost);
                 }
             }
 
@@ -2918,7 +2918,6 @@ public class GameMain : UnitySceneWithCommonPopups
         {
             return;
         }
-        PuzzleBlockInstance block = node.NodeInstance.StayingBlock;
         Transform newParent = NodeMask.transform.GetChild(node.NodeInstance.StayingBlock.Coord.y);
         if (node.transform.parent == newParent)
         {
@@ -3105,15 +3104,15 @@ public class GameMain : UnitySceneWithCommonPopups
         }
         yield return new WaitForSeconds(0.5f);
 
-        int ratingReward = (int)UserStatusManager.Instance.GetRatingReward();
+        int ratingReward = UserStatusManager.Instance.GetRatingReward();
         if (ratingReward > 0)
         {
             // The stored reward is zeroed before it is granted, so it is paid once.
             UserStatusManager.Instance.SetRatingReward(0);
             Singleton<GameSoundManager>.Instance.Play(Singleton<GameSoundManager>.Instance.earnGoldSound, 0.1f, true, GameSoundManager.SFXPriority.Kickable);
-            UserItemManager.Instance.AddItem(1, ratingReward);
+            UserItemManager.Instance.AddItem((int)ItemType.Coin, ratingReward);
             CitrusFramework.CitrusEventManager.instance.Raise(new ResourceUpdateEvent());
-            CitrusFramework.CitrusEventManager.instance.Raise(new ShowRewardEvent(1, ratingReward));
+            CitrusFramework.CitrusEventManager.instance.Raise(new ShowRewardEvent((int)ItemType.Coin, ratingReward));
 
             while (HaveMessage())
             {
@@ -3157,14 +3156,14 @@ public class GameMain : UnitySceneWithCommonPopups
         }
         yield return new WaitForSeconds(0.5f);
 
-        int reward = (int)UserStatusManager.Instance.GetFBLikeReward();
+        int reward = UserStatusManager.Instance.GetFBLikeReward();
         if (reward > 0)
         {
             UserStatusManager.Instance.SetFBLikeReward(0);
             Singleton<GameSoundManager>.Instance.Play(Singleton<GameSoundManager>.Instance.earnGoldSound, 0.1f, true, GameSoundManager.SFXPriority.Kickable);
-            UserItemManager.Instance.AddItem(1, reward);
+            UserItemManager.Instance.AddItem((int)ItemType.Coin, reward);
             CitrusFramework.CitrusEventManager.instance.Raise(new ResourceUpdateEvent());
-            CitrusFramework.CitrusEventManager.instance.Raise(new ShowRewardEvent(1, reward));
+            CitrusFramework.CitrusEventManager.instance.Raise(new ShowRewardEvent((int)ItemType.Coin, reward));
 
             while (HaveMessage())
             {
