@@ -191,9 +191,9 @@ public class NotificationUtility : Singleton<NotificationUtility>
         // Every notice below depends on the player's notification toggle.
         if (UserStatusManager.Instance.GetNotificationToggle())
         {
-            int maxStamina = GameValueManager.Instance.GetValue(11).Value;
+            int maxStamina = GameValueManager.Instance.GetValue(GameValueSection.MAX_HEART_FOR_USER).Value;
             int waitMinute = GameValueManager.Instance.GetValue(3).Value;
-            int currentStamina = UserItemManager.Instance.GetCount(4);
+            int currentStamina = UserItemManager.Instance.GetCount(ItemType.Energy);
 
             long tick = UserStatusManager.Instance.GetStaminaTicks();
             DateTime dt = new DateTime().AddTicks(tick);
