@@ -70,10 +70,7 @@ public class UIAllyCD : MonoBehaviour
 
     void OnGainEnergy(PuzzleMonsterAlly.GainEnergyEvent e)
     {
-        string FileName = null;
-          
-               FileName = "FX_NodeEnergyTrail_Red";
-         
+        string FileName = "FX_NodeEnergyTrail_Red";
         if (string.IsNullOrEmpty(FileName))
             return;
 
