@@ -1259,7 +1259,7 @@ public class GameMain : UnitySceneWithCommonPopups
         {
             // Special levels use ids from 11001 upward. Sunflower progress 2 gives 11003, which
             // the HUD shows as "Lv.3".
-            value = 11000 + 1 + UserStatusManager.Instance.GetSunflowerProgress();
+            value = GameUtility.SunflowerLevelOffset + 1 + UserStatusManager.Instance.GetSunflowerProgress();
         }
         else
         {
@@ -1366,7 +1366,7 @@ public class GameMain : UnitySceneWithCommonPopups
         {
             if(GameLevelManager.Instance.IsSpecialLevel)
             {
-                puzzleHub.LevelNumber.text = "Lv." + (GetCurrentLevel()-11000).ToString();
+                puzzleHub.LevelNumber.text = "Lv." + (GetCurrentLevel()-GameUtility.SunflowerLevelOffset).ToString();
             }
             else
             {
@@ -1621,7 +1621,7 @@ public class GameMain : UnitySceneWithCommonPopups
                     }
                     else
                     {
-                        levelId = 11000 + 1 + UserStatusManager.Instance.GetSunflowerProgress();
+                        levelId = GameUtility.SunflowerLevelOffset + 1 + UserStatusManager.Instance.GetSunflowerProgress();
                     }
                     if (!GameTutorialMain.Instance.CheckTutorialToggleEnterLevel(levelId) && GameLevelManager.Instance.bBoosted)
                     {
