@@ -2469,8 +2469,7 @@ public class GameMain : UnitySceneWithCommonPopups
         Vector3 forward = target - host.position;
         Vector3 step1 = host.position + (forward / 4f);
         Vector3 step3 = target - (forward / 4f);
-        Vector3 step2 = host.position;
-        step1.y = step2.y - 0.7f;
+        step1.y = host.position.y - 0.7f;
         step3.y = step1.y;
         points.Add(step1);
         points.Add(step3);
