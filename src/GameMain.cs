@@ -1259,7 +1259,7 @@ public class GameMain : UnitySceneWithCommonPopups
         {
             // Special levels use ids from 11001 upward. Sunflower progress 2 gives 11003, which
             // the HUD shows as "Lv.3".
-            value = 11000 + 1 + UserStatusManager.Instance.GetSunflowerProgress();
+            value = GameUtility.SunflowerLevelOffset + 1 + UserStatusManager.Instance.GetSunflowerProgress();
         }
         else
         {
@@ -1366,7 +1366,7 @@ public class GameMain : UnitySceneWithCommonPopups
         {
             if(GameLevelManager.Instance.IsSpecialLevel)
             {
-                puzzleHub.LevelNumber.text = "Lv." + (GetCurrentLevel()-11000).ToString();
+                puzzleHub.LevelNumber.text = "Lv." + (GetCurrentLevel()-GameUtility.SunflowerLevelOffset).ToString();
             }
             else
             {
@@ -1621,7 +1621,7 @@ public class GameMain : UnitySceneWithCommonPopups
                     }
                     else
                     {
-                        levelId = 11000 + 1 + UserStatusManager.Instance.GetSunflowerProgress();
+                        levelId = GameUtility.SunflowerLevelOffset + 1 + UserStatusManager.Instance.GetSunflowerProgress();
                     }
                     if (!GameTutorialMain.Instance.CheckTutorialToggleEnterLevel(levelId) && GameLevelManager.Instance.bBoosted)
                     {
@@ -2469,8 +2469,7 @@ public class GameMain : UnitySceneWithCommonPopups
         Vector3 forward = target - host.position;
         Vector3 step1 = host.position + (forward / 4f);
         Vector3 step3 = target - (forward / 4f);
-        Vector3 step2 = host.position;
-        step1.y = step2.y - 0.7f;
+        step1.y = host.position.y - 0.7f;
         step3.y = step1.y;
         points.Add(step1);
         points.Add(step3);
