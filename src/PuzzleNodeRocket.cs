@@ -16,8 +16,8 @@ public class PuzzleNodeRocket : PuzzleNodeInstance
         : base(key, block, subBlocks)
     {
         // Reads the prop HitPoint one decimal digit at a time, lowest digit first. Example: 312
-        // gives the colours for 2, 1 and 3, so HitPoint is 3. A zero digit ends the loop early, so
-        // digits above it are dropped.
+        // gives the colours for 2, 1 and 3, so HitPoint is 3. A zero digit adds None and still
+        // counts toward HitPoint.
         for (int _val = key.Prop.HitPoint; _val > 0; _val /= 10)
         {
             this.ValidValues.Add(ChangeFromIntToNodeValue(_val % 10));
