@@ -237,8 +237,8 @@ public class PuzzlePatternGroup
     }
     protected void SetupPatterns(Pattern pat, int[] offset, int[] range, PuzzleNodeInstance.NodeValue value)
     {
-        // Offset and range must both be given with equal length. Otherwise no pattern is set and
-        // the group stays empty.
+        // Offset and range must both be null or both be given with equal length. Otherwise no
+        // pattern is set and the group holds at most the trigger.
         if ((offset != null && range != null && offset.Length != range.Length) || (offset == null && range != null) || (offset != null && range == null))
         {
             CitrusFramework.GameDebug.LogError("Offset not matching range when setting up Pattern");
