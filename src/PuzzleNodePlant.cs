@@ -18,8 +18,8 @@ public class PuzzleNodePlant : PuzzleNodeInstance
         : base(key, block, subBlocks)
     {
         this.HitPoint = PlantLenght;
-        // H1 extends to the right and every other item type extends down. This direction is used
-        // only to place the sub nodes.
+        // H1 extends to the right and every other item type extends down. This direction places
+        // the sub nodes and is also the default dir.
         var _dirRoot = key.Prop.Item == ItemType.H1 ? PuzzleScene.PuzzleDir.Right : PuzzleScene.PuzzleDir.Down;
         // A prop HitPoint of PlantLenght or more keeps the root direction. A smaller value is cast
         // straight to a PuzzleDir and sets which end is hit first.
