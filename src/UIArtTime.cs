@@ -36,8 +36,8 @@ public class UIArtTime : UIArtNumbers
     }
     protected void AddColon()
     {
-        GameObject num = new GameObject("colon ");
-        Image img = num.AddComponent<Image>();
+        GameObject colonObject = new GameObject("colon ");
+        Image img = colonObject.AddComponent<Image>();
         img.sprite = colon;
         img.transform.SetParent(numbersGrid, false);
     }
