@@ -19,7 +19,7 @@ public class UIChapterItem : MonoBehaviourEx
     {
         var deblocking = GameLevelManager.Instance.GetDeblockingData(id);
 
-        // Each chapter spans 15 levels: chapter 2 counts the stars of levels 30 up to 45.
+        // Each chapter spans 15 levels: chapter 2 counts the stars of levels 31 up to 45.
         int stars = UserDataManager.Instance.LevelDataSave.GetLevelStarCount(id * 15, (id + 1) * 15);
 
         UIUtility.SetText(nowStarsNum, stars);
