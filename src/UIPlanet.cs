@@ -28,7 +28,7 @@ public class UIPlanet : MonoBehaviour
         // index is already one less than the grid slot here.
         int unlockingWorld = UserStatusManager.Instance.GetUnlockWorld();
 
-        // Slots at or beyond the planet count never get a lock check.
+        // Indexes at or beyond the planet count never get a lock check.
         if (index < GameLevelManager.Instance.GetPlanetCount())
         {
             int nMaxWorldID = GameLevelManager.Instance.MaxWorldOnPlanet(index - 1);
