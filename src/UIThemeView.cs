@@ -188,8 +188,7 @@ public class UIThemeView : UIMoveAnimationView
         // from the shifted position on the next open.
         if (UserStatusManager.Instance.GetLastThemeCount() < Singleton<NetworkHost>.Instance.GameThemeArray.Count)
         {
-            UIThemeCell newCell = null;
-            newCell = gridRect.GetChild(0).GetComponent<UIThemeCell>();
+            UIThemeCell newCell = gridRect.GetChild(0).GetComponent<UIThemeCell>();
             newCell.anim.gameObject.SetActive(false);
             float cellHeight = gridRect.GetComponent<GridLayoutGroup>().cellSize.y;
             gridRect.anchoredPosition = new Vector2(gridRect.anchoredPosition.x, cellHeight);
