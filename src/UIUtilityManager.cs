@@ -244,8 +244,7 @@ public class UIUtilityManager
             return null;
         }
         else{
-            string picPath = "Puzzle/" + picName;
-            return picPath;
+            return "Puzzle/" + picName;
         }
     }
 
