@@ -55,7 +55,7 @@ public class UISunflowerWinView : UIMoveAnimationView
 		currentFlowerCount = previousFlowerCount + GameMain.Instance.Level.GameScore;
 
 		// Event levels use ids from 11000, so 11003 is shown as level 3.
-		levelNumber = GameMain.Instance.Level.Id - 11000;
+		levelNumber = GameMain.Instance.Level.Id - GameUtility.SunflowerLevelOffset;
 		UserStatusManager.Instance.SetSunflowerProgress(levelNumber);
 		UserStatusManager.Instance.SetTotalSunflower(currentFlowerCount);
 		
