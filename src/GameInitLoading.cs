@@ -1219,7 +1219,7 @@ public class GameInitLoading : UnitySceneWithCommonPopups
 		// check lifecounts
 		int livePieceCost = GameValueManager.Instance.GetValue (34).Value;
 		// A start needs unlimited stamina or at least the life cost from value 34 of item 4.
-		bool bValidations = UserStatusManager.Instance.HaveUnlimitedStamina () || (UserItemManager.Instance.GetCount (4) >= livePieceCost);
+		bool bValidations = UserStatusManager.Instance.HaveUnlimitedStamina () || (UserItemManager.Instance.GetCount (ItemType.Energy) >= livePieceCost);
 		if (bValidations) {
 			AdsUtility.Instance.UpdateBannerInfo();
 
