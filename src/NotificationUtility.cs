@@ -206,12 +206,12 @@ public class NotificationUtility : Singleton<NotificationUtility>
             // Seconds until full are the missing stamina times the refill time, less the time
             // already elapsed. Max 5, current 3, 30 minutes each and 600 s elapsed give 3000 s.
             // Zero or less sends nothing.
-            int leftStamina = (maxStamina - currentStamina) * waitMinute * 60 - totalSeconds;
-            if (leftStamina > 0)
+            int secondsToFull = (maxStamina - currentStamina) * waitMinute * 60 - totalSeconds;
+            if (secondsToFull > 0)
             {
                 SendNotificationWithId(FullStaminaId,
-                    current.AddSeconds(leftStamina),
-                    leftStamina,
+                    current.AddSeconds(secondsToFull),
+                    secondsToFull,
                     ScriptLocalization.Get("Notification_Desc"),
                     ScriptLocalization.Get("Notification_Title"),
                     0);
