@@ -275,17 +275,17 @@ public class NotificationUtility : Singleton<NotificationUtility>
 
                 // Day 1 is the card's start date. A tick of 0 yields a huge count, so no renew
                 // notice is sent then.
-                long rentThDay = GameUtility.CalculateTheDayAfterTick(UserStatusManager.Instance.GetWeeklyCardTick(),
+                long cardDay = GameUtility.CalculateTheDayAfterTick(UserStatusManager.Instance.GetWeeklyCardTick(),
                     nowTime);
                 
-                if (rentThDay >= 1 && rentThDay <= 8 )
+                if (cardDay >= 1 && cardDay <= 8 )
                 {
                     title = "WEEKLY CARD RENEW!";
                     content = "Renew your WEEKLY CARD to get rewards!";
                     // Aims at 10:00 seven days after the start date: day 1 gives tomorrow plus six
                     // days. On day 8 the offset is negative, so it fires only if it is still
                     // before 10:00.
-                    int cardRenewSeconds = toMidNightSeconds + 36000 + SecondsPerDay * (7 - (int)rentThDay);
+                    int cardRenewSeconds = toMidNightSeconds + 36000 + SecondsPerDay * (7 - (int)cardDay);
                     if (cardRenewSeconds > 0)
                     {
                         SendNotificationWithId(CardRenew, nowTime.AddSeconds(cardRenewSeconds), cardRenewSeconds,
