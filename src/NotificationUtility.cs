@@ -206,12 +206,12 @@ public class NotificationUtility : Singleton<NotificationUtility>
             // Seconds until full are the missing stamina times the refill time, less the time
             // already elapsed. Max 5, current 3, 30 minutes each and 600 s elapsed give 3000 s.
             // Zero or less sends nothing.
-            int leftStamina = (maxStamina - currentStamina) * waitMinute * 60 - totalSeconds;
-            if (leftStamina > 0)
+            int secondsToFull = (maxStamina - currentStamina) * waitMinute * 60 - totalSeconds;
+            if (secondsToFull > 0)
             {
                 SendNotificationWithId(FullStaminaId,
-                    current.AddSeconds(leftStamina),
-                    leftStamina,
+                    current.AddSeconds(secondsToFull),
+                    secondsToFull,
                     ScriptLocalization.Get("Notification_Desc"),
                     ScriptLocalization.Get("Notification_Title"),
                     0);
@@ -275,17 +275,17 @@ public class NotificationUtility : Singleton<NotificationUtility>
 
                 // Day 1 is the card's start date. A tick of 0 yields a huge count, so no renew
                 // notice is sent then.
-                long rentThDay = GameUtility.CalculateTheDayAfterTick(UserStatusManager.Instance.GetWeeklyCardTick(),
+                long cardDay = GameUtility.CalculateTheDayAfterTick(UserStatusManager.Instance.GetWeeklyCardTick(),
                     nowTime);
                 
-                if (rentThDay >= 1 && rentThDay <= 8 )
+                if (cardDay >= 1 && cardDay <= 8 )
                 {
                     title = "WEEKLY CARD RENEW!";
                     content = "Renew your WEEKLY CARD to get rewards!";
                     // Aims at 10:00 seven days after the start date: day 1 gives tomorrow plus six
                     // days. On day 8 the offset is negative, so it fires only if it is still
                     // before 10:00.
-                    int cardRenewSeconds = toMidNightSeconds + 36000 + SecondsPerDay * (7 - (int)rentThDay);
+                    int cardRenewSeconds = toMidNightSeconds + 36000 + SecondsPerDay * (7 - (int)cardDay);
                     if (cardRenewSeconds > 0)
                     {
                         SendNotificationWithId(CardRenew, nowTime.AddSeconds(cardRenewSeconds), cardRenewSeconds,
